@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Elvinor.FrogeSurvivors
+{
+    public class CompendiumUnlocker : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+namespace Elvinor.FrogeSurvivors
+{
+    public class ExpOnWaterReward : CustomLevelReward
+    {
+        [SerializeField] private float expPerRewardTier = 50;
+
+        private float m_expToDrop;
+
+        private void Start()
+        {
+            m_expToDrop = expPerRewardTier;
+            FarmingPlotManager fpm = Singleton<FarmingPlotManager>.Instance;
+            fpm.onCropWatered += OnCropWatered;
+        }
+
+        public override void OnAdditionalSelection()
+        {
+            m_expToDrop += expPerRewardTier;
+        }
+
+        private void OnCropWatered(FarmingPlot a_plot)
+        {
+            // Gives the same amount of experience each time, growing by one tier per pick.
+            Singleton<ExpEmitter>.Instance.EmitLoot(a_plot.transform.position, m_expToDrop, true);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Elvinor.FrogeSurvivors {
+    public class GlobalSettingsData : Singleton<GlobalSettingsData> {
+        public SettingsData SettingsData { get; set; }
+    } 
+}

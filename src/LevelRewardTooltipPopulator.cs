@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using UltEvents;
+using UnityEngine;
+
+namespace Elvinor.FrogeSurvivors
+{
+    public class LevelRewardTooltipPopulator : MonoBehaviour
+    {
+        [SerializeField] private LevelRewardTooltipInfo rewardTooltipPrefab;
+        
+        private void OnEnable()
+        {
+            // Copied before reversing so the shared inventory keeps its order; newest entries show
+            // first.
+            var rewards = new List<LevelUpRewardInstance>(LevelUpRewardInstance.RewardInventory);
+            rewards.Reverse();
+
+            foreach (var reward in rewards)
+            {
+                var newReward = Instantiate(rewardTooltipPrefab, transform);
+                
+                newReward.BindReward(reward);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Elvinor.FrogeSurvivors
+{
+    /// <summary>
+    /// Implicit ordinals from 0; appending keeps existing values stable.
+    /// </summary>
+    public enum SeedType
+    {
+        Exp,
+        Weapon,
+    }
+}

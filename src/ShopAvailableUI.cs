@@ -1,0 +1,16 @@
+using UnityEngine;
+
+using MoreMountains.Feedbacks;
+
+using Elvinor.ProjectInkling;
+
+namespace Elvinor.FrogeSurvivors
+{
+    /// <summary>
+    /// Holds a feedback reference set in the inspector; the class has no behaviour of its own.
+    /// </summary>
+    public class ShopAvailableUI : MonoBehaviour
+    {
+        [SerializeField] MMF_Player shopAvailableFeedbacks = null;
+    }
+}
