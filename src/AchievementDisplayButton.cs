@@ -1,4 +1,3 @@
-using Elvinor.FrogeSurvivors.Audio;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -20,7 +20,7 @@ namespace Elvinor.FrogeSurvivors
 
         public GameObject characterPrefab;
         public Character character;
-        public Achievement unlockCondition = Achievement.Undefined;
+        public Achievement unlockCondition = Achievement.None;
 
         public CustomLevelReward[] customFunctionalityPrefabs = new CustomLevelReward[0];
 
@@ -28,9 +28,9 @@ namespace Elvinor.FrogeSurvivors
 
         public bool IsAchievementLocked()
         {
-            // A character whose unlockCondition is Undefined is never locked, and no achievement
+            // A character whose unlockCondition is None is never locked, and no achievement
             // lookup is made for it.
-            return unlockCondition != Achievement.Undefined && !AchievementData.isComplete;
+            return unlockCondition != Achievement.None && !AchievementData.isComplete;
         }
 
         public string GetCharacterName()

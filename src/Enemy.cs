@@ -421,7 +421,7 @@ namespace Elvinor.FrogeSurvivors
 
 				if(rewardType == DropType.RunCurrency) {
 					RunCurrencyEmitter.Instance.EmitLoot(transform.position, amount, isInBound);
-				} else if(rewardType == DropType.Experience) {
+				} else if(rewardType == DropType.Exp) {
 					ExpEmitter.Instance.EmitLoot(transform.position, amount, isInBound);
 				}
 			}

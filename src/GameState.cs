@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using UltEvents;
 using UnityEngine.Events;
 using MoreMountains.Feedbacks;
 using Random = UnityEngine.Random;

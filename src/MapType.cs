@@ -1,5 +1,4 @@
 using NaughtyAttributes;
-using UltEvents;
 
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using MoreMountains.Feedbacks;
-using UltEvents;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;

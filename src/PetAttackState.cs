@@ -179,7 +179,7 @@ namespace Elvinor.FrogeSurvivors
             // Level 1 gets baseDamage alone; with defaults, level 4 gives 5 + 2 * 3 = 11.
             float damageToApply = baseDamage + (damageIncreasePerLevel * (Singleton<PlayerComponents>.Instance.PlayerExp.CurrentLevel - 1));
             a_enemyObject.GetComponent<Health>().TakeDamage(damageToApply);
-            Singleton<DamageNumberSpawner>.Instance.SpawnDamageNumber(a_enemyObject.transform.position, damageToApply);
+            Singleton<DamageNumberSpawner>.Instance.SpawnDamageNumber(a_enemyObject.transform.position, damageToApply, 0);
 
             // Knockback is scaled by the player's Knockback stat modifier, so pet knockback
             // follows player upgrades.

@@ -36,6 +36,33 @@ namespace Elvinor.FrogeSurvivors
 
         public bool IsBeingCollected => m_isBeingCollected;
 
+        protected virtual void Awake()
+        {
+            m_trailRenderer = GetComponent<TrailRenderer>();
+            m_poolable = GetComponent<PoolableObject>();
+            m_playerData = Singleton<PlayerComponents>.Instance;
+            m_petManager = Singleton<PlayerPetManager>.Instance;
+
+            // Each new drop takes the next slot 0..9 and the counter wraps, so range checks are
+            // spread over ten frames.
+            m_frameCheckFreqency = s_frameFreqencyCounter;
+            ++s_frameFreqencyCounter;
+
+            if (s_frameFreqencyCounter >= MAX_FRAME_CHECK_FREQUENCY)
+            {
+                s_frameFreqencyCounter = 0;
+            }
+
+            // A reused drop has already been placed when onReuse is raised, so clearing the trail
+            // keeps it from streaking from its last position. Drops without a PoolableObject are
+            // never reused.
+            if (m_poolable)
+            {
+                m_poolable.onReuse += ResetTrail;
+            }
+            onCollectionStart += PlayCollectionStartFeedbacks;
+        }
+
         protected virtual void OnDisable()
         {
             // Pooled objects are disabled mid-flight, so coroutines are stopped and the flag
@@ -69,6 +96,14 @@ namespace Elvinor.FrogeSurvivors
             if (m_trailRenderer)
             {
                 m_trailRenderer.Clear();
+            }
+        }
+
+        private void PlayCollectionStartFeedbacks()
+        {
+            if (collectionStartFeedbacks)
+            {
+                collectionStartFeedbacks.PlayFeedbacks();
             }
         }
 

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using MoreMountains.Feedbacks;
 
-using Elvinor.ProjectInkling;
 
 namespace Elvinor.FrogeSurvivors
 {

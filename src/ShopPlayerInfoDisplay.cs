@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 
 using TMPro;
 
-using Elvinor.ProjectInkling;
 
 namespace Elvinor.FrogeSurvivors
 {

@@ -44,8 +44,8 @@ namespace Elvinor.FrogeSurvivors
                 // Start color tag
                 statLine += "<color=";
                 // Color gray if no change (equality)
-                if (statModifier > 0.0001f) statLine += statInfo.StatIncreaseHelpfulness == StatIncreaseHelpfulness.Helpful ? CustomStatOption.helpfulStatHex : CustomStatOption.harmfulStatHex;
-                else if (statModifier < -0.0001f) statLine += statInfo.StatIncreaseHelpfulness == StatIncreaseHelpfulness.Helpful ? CustomStatOption.harmfulStatHex : CustomStatOption.helpfulStatHex;
+                if (statModifier > 0.0001f) statLine += statInfo.StatIncreaseHelpfulness == StatHelpfulness.Positive ? CustomStatOption.helpfulStatHex : CustomStatOption.harmfulStatHex;
+                else if (statModifier < -0.0001f) statLine += statInfo.StatIncreaseHelpfulness == StatHelpfulness.Positive ? CustomStatOption.harmfulStatHex : CustomStatOption.helpfulStatHex;
                 else statLine += CustomStatOption.neutralStatHex;
                 // Finish color tag
                 statLine += ">";

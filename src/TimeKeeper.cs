@@ -222,7 +222,7 @@ namespace Elvinor.FrogeSurvivors
             MapType mapType = Singleton<MapSelectionHolder>.Instance.MapWaves.MapType;
             switch (mapType)
             {
-                case MapType.Summer: Singleton<AchievementTracker>.Instance.CompleteAchievement(Achievement.WinSummer1);; break;
+                case MapType.SummerI: Singleton<AchievementTracker>.Instance.CompleteAchievement(Achievement.WinSummer1);; break;
                 case MapType.SummerII: Singleton<AchievementTracker>.Instance.CompleteAchievement(Achievement.WinSummer2);; break;
                 case MapType.SummerIII: Singleton<AchievementTracker>.Instance.CompleteAchievement(Achievement.WinSummer3);; break;
                 case MapType.SummerIV: Singleton<AchievementTracker>.Instance.CompleteAchievement(Achievement.WinSummer4);
