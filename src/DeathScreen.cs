@@ -47,6 +47,7 @@ namespace Elvinor.FrogeSurvivors
 		{
 			rootUI.SetActive(true);
 			GameStateManager.Instance.PauseGame();
+			EndGameAnalytics.SendGameEndAnalytics(EndGameAnalytics.GameEndResult.Quit);
 		}
 
 		/// <summary>Shows the death screen and pauses the game.</summary>
@@ -54,6 +55,7 @@ namespace Elvinor.FrogeSurvivors
 		{
 			rootUI.SetActive(true);
 			GameStateManager.Instance.PauseGame();
+			EndGameAnalytics.SendGameEndAnalytics(EndGameAnalytics.GameEndResult.Died);
 		}
 
 		/// <summary>Continues the game.</summary>

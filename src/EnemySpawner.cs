@@ -351,8 +351,14 @@ namespace Elvinor.FrogeSurvivors
         /// <param name="a_enemyWave">the wave of where the enemy belongs to</param>
         public void OnEnemyDie(SpawnWave a_enemyWave)
         {
-            // Only the first death in a frame runs the feedback, the kill callback and the
-            // first-day check; further deaths that frame return early.
+            onEnemyKilled?.Invoke();
+
+            if (a_enemyWave.spawnDay == 1)
+            {
+                m_anyFirstWaveDeaths = true;
+            }
+
+            // Every death counts; only the first death in a frame plays the death feedback.
             if (m_playedDieSoundThisFrame)
             {
                 return;
@@ -360,14 +366,7 @@ namespace Elvinor.FrogeSurvivors
 
             m_playedDieSoundThisFrame = true;
 
-            onEnemyKilled?.Invoke();
-
             onEnemyDie.PlayFeedbacks();
-
-            if (a_enemyWave.spawnDay == 1)
-            {
-                m_anyFirstWaveDeaths = true;
-            }
         }
 
         private bool HasSameSign(Vector2 a_first, Vector2 a_second)

@@ -52,15 +52,15 @@ namespace Elvinor.FrogeSurvivors
 
         public void AddExp(float a_amount)
         {
-            a_amount = Singleton<PlayerStats>.Instance.GetPercentageStatResult(a_amount, StatType.ExpGain);
             // While a level-up is waiting, new exp goes into the reserve so the bar does not fill
-            // beyond its requirement.
+            // beyond its requirement; it is scaled by ExpGain when the reserve is added again.
             if (m_currentAmount >= m_currentLevelRequirement)
             {
                 m_reserveAmount += a_amount;
             }
             else
             {
+                a_amount = Singleton<PlayerStats>.Instance.GetPercentageStatResult(a_amount, StatType.ExpGain);
                 m_currentAmount += a_amount;
                 onExpAdded?.Invoke(a_amount);
                 if (m_currentAmount >= m_currentLevelRequirement)

@@ -251,6 +251,8 @@ namespace Elvinor.FrogeSurvivors
             TimeEquipt = Time.time;
             m_cooldownUI = OwnedWeaponsUI.Instance.FillSlot(weaponSprite);
             m_cooldownUI.weaponLevelDisplay.text = string.Empty;
+            if (a_showPopup)
+                NewWeaponPopup.Instance.ShowPopup(this);
         }
 
         void StartAttack()

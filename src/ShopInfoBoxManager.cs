@@ -126,9 +126,9 @@ namespace Elvinor.FrogeSurvivors
         {
             ShopBuyButtonGroup activeGroup = ShopBuyButtonGroup.ActiveGroup;
 
-            // Compares a GameObject with a component reference. Otherwise back input returns focus
-            // to the item that opened the group, then hides the group.
-            if (activeGroup && m_selectedDisplay != m_rerollDisplay)
+            // With the reroll panel selected the group is left alone. Otherwise back input returns
+            // focus to the item that opened the group, then hides the group.
+            if (activeGroup && m_selectedDisplay != m_rerollDisplay.gameObject)
             {
                 activeGroup.SelectPriorSelectedObject();
                 activeGroup.DisableButtons();

@@ -35,6 +35,7 @@ namespace Elvinor.FrogeSurvivors
             yield return new WaitForSeconds(a_delay);
 
             rootUI.SetActive(true);
+            EndGameAnalytics.SendGameEndAnalytics(EndGameAnalytics.GameEndResult.Won);
             
             cheevosDisplay.TryShow();
             
