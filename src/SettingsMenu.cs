@@ -2,6 +2,7 @@ using MoreMountains.Tools;
 using System.Collections.Generic;
 using TMPro;
 using Unity;
+using Unity.Services.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -82,6 +83,7 @@ namespace Elvinor.FrogeSurvivors
             arachnophobiaToggle.isOn = m_settingsData.arachnophobia;
             damageNumbersToggle.isOn = m_settingsData.showDamageNumbers;
             attackTransparencySlider.value = m_settingsData.attackTransparency;
+            dataOptInToggle.isOn = m_settingsData.dataOptIn;
         }
 
         private void OnDisable()
@@ -195,10 +197,21 @@ namespace Elvinor.FrogeSurvivors
 
         public void SetDataOptIn(bool a_optIn)
         {
+            m_settingsData.dataOptIn = a_optIn;
+
+            if (a_optIn)
+                AnalyticsService.Instance.StartDataCollection();
+            else
+                AnalyticsService.Instance.StopDataCollection();
+
+            SaveField(m_settingsData.dataOptIn, "dataOptIn");
         }
 
         public void SetDataOptInNoAnalyticsUpdate(bool a_optIn)
         {
+            m_settingsData.dataOptIn = a_optIn;
+
+            SaveField(m_settingsData.dataOptIn, "dataOptIn");
         }
 
         public void SetQuality(int a_qualityIndex)

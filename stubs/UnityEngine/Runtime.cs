@@ -80,11 +80,12 @@ namespace UnityEngine {
     }
 
     public static class Screen {
-        private static readonly Resolution[] s_resolutions = {
+        private static readonly Resolution[] s_defaultResolutions = {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
             new Resolution { width = 2560, height = 1440, refreshRate = 60 },
         };
+        internal static Resolution[] s_resolutions = s_defaultResolutions;
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen = true;
@@ -95,7 +96,7 @@ namespace UnityEngine {
             height = a_height;
             fullScreen = a_fullScreen;
         }
-        internal static void ResetState() { width = 1920; height = 1080; fullScreen = true; }
+        internal static void ResetState() { width = 1920; height = 1080; fullScreen = true; s_resolutions = s_defaultResolutions; }
     }
 
     public static class QualitySettings {

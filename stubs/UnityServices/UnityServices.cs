@@ -62,7 +62,7 @@ namespace Unity.Services.Analytics {
             get { return "https://unity.com/legal/game-player-and-app-user-privacy-policy"; }
         }
 
-        /// <summary>Stand-in record: StartDataCollection was called.</summary>
+        /// <summary>Stand-in record: StartDataCollection was called, and StopDataCollection not since.</summary>
         public bool DataCollectionStarted { get; private set; }
 
         /// <summary>Stand-in record: each CustomData event, oldest first.</summary>
@@ -72,6 +72,10 @@ namespace Unity.Services.Analytics {
 
         public void StartDataCollection() {
             DataCollectionStarted = true;
+        }
+
+        public void StopDataCollection() {
+            DataCollectionStarted = false;
         }
 
         public void CustomData(string eventName, IDictionary<string, object> eventParams) {

@@ -1,0 +1,332 @@
+using System.Collections.Generic;
+using MoreMountains.Tools;
+using Steamworks;
+using TMPro;
+using Unity.Services.Analytics;
+using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+using UnityEngine.Playables;
+using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Elvinor.FrogeSurvivors.Tests {
+    /// <summary>Scene pieces shared by the menu tests (M9-M15).</summary>
+    public abstract class MenuTest : GameTest {
+        protected static readonly string[] s_toggles = { "fullscreenToggle", "vsyncToggle", "plantWeaponsFirstToggle", "manualAimToggle",
+            "mouseMovementToggle", "arachnophobiaToggle", "damageNumbersToggle", "dataOptInToggle" };
+
+        /// <summary>A new launch: the scene unloads, the game's statics start over, the save folder stays.</summary>
+        protected void NewLaunch() {
+            Engine.Reset();
+            ResetStatics();
+            Engine.SetDataPath(SaveFolder);
+        }
+
+        /// <summary>The settings screen with its controls; the speed dropdown lists 0.5x, 1x, 1.5x and 2x.</summary>
+        protected static SettingsMenu Settings(Transform a_parent = null) {
+            SettingsMenu menu = Scene<SettingsMenu>("Settings", a_parent);
+            foreach (string slider in new[] { "soundEffectsSlider", "musicSlider", "attackTransparencySlider" }) {
+                Engine.Set(menu, slider, Scene<Slider>(slider, menu.transform));
+            }
+            foreach (string toggle in s_toggles) { Engine.Set(menu, toggle, Scene<Toggle>(toggle, menu.transform)); }
+            Engine.Set(menu, "resolutionDropdown", Scene<TMP_Dropdown>("Resolution", menu.transform));
+            TMP_Dropdown speed = Scene<TMP_Dropdown>("Speed", menu.transform);
+            speed.AddOptions(new List<string> { "0.5x", "1x", "1.5x", "2x" });
+            Engine.Set(menu, "gameSpeedDropdown", speed);
+            return menu;
+        }
+
+        protected static bool Shows(SettingsMenu a_menu, string a_toggle) { return Engine.Get<Toggle>(a_menu, a_toggle).isOn; }
+
+        /// <summary>The achievement tracker of the persistent managers, knowing the given achievements and "unlock all".</summary>
+        protected static AchievementTracker Tracker(params Achievement[] a_achievements) {
+            var instances = new List<AchievementInstance>();
+            foreach (Achievement achievement in new List<Achievement>(a_achievements) { Achievement.UnlockAllAchievements }) {
+                AchievementInstance instance = ScriptableObject.CreateInstance<AchievementInstance>();
+                instance.achievement = achievement;
+                instances.Add(instance);
+            }
+            return Engine.Set(Scene<AchievementTracker>(), "achievementInstances", instances);
+        }
+
+        /// <summary>The pause menu: canvas with main page, settings page (hidden) and quit confirmation.</summary>
+        protected static PauseMenu Pause() {
+            PauseMenu pause = Scene<PauseMenu>("Pause");
+            Transform canvas = Engine.SceneObject("Canvas", pause.transform).transform;
+            Engine.Set(pause, "canvasRoot", canvas.gameObject);
+            Engine.Set(pause, "mainRoot", Engine.SceneObject("Main", canvas));
+            Engine.Set(pause, "quitConfirmationRoot", Engine.SceneObject("Quit", canvas));
+            SettingsMenu settings = Settings(canvas);
+            settings.gameObject.SetActive(false);
+            Engine.Set(pause, "settingsRoot", settings.gameObject);
+            return pause;
+        }
+
+        protected static T Menu<T>() where T : MonoBehaviour {
+            T menu = Scene<T>(typeof(T).Name);
+            menu.gameObject.AddComponent<FadeChildUI>();
+            menu.gameObject.SetActive(false);
+            return menu;
+        }
+    }
+
+    public class M9to15Tests : MenuTest {
+        [Fact]
+        public void M9_SettingsAreAppliedSavedAndTheLanguageChosen() {
+            SettingsMenu menu = Settings();
+            Engine.Load();
+            Engine.Step();
+            menu.SetMusicVolume(0.2f);
+            menu.SetSoundEffectsVolume(0.3f);
+            menu.SetGameSpeed(2);
+            menu.SetManualAim(true);
+            menu.SetMouseMovement(false);
+            menu.SetShowDamageNumbers(false);
+            menu.SetAttackTransparency(0.4f);
+            menu.SetResolution(0);
+            menu.SetFullscreen(false);
+            menu.SetVsync(false);
+            menu.SetArachnophobia(true);
+            menu.SetDataOptIn(true);
+            Assert.Equal(1.5f, Time.timeScale);
+            Assert.Equal((1280, 720, false, 0), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.vSyncCount));
+            Assert.Equal(0.3f, MMSoundManager.Instance.GetTrackVolume(MMSoundManagerTrack.Sfx, false));
+            Assert.True(Singleton<GlobalSettingsData>.Instance.SettingsData.arachnophobia);
+            Assert.True(AnalyticsService.Instance.DataCollectionStarted);
+            menu.gameObject.SetActive(false);
+
+            NewLaunch();
+            menu = Settings();
+            Engine.Load();
+            Engine.Step();
+            SettingsData saved = Singleton<GlobalSettingsData>.Instance.SettingsData;
+            Assert.Equal((0.2f, 0.3f, 0.4f, 1280, 720), (saved.musicVolume, saved.soundEffectsVolume, saved.attackTransparency, saved.resolutionWidth, saved.resolutionHeight));
+            Assert.Equal(new[] { false, false, true, true, false, true, false, true }, System.Array.ConvertAll(s_toggles, t => Shows(menu, t)));
+            Assert.Equal(0.2f, Engine.Get<Slider>(menu, "musicSlider").value);
+            Assert.Equal(0.2f, MMSoundManager.Instance.GetTrackVolume(MMSoundManagerTrack.Music, false));
+            Assert.Equal(2, Engine.Get<TMP_Dropdown>(menu, "gameSpeedDropdown").value);
+            Assert.Equal(1.5f, Time.timeScale);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+
+            Locale english = ScriptableObject.CreateInstance<Locale>();
+            Locale french = ScriptableObject.CreateInstance<Locale>();
+            english.LocaleName = "English";
+            french.LocaleName = "Français";
+            LocalizationSettings.SelectedLocale = english;
+            LocaleSelector language = Scene<TMP_Dropdown>("Language").gameObject.AddComponent<LocaleSelector>();
+            Engine.Load();
+            Engine.Step();
+            LocalizationSettings.AvailableLocales.Locales.AddRange(new[] { english, french });
+            Engine.Step();
+            TMP_Dropdown dropdown = language.GetComponent<TMP_Dropdown>();
+            Assert.Equal(new[] { "English", "Français" }, dropdown.options.ConvertAll(o => o.text));
+            Assert.Equal(0, dropdown.value);
+            language.SetLocale(1);
+            Engine.Step();
+            Assert.Same(french, LocalizationSettings.SelectedLocale);
+            NoErrors();
+        }
+
+        [Fact]
+        public void M10_PauseMenuPausesResumesAndQuitsToTheMainMenu() {
+            Engine.OpenScene(Constants.HOUSE_MENU_SCENE_NAME);
+            PauseMenu pause = Pause();
+            Scene<GameMenuInputHandler>();
+            CanvasGroup hud = Scene<CanvasGroup>("Hud");
+            hud.gameObject.AddComponent<RemoveNavOnPause>();
+            Animator transition = Scene<Animator>("Transition");
+            Engine.Set(transition.gameObject.AddComponent<SceneTransitionPlayer>(), "transitionAnimator", transition);
+            Engine.Load();
+            Engine.Step();
+
+            Engine.Press("Escape");
+            Assert.True(pause.IsPaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(hud.interactable);
+            Engine.Press("Back");
+            Assert.False(pause.IsPaused);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(hud.interactable);
+
+            Engine.Press("Escape");
+            pause.ShowQuitConfirmation();
+            pause.QuitGame();
+            Assert.Equal(1, Engine.TriggerCount(transition, "Start"));
+            Engine.StepSeconds(1.1f);
+            Assert.Equal(Constants.MAIN_MENU_SCENE_NAME, SceneManager.GetActiveScene().name);
+            NoErrors();
+        }
+
+        [Fact]
+        public void M11_FirstRunTutorialPagesThroughOnceAndResumes() {
+            Engine.OpenScene(Constants.FIRST_LEVEL_SCENE_NAME);
+            Tracker(Achievement.FirstRunTutorial);
+            TutorialMenu tutorial = BuildTutorial(out GameObject root, out GameObject[] steps, out Button next, out Button previous);
+            Engine.Load();
+            Engine.Step();
+            Assert.True(root.activeSelf && steps[0].activeSelf && !previous.gameObject.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+
+            tutorial.ShowNextStep();
+            tutorial.ShowNextStep();
+            Assert.True(steps[2].activeSelf && !steps[1].activeSelf && previous.gameObject.activeSelf);
+            Assert.Equal("Finish", next.GetComponentInChildren<TMP_Text>().text);
+            tutorial.ShowPreviousStep();
+            Assert.True(steps[1].activeSelf && !steps[2].activeSelf);
+            Assert.Equal("Next", next.GetComponentInChildren<TMP_Text>().text);
+            tutorial.ShowNextStep();
+            tutorial.ShowNextStep();
+            Assert.False(root.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+
+            NewLaunch();
+            Engine.OpenScene(Constants.FIRST_LEVEL_SCENE_NAME);
+            Tracker(Achievement.FirstRunTutorial);
+            BuildTutorial(out root, out _, out _, out _);
+            Engine.Load();
+            Engine.Step();
+            Assert.False(root.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            NoErrors();
+        }
+
+        private static TutorialMenu BuildTutorial(out GameObject a_root, out GameObject[] a_steps, out Button a_next, out Button a_previous) {
+            TutorialMenu tutorial = Scene<TutorialMenu>();
+            a_root = Engine.SceneObject("Root", tutorial.transform);
+            a_root.SetActive(false);
+            a_steps = new[] { Engine.SceneObject("Step1", a_root.transform), Engine.SceneObject("Step2", a_root.transform), Engine.SceneObject("Step3", a_root.transform) };
+            a_next = Scene<Button>("Next", a_root.transform);
+            Scene<TextMeshProUGUI>("Label", a_next.transform).text = "Next";
+            a_previous = Scene<Button>("Previous", a_root.transform);
+            Engine.Set(tutorial, "rootUI", a_root);
+            Engine.Set(tutorial, "tutorialSteps", a_steps);
+            Engine.Set(tutorial, "nextButton", a_next);
+            return Engine.Set(tutorial, "previousButton", a_previous);
+        }
+
+        /// <summary>The main menu of one launch: persistent managers, its settings screen (an active object) and the consent popup.</summary>
+        protected AnalyticsConsentPopup AnalyticsLaunch(out SettingsMenu a_settings) {
+            Engine.OpenScene(Constants.MAIN_MENU_SCENE_NAME);
+            Tracker(Achievement.AnalyticsConsent);
+            a_settings = Settings();
+            AnalyticsConsentPopup popup = Scene<AnalyticsConsentPopup>("Consent");
+            Engine.Set(popup, "optInToggle", Scene<Toggle>("OptIn", popup.transform));
+            popup.gameObject.SetActive(false);
+            Engine.Set(Scene<UgsAnalytics>(), "consentPopup", popup);
+            Engine.Load();
+            Engine.Step();
+            return popup;
+        }
+
+        [Fact]
+        public void M12_ConsentPopupAsksOnceAndTheOptInStartsCollectionOnLaterLaunches() {
+            AnalyticsConsentPopup popup = AnalyticsLaunch(out _);
+            Assert.True(popup.gameObject.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Engine.Get<Toggle>(popup, "optInToggle").isOn = true;
+            popup.ClosePopup();
+            Engine.Step();
+            Assert.True(popup == null);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(AnalyticsService.Instance.DataCollectionStarted);
+
+            NewLaunch();
+            popup = AnalyticsLaunch(out SettingsMenu settings);
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.True(AnalyticsService.Instance.DataCollectionStarted);
+            Assert.True(Shows(settings, "dataOptInToggle"));
+            NoErrors();
+        }
+
+        private void DemoLaunch(out DemoProgressCheckMenu a_menu, out GameObject a_display, out CanvasGroup a_mainMenu) {
+            Tracker(Achievement.FirstFullReleaseOpen);
+            Scene<PersistentUpgrades>();
+            a_mainMenu = Scene<CanvasGroup>("MainMenu");
+            a_menu = Scene<DemoProgressCheckMenu>("DemoCheck");
+            a_display = Engine.SceneObject("Display", a_menu.transform);
+            Engine.Set(a_menu, "displayRoot", a_display);
+            Engine.Set(a_menu, "canvasGroup", a_display.AddComponent<CanvasGroup>());
+            Engine.Set(a_menu, "mainMenuCanvasGroup", a_mainMenu);
+            Engine.Set(a_menu, "choiceConfirmationRoot", Engine.SceneObject("Confirm", a_menu.transform));
+            Engine.Set(a_menu, "confirmationDisplay", Scene<TextMeshProUGUI>("ConfirmText", a_menu.transform));
+            Engine.Set(a_menu, "resetProgressConfirmationText", "Reset?");
+            Engine.Set(a_menu, "keepProgressConfirmationText", "Keep?");
+            Engine.Load();
+            Engine.Step();
+        }
+
+        [Fact]
+        public void M13_OldSavesGateTheMainMenuUntilProgressIsResetAndTheChoiceStays() {
+            Singleton<PersistentUpgrades>.Instance.ChangeCurrency(50);
+            NewLaunch();
+            DemoLaunch(out DemoProgressCheckMenu menu, out GameObject display, out CanvasGroup mainMenu);
+            Assert.True(display.activeSelf);
+            Assert.False(mainMenu.interactable);
+            Assert.Equal(50, Singleton<PersistentUpgrades>.Instance.Currency);
+
+            menu.ResetProgress();
+            Assert.Equal("Reset?", Engine.Get<TMP_Text>(menu, "confirmationDisplay").text);
+            Assert.True(Engine.Get<GameObject>(menu, "choiceConfirmationRoot").activeSelf);
+            menu.ConfirmChoice();
+            Assert.False(display.activeSelf);
+            Assert.True(mainMenu.interactable);
+            Assert.Equal(0, Singleton<PersistentUpgrades>.Instance.Currency);
+
+            NewLaunch();
+            DemoLaunch(out _, out display, out mainMenu);
+            Assert.False(display.activeSelf);
+            Assert.True(mainMenu.interactable);
+            Assert.Equal(0, Singleton<PersistentUpgrades>.Instance.Currency);
+            NoErrors();
+        }
+
+        [Fact]
+        public void M14_StorePageOpensInTheSteamOverlayOrElseTheBrowser() {
+            const string STORE = "https://store.steampowered.com/app/2479320/Pesticide_Not_Required/";
+            OpenURL links = Scene<OpenURL>();
+            Engine.Set(links, "url", "https://example.com/press");
+            Engine.Load();
+            links.OpenMainSteamPage();
+            links.OpenMainDiscord();
+            links.OpenPage();
+            Assert.Equal(new[] { STORE, "https://discord.example/invite", "https://example.com/press" }, Application.openedUrls);
+            Assert.Empty(SteamFriends.OpenedWebPages);
+
+            Engine.SetSteamRunning(true);
+            links.OpenMainSteamPage();
+            Assert.Equal(new[] { STORE }, SteamFriends.OpenedWebPages);
+            Assert.Equal(3, Application.openedUrls.Count);
+        }
+
+        /// <summary>Goes from the given scene into the house and gives its door director.</summary>
+        protected static PlayableDirector EnterHouseFrom(string a_scene, out TimelineAsset a_front, out TimelineAsset a_garden) {
+            Object.DontDestroyOnLoad(Scene<GameStateManager>().gameObject);
+            Engine.Load();
+            SceneManager.LoadScene(a_scene);
+            Engine.Step();
+            SceneManager.LoadScene(Constants.HOUSE_MENU_SCENE_NAME);
+            Engine.Step();
+            PlayerHouseTimelineDirector house = Scene<PlayerHouseTimelineDirector>();
+            PlayableDirector director = house.gameObject.AddComponent<PlayableDirector>();
+            a_front = ScriptableObject.CreateInstance<TimelineAsset>();
+            a_garden = ScriptableObject.CreateInstance<TimelineAsset>();
+            Engine.Set(house, "director", director);
+            Engine.Set(house, "frontDoorEntry", a_front);
+            Engine.Set(house, "gardenDoorEntry", a_garden);
+            Engine.Load();
+            Engine.Step();
+            return director;
+        }
+
+        [Fact]
+        public void M15_EnteringTheHouseFromTheGardenPlaysTheGardenDoor() {
+            PlayableDirector director = EnterHouseFrom(Constants.GARDEN_SCENE_NAME, out _, out TimelineAsset garden);
+            Assert.Same(garden, director.playableAsset);
+            Assert.Equal(PlayState.Playing, director.state);
+            NoErrors();
+        }
+    }
+}
