@@ -71,6 +71,71 @@ namespace Elvinor.FrogeSurvivors.Tests {
             menu.gameObject.SetActive(false);
             return menu;
         }
+
+        protected static TutorialMenu BuildTutorial(out GameObject a_root, out GameObject[] a_steps, out Button a_next, out Button a_previous) {
+            TutorialMenu tutorial = Scene<TutorialMenu>();
+            a_root = Engine.SceneObject("Root", tutorial.transform);
+            a_root.SetActive(false);
+            a_steps = new[] { Engine.SceneObject("Step1", a_root.transform), Engine.SceneObject("Step2", a_root.transform), Engine.SceneObject("Step3", a_root.transform) };
+            a_next = Scene<Button>("Next", a_root.transform);
+            Scene<TextMeshProUGUI>("Label", a_next.transform).text = "Next";
+            a_previous = Scene<Button>("Previous", a_root.transform);
+            Engine.Set(tutorial, "rootUI", a_root);
+            Engine.Set(tutorial, "tutorialSteps", a_steps);
+            Engine.Set(tutorial, "nextButton", a_next);
+            return Engine.Set(tutorial, "previousButton", a_previous);
+        }
+
+        /// <summary>The main menu of one launch: persistent managers, its settings screen (an active object) and the consent popup.</summary>
+        protected static AnalyticsConsentPopup AnalyticsLaunch(out SettingsMenu a_settings) {
+            Engine.OpenScene(Constants.MAIN_MENU_SCENE_NAME);
+            Tracker(Achievement.AnalyticsConsent);
+            a_settings = Settings();
+            AnalyticsConsentPopup popup = Scene<AnalyticsConsentPopup>("Consent");
+            Engine.Set(popup, "optInToggle", Scene<Toggle>("OptIn", popup.transform));
+            popup.gameObject.SetActive(false);
+            Engine.Set(Scene<UgsAnalytics>(), "consentPopup", popup);
+            Engine.Load();
+            Engine.Step();
+            return popup;
+        }
+
+        protected static void DemoLaunch(out DemoProgressCheckMenu a_menu, out GameObject a_display, out CanvasGroup a_mainMenu) {
+            Tracker(Achievement.FirstFullReleaseOpen);
+            Scene<PersistentUpgrades>();
+            a_mainMenu = Scene<CanvasGroup>("MainMenu");
+            a_menu = Scene<DemoProgressCheckMenu>("DemoCheck");
+            a_display = Engine.SceneObject("Display", a_menu.transform);
+            Engine.Set(a_menu, "displayRoot", a_display);
+            Engine.Set(a_menu, "canvasGroup", a_display.AddComponent<CanvasGroup>());
+            Engine.Set(a_menu, "mainMenuCanvasGroup", a_mainMenu);
+            Engine.Set(a_menu, "choiceConfirmationRoot", Engine.SceneObject("Confirm", a_menu.transform));
+            Engine.Set(a_menu, "confirmationDisplay", Scene<TextMeshProUGUI>("ConfirmText", a_menu.transform));
+            Engine.Set(a_menu, "resetProgressConfirmationText", "Reset?");
+            Engine.Set(a_menu, "keepProgressConfirmationText", "Keep?");
+            Engine.Load();
+            Engine.Step();
+        }
+
+        /// <summary>Goes from the given scene into the house and gives its door director.</summary>
+        protected static PlayableDirector EnterHouseFrom(string a_scene, out TimelineAsset a_front, out TimelineAsset a_garden) {
+            Object.DontDestroyOnLoad(Scene<GameStateManager>().gameObject);
+            Engine.Load();
+            SceneManager.LoadScene(a_scene);
+            Engine.Step();
+            SceneManager.LoadScene(Constants.HOUSE_MENU_SCENE_NAME);
+            Engine.Step();
+            PlayerHouseTimelineDirector house = Scene<PlayerHouseTimelineDirector>();
+            PlayableDirector director = house.gameObject.AddComponent<PlayableDirector>();
+            a_front = ScriptableObject.CreateInstance<TimelineAsset>();
+            a_garden = ScriptableObject.CreateInstance<TimelineAsset>();
+            Engine.Set(house, "director", director);
+            Engine.Set(house, "frontDoorEntry", a_front);
+            Engine.Set(house, "gardenDoorEntry", a_garden);
+            Engine.Load();
+            Engine.Step();
+            return director;
+        }
     }
 
     public class M9to15Tests : MenuTest {
@@ -193,34 +258,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             NoErrors();
         }
 
-        private static TutorialMenu BuildTutorial(out GameObject a_root, out GameObject[] a_steps, out Button a_next, out Button a_previous) {
-            TutorialMenu tutorial = Scene<TutorialMenu>();
-            a_root = Engine.SceneObject("Root", tutorial.transform);
-            a_root.SetActive(false);
-            a_steps = new[] { Engine.SceneObject("Step1", a_root.transform), Engine.SceneObject("Step2", a_root.transform), Engine.SceneObject("Step3", a_root.transform) };
-            a_next = Scene<Button>("Next", a_root.transform);
-            Scene<TextMeshProUGUI>("Label", a_next.transform).text = "Next";
-            a_previous = Scene<Button>("Previous", a_root.transform);
-            Engine.Set(tutorial, "rootUI", a_root);
-            Engine.Set(tutorial, "tutorialSteps", a_steps);
-            Engine.Set(tutorial, "nextButton", a_next);
-            return Engine.Set(tutorial, "previousButton", a_previous);
-        }
-
-        /// <summary>The main menu of one launch: persistent managers, its settings screen (an active object) and the consent popup.</summary>
-        protected AnalyticsConsentPopup AnalyticsLaunch(out SettingsMenu a_settings) {
-            Engine.OpenScene(Constants.MAIN_MENU_SCENE_NAME);
-            Tracker(Achievement.AnalyticsConsent);
-            a_settings = Settings();
-            AnalyticsConsentPopup popup = Scene<AnalyticsConsentPopup>("Consent");
-            Engine.Set(popup, "optInToggle", Scene<Toggle>("OptIn", popup.transform));
-            popup.gameObject.SetActive(false);
-            Engine.Set(Scene<UgsAnalytics>(), "consentPopup", popup);
-            Engine.Load();
-            Engine.Step();
-            return popup;
-        }
-
         [Fact]
         public void M12_ConsentPopupAsksOnceAndTheOptInStartsCollectionOnLaterLaunches() {
             AnalyticsConsentPopup popup = AnalyticsLaunch(out _);
@@ -239,23 +276,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(AnalyticsService.Instance.DataCollectionStarted);
             Assert.True(Shows(settings, "dataOptInToggle"));
             NoErrors();
-        }
-
-        private void DemoLaunch(out DemoProgressCheckMenu a_menu, out GameObject a_display, out CanvasGroup a_mainMenu) {
-            Tracker(Achievement.FirstFullReleaseOpen);
-            Scene<PersistentUpgrades>();
-            a_mainMenu = Scene<CanvasGroup>("MainMenu");
-            a_menu = Scene<DemoProgressCheckMenu>("DemoCheck");
-            a_display = Engine.SceneObject("Display", a_menu.transform);
-            Engine.Set(a_menu, "displayRoot", a_display);
-            Engine.Set(a_menu, "canvasGroup", a_display.AddComponent<CanvasGroup>());
-            Engine.Set(a_menu, "mainMenuCanvasGroup", a_mainMenu);
-            Engine.Set(a_menu, "choiceConfirmationRoot", Engine.SceneObject("Confirm", a_menu.transform));
-            Engine.Set(a_menu, "confirmationDisplay", Scene<TextMeshProUGUI>("ConfirmText", a_menu.transform));
-            Engine.Set(a_menu, "resetProgressConfirmationText", "Reset?");
-            Engine.Set(a_menu, "keepProgressConfirmationText", "Keep?");
-            Engine.Load();
-            Engine.Step();
         }
 
         [Fact]
@@ -299,26 +319,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             links.OpenMainSteamPage();
             Assert.Equal(new[] { STORE }, SteamFriends.OpenedWebPages);
             Assert.Equal(3, Application.openedUrls.Count);
-        }
-
-        /// <summary>Goes from the given scene into the house and gives its door director.</summary>
-        protected static PlayableDirector EnterHouseFrom(string a_scene, out TimelineAsset a_front, out TimelineAsset a_garden) {
-            Object.DontDestroyOnLoad(Scene<GameStateManager>().gameObject);
-            Engine.Load();
-            SceneManager.LoadScene(a_scene);
-            Engine.Step();
-            SceneManager.LoadScene(Constants.HOUSE_MENU_SCENE_NAME);
-            Engine.Step();
-            PlayerHouseTimelineDirector house = Scene<PlayerHouseTimelineDirector>();
-            PlayableDirector director = house.gameObject.AddComponent<PlayableDirector>();
-            a_front = ScriptableObject.CreateInstance<TimelineAsset>();
-            a_garden = ScriptableObject.CreateInstance<TimelineAsset>();
-            Engine.Set(house, "director", director);
-            Engine.Set(house, "frontDoorEntry", a_front);
-            Engine.Set(house, "gardenDoorEntry", a_garden);
-            Engine.Load();
-            Engine.Step();
-            return director;
         }
 
         [Fact]
