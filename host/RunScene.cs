@@ -101,6 +101,7 @@ namespace Elvinor.FrogeSurvivors.Host {
         public static Handles Build(Options a_options = null) {
             Options o = a_options ?? new Options();
             Handles h = new Handles();
+            s_roots.Clear();
 
             // ---- assets ----
             BaseCharacterProps baseStats = Asset<BaseCharacterProps>("BaseStats");
