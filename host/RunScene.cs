@@ -13,7 +13,8 @@ namespace Elvinor.FrogeSurvivors.Host {
     /// managers, the HUD and menus, the chosen character's prefab with its start weapon, the map's
     /// enemy waves, farm plots, a fishing spot, an ore spawn point, an apple tree and the run shop.
     /// Data assets get plain values and art is blank. Build only creates the objects, wakes them
-    /// (Engine.Load) and opens the scene; the first Engine.Step runs the Starts.
+    /// (Engine.Load) and opens the scene; the first Engine.Step runs the Starts, which hide the menus
+    /// and screens (LevelUpMenu.IsOpened, WinScreen/DeathScreen.IsVisible read true until then).
     /// </summary>
     public static class RunScene {
         /// <summary>What the scene may be built with; the defaults make a short run.</summary>
