@@ -49,9 +49,9 @@ namespace Elvinor.FrogeSurvivors
         /// <summary>Disables input actions.</summary>
         private void OnDisable()
         {
-            // Handlers stay attached; re-enabling adds another subscription each time, firing the
-            // handler once per enable.
+            m_escape.performed -= OnEscapeInput;
             m_escape.Disable();
+            m_back.performed   -= OnBackInput;
             m_back.Disable();
         }
 

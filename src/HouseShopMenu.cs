@@ -78,6 +78,7 @@ namespace Elvinor.FrogeSurvivors
 
         private void OnDisable()
         {
+            m_back.performed -= OnBackInput;
             m_back.Disable();
 
             // Writing both caches on disable persists purchases and selections whenever the menu

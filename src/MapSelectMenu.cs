@@ -37,13 +37,12 @@ namespace Elvinor.FrogeSurvivors
             
             m_back.Enable();
 
-            // Each enable adds the handler again and disable does not remove it, so repeated
-            // enables fire it more than once.
             m_back.performed += OnBackInput;
         }
 
         private void OnDisable()
         {
+            m_back.performed -= OnBackInput;
             m_back.Disable();
         }
 

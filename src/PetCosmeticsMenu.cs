@@ -77,7 +77,6 @@ namespace Elvinor.FrogeSurvivors
             m_back = m_controls.Player.Back;
 
             m_back.Enable();
-            // The handler is added on every enable, and OnDisable never removes it.
             m_back.performed += OnBackInput;
         }
 
@@ -85,6 +84,7 @@ namespace Elvinor.FrogeSurvivors
         {
             // Saving on disable keeps gem spending and unlocks after the menu closes.
             PersistentUpgrades.StoreCachedFile();
+            m_back.performed -= OnBackInput;
             m_back.Disable();
         }
         #endregion

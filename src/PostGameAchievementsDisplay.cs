@@ -40,13 +40,12 @@ namespace Elvinor.FrogeSurvivors
         {
             m_back = m_controls.Player.Back;
             m_back.Enable();
-            // The handler is added on every enable and never removed, so repeated enables stack
-            // calls; IsOpened keeps extra calls harmless.
             m_back.performed += OnBackInput;
         }
 
         private void OnDisable()
         {
+            m_back.performed -= OnBackInput;
             m_back.Disable();
         }
 

@@ -76,8 +76,11 @@ namespace Elvinor.FrogeSurvivors
 
         private void OnDisable()
         {
+            m_scrollForwardDigital.performed -= OnScrollForwardDigitalInput;
             m_scrollForwardDigital.Disable();
+            m_scrollBackwardDitital.performed -= OnScrollBackwardDigitalInput;
             m_scrollBackwardDitital.Disable();
+            m_scrollAnalog.performed -= OnScrollAnalogInput;
             m_scrollAnalog.Disable();
         }
 

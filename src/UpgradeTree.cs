@@ -50,8 +50,7 @@ namespace Elvinor.FrogeSurvivors
 
         private void OnDisable()
         {
-            // Only disabling the action; the performed handler stays subscribed, so each re-enable
-            // adds another OnBackInput subscription.
+            m_back.performed -= OnBackInput;
             m_back.Disable();
         }
 
