@@ -63,6 +63,214 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return upgrades;
         }
 
+        // ---- M1 ----
+
+        private static readonly Sprite s_icon = new Sprite(), s_blocked = new Sprite(), s_complete = new Sprite(), s_incomplete = new Sprite();
+
+        private static AchievementInstance Cheevo(Achievement a_achievement, string a_condition, string a_reward = "", int a_gems = 0, bool a_hidden = false) {
+            return Asset<AchievementInstance>(("achievement", a_achievement), ("condition", a_condition), ("unlockReward", a_reward),
+                ("metaCurrencyReward", a_gems), ("isHiddenFromMenu", a_hidden), ("icon", s_icon), ("blockedIcon", s_blocked));
+        }
+
+        /// <summary>The tracker listing the given achievements, plus the hidden unlock-all one it completes by itself.</summary>
+        private static AchievementTracker Tracker(params AchievementInstance[] a_cheevos) {
+            AchievementTracker tracker = Scene<AchievementTracker>();
+            Engine.Set(tracker, "achievementInstances", a_cheevos.Append(Cheevo(Achievement.UnlockAllAchievements, "", a_hidden: true)).ToList());
+            return tracker;
+        }
+
+        private static AchievementDisplayButton CheevoButtonPrefab() {
+            AchievementDisplayButton button = Engine.Prefab("CheevoButton").AddComponent<AchievementDisplayButton>();
+            Engine.Set(button, "iconImage", Img("Icon", button.transform));
+            Engine.Set(button, "buttonImage", button.gameObject.AddComponent<Image>());
+            Engine.Set(button, "achievementText", Text("Text", button.transform));
+            Engine.Set(button, "buttonCompleteUISprite", s_complete);
+            Engine.Set(button, "buttonIncompleteUISprite", s_incomplete);
+            return button;
+        }
+
+        private static AchievementTrophy Trophy(AchievementInstance a_linked, int a_requiredUnlocks = 0) {
+            AchievementTrophy trophy = Scene<AchievementTrophy>();
+            Engine.Set(trophy, "linkedAchievement", a_linked);
+            Engine.Set(trophy, "requireTotalNumUnlocks", a_linked == null);
+            Engine.Set(trophy, "requiredNumAchievements", a_requiredUnlocks);
+            Engine.Set(trophy, "trophyObject", Engine.SceneObject("Trophy", trophy.transform));
+            return trophy;
+        }
+
+        [Fact]
+        public void M1_AchievementsMenuPostRunPanelAndTrophies() {
+            // The run: an achievement is earned, pops up, pays gems and shows on the post-run panel.
+            Pause();
+            Gems(0);
+            AchievementTracker tracker = Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), Cheevo(Achievement.Catch50Fish, "Catch 50 fish", "Finn"));
+            RunAchievementHolder holder = Scene<RunAchievementHolder>();
+            Engine.Set(holder, "achievementUnlockedFeedbacks", Scene<MMF_Player>("Popup", holder.transform));
+            Engine.Set(holder, "achievementBodyDisplay", Text("PopupText", holder.transform));
+            PostGameAchievementsDisplay panel = Scene<PostGameAchievementsDisplay>();
+            Engine.Set(panel, "buttonPrefab", CheevoButtonPrefab());
+            Engine.Set(panel, "displayRoot", Engine.SceneObject("PanelRoot", panel.transform));
+            Engine.Set(panel, "buttonParent", Engine.SceneObject("Buttons", Engine.Get<GameObject>(panel, "displayRoot").transform).transform);
+            Engine.Set(panel, "parentCanvasGroup", Scene<CanvasGroup>("WinScreen"));
+            AchievementDisplay latest = Scene<AchievementDisplay>();
+            Engine.Set(latest, "rootUI", Engine.SceneObject("LatestRoot", latest.transform));
+            Engine.Set(latest, "achievementBody", Text("LatestText", latest.transform));
+            latest.gameObject.SetActive(false);
+            Engine.Load();
+            Engine.Step();
+
+            tracker.CompleteAchievement(Achievement.HitlessRun);
+            Assert.Equal("Win without a hit", Engine.Get<TMP_Text>(holder, "achievementBodyDisplay").text);
+            Assert.Equal(50, PersistentUpgrades.Instance.Currency);
+            latest.gameObject.SetActive(true);
+            Assert.Equal("Win without a hit", Engine.Get<TMP_Text>(latest, "achievementBody").text);
+            panel.TryShow();
+            Transform buttons = Engine.Get<Transform>(panel, "buttonParent");
+            Assert.Equal(1, buttons.childCount);
+            Assert.False(Engine.Get<CanvasGroup>(panel, "parentCanvasGroup").interactable);
+            Engine.Press("Back");
+            Assert.False(panel.IsOpened);
+            Engine.Step();
+            Assert.Equal(0, buttons.childCount);
+            NoErrors();
+
+            // The house, on a new launch: the menu lists the visible achievements and trophies stand.
+            Relaunch();
+            AchievementInstance hitless = Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), fish = Cheevo(Achievement.Catch50Fish, "Catch 50 fish", "Finn");
+            Pause();
+            Gems(0);
+            Tracker(hitless, fish);
+            AchievementsMenu menu = Menu<AchievementsMenu>();
+            AchievementInfoDisplay info = Scene<AchievementInfoDisplay>("Info", menu.transform);
+            Engine.Set(info, "icon", Img("InfoIcon", info.transform));
+            Engine.Set(info, "achievementText", Text("InfoText", info.transform));
+            Engine.Set(menu, "displayInfo", info);
+            Engine.Set(menu, "buttonPrefab", CheevoButtonPrefab());
+            Engine.Set(menu, "buttonParent", Engine.SceneObject("Buttons", menu.transform).transform);
+            AchievementTrophy won = Trophy(hitless), fished = Trophy(fish), counted = Trophy(null, 1);
+            Engine.Load();
+            Engine.Step();
+            Assert.True(Engine.Get<GameObject>(won, "trophyObject").activeSelf);
+            Assert.False(Engine.Get<GameObject>(fished, "trophyObject").activeSelf);
+            Assert.True(Engine.Get<GameObject>(counted, "trophyObject").activeSelf);
+            Assert.Equal(50, PersistentUpgrades.Instance.Currency);
+
+            menu.OpenMenu();
+            Engine.StepSeconds(0.5f);
+            AchievementDisplayButton[] shown = menu.GetComponentsInChildren<AchievementDisplayButton>();
+            Assert.Equal(new[] { s_complete, s_incomplete }, shown.Select(b => Engine.Get<Image>(b, "buttonImage").sprite));
+            Assert.Same(shown[0].gameObject, EventSystem.current.currentSelectedGameObject);
+            shown[1].OnHovered();
+            Assert.Same(s_blocked, Engine.Get<Image>(info, "icon").sprite);
+            Assert.Equal("<b>Catch 50 fish</b>\nUnlocks: Finn\n", Engine.Get<TMP_Text>(info, "achievementText").text);
+            NoErrors();
+        }
+
+        // ---- M2 ----
+
+        private static readonly Sprite s_entrySprite = new Sprite();
+
+        private static CompendiumEntryProps Entry(CompendiumEntry a_id) {
+            return Asset<CompendiumEntryProps>(("entryName", a_id.ToString()), ("entryID", a_id), ("entryRarity", EntryRarity.Legendary),
+                ("entrySeason", EntrySeason.Spring), ("entrySprite", s_entrySprite), ("entryDescription", "Found in " + a_id));
+        }
+
+        /// <summary>The compendium tracker with every entry, and the achievements its fill checks read.</summary>
+        private static CompendiumTracker Compendium(out Dictionary<CompendiumEntry, CompendiumEntryProps> a_entries) {
+            Tracker(new[] { Achievement.AllSpringFish, Achievement.AllSummerFish, Achievement.AllAutumnFish, Achievement.AllWinterFish, Achievement.AllOre, Achievement.CompleteCompendium }
+                .Select(a => Cheevo(a, a.ToString())).ToArray());
+            a_entries = System.Enum.GetValues<CompendiumEntry>().Where(e => e != CompendiumEntry.None).ToDictionary(e => e, Entry);
+            CompendiumTracker tracker = Scene<CompendiumTracker>();
+            Engine.Set(tracker, "compendiumEntryList", a_entries.Values.ToList());
+            return tracker;
+        }
+
+        [Fact]
+        public void M2_CompendiumFillsAndIsBrowsed() {
+            Pause();
+            CompendiumTracker tracker = Compendium(out var entries);
+            CompendiumMenu menu = Menu<CompendiumMenu>();
+            CompendiumInfoOption[] options = new[] { CompendiumEntry.Can, CompendiumEntry.Perch }.Select(e => {
+                CompendiumInfoOption option = Scene<CompendiumInfoOption>(e.ToString(), menu.transform);
+                Engine.Set(option, "entryProps", entries[e]);
+                return Engine.Set(option, "entryImage", option.gameObject.AddComponent<Image>());
+            }).ToArray();
+            CompendiumInfoDisplay info = Scene<CompendiumInfoDisplay>("Info", menu.transform);
+            foreach (string text in new[] { "entryNameDisplay", "entryRarityDisplay", "entrySeasonDisplay", "entryDescriptionDisplay" }) { Engine.Set(info, text, Text(text, info.transform)); }
+            Engine.Set(info, "entrySprite", Img("InfoSprite", info.transform));
+            menu.onEntryHovered.AddListener(info.UpdateEntryInfo);
+            Engine.Load();
+
+            tracker.FillEntry(CompendiumEntry.Can);
+            menu.OpenMenu();
+            Engine.StepSeconds(0.5f);
+            Assert.Equal(new[] { Color.white, Color.black }, options.Select(o => o.GetComponent<Image>().color));
+            options[1].OnHover();
+            Assert.Equal("???", Engine.Get<TMP_Text>(info, "entryNameDisplay").text);
+            Assert.Equal(Color.black, Engine.Get<Image>(info, "entrySprite").color);
+            options[0].OnHover();
+            Assert.Equal(new[] { "Can", "Legendary", "Spring", "Found in Can" },
+                new[] { "entryNameDisplay", "entryRarityDisplay", "entrySeasonDisplay", "entryDescriptionDisplay" }.Select(t => Engine.Get<TMP_Text>(info, t).text));
+            Engine.StepSeconds(0.2f);
+            Engine.Press("Back");
+            Assert.False(menu.IsOpened);
+            NoErrors();
+
+            Relaunch();
+            CompendiumTracker saved = Compendium(out _);
+            Engine.Load();
+            Assert.True(saved.IsComplete(CompendiumEntry.Can));
+            Assert.False(saved.IsComplete(CompendiumEntry.Perch));
+        }
+
+        // ---- M4 ----
+
+        private static HouseRoomBehaviour Room(int a_id, int a_runs, HouseRoomBehaviour a_child = null, bool a_secret = false) {
+            HouseRoomBehaviour room = Scene<HouseRoomBehaviour>("Room" + a_id);
+            Engine.Set(room, "roomId", a_id);
+            Engine.Set(room, "numRunsToUnlock", a_runs);
+            Engine.Set(room, "secretRoom", a_secret);
+            Engine.Set(room, "childRoom", a_child);
+            foreach (string part in new[] { "roomInConstruction", "roomBuilt", "linkedUnlocker", "roomBlockerColliders" }) { Engine.Set(room, part, Engine.SceneObject(part, room.transform)); }
+            Engine.Set(room, "roomBuildFeedbacks", Scene<MMF_Player>("BuildFeedbacks", room.transform));
+            return room;
+        }
+
+        private static bool[] Shown(HouseRoomBehaviour a_room) {
+            return new[] { "roomInConstruction", "roomBuilt", "linkedUnlocker", "roomBlockerColliders" }.Select(p => Engine.Get<GameObject>(a_room, p).activeSelf).ToArray();
+        }
+
+        [Fact]
+        public void M4_HouseRoomsUnlockWithRunsAndAreBuilt() {
+            PersistentUpgrades upgrades = Gems(0);
+            upgrades.AddRoundPlayed();
+            upgrades.AddRoundPlayed();
+            Relaunch();
+
+            Gems(0);
+            HouseRoomBehaviour upstairs = Room(2, 99), kitchen = Room(1, 2, upstairs), attic = Room(3, 5);
+            Engine.Load();
+            Assert.Equal(new[] { true, false, true, false }, Shown(kitchen));
+            Assert.Equal(new[] { false, false, false, true }, Shown(attic));
+            Assert.False(upstairs.IsVisible);
+            kitchen.BuildRoom();
+            attic.BuildRoom();
+            Assert.True(kitchen.IsBuilt);
+            Assert.Equal(1, Engine.Get<MMF_Player>(kitchen, "roomBuildFeedbacks").PlayCount);
+            Assert.False(attic.IsBuilt);
+            Assert.Equal(new[] { true, false, false, false }, Shown(upstairs));
+            NoErrors();
+
+            Relaunch();
+            Gems(0);
+            upstairs = Room(2, 99);
+            kitchen = Room(1, 2, upstairs);
+            Engine.Load();
+            Assert.Equal(new[] { false, true, false, false }, Shown(kitchen));
+            Assert.True(upstairs.IsVisible);
+            Assert.Equal(2, PersistentUpgrades.Instance.GetNumRoundsPlayed());
+        }
+
         // ---- M3 ----
 
         private static PersistentStatUpgrade Upgrade(StatType a_stat, int a_maxTier = 3) {
