@@ -271,6 +271,161 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(2, PersistentUpgrades.Instance.GetNumRoundsPlayed());
         }
 
+        // ---- M5 ----
+
+        /// <summary>One interior group: a free default rug and two rugs for sale, each with its object in the house.</summary>
+        private static HouseCosmeticProps[] DecorScene(out HouseShopMenu a_shop, out DecorCosmeticObject[] a_objects) {
+            HouseCosmeticProps[] rugs = { Asset<HouseCosmeticProps>(("unlockedByDefault", true), ("isInterior", true)),
+                Asset<HouseCosmeticProps>(("cost", 30), ("displayName", "Red rug"), ("isInterior", true)),
+                Asset<HouseCosmeticProps>(("cost", 20), ("displayName", "Blue rug"), ("isInterior", true)) };
+            Pause();
+            Tracker(Cheevo(Achievement.Buy1Decor, "Buy a decor"));
+            HouseCosmeticsTracker cosmetics = Scene<HouseCosmeticsTracker>();
+            Engine.Set(cosmetics, "interiorCosmeticsGroups", new[] { new HouseCosmeticGroup { groupedCosmetics = rugs } });
+            a_objects = rugs.Select(r => Engine.Set(Scene<DecorCosmeticObject>("Rug"), "cosmeticProps", r)).ToArray();
+            HouseShopButton button = Engine.Prefab("ShopButton").AddComponent<HouseShopButton>();
+            Engine.Set(button, "transactionSuccessFeedbacks", button.gameObject.AddComponent<MMF_Player>());
+            foreach (string text in new[] { "costDisplay", "nameDisplay", "descriptionDisplay" }) { Engine.Set(button, text, Text(text, button.transform)); }
+            Engine.Set(button, "decorIcon", Img("Icon", button.transform));
+            Engine.Set(button, "buyButton", Engine.SceneObject("Buy", button.transform));
+            Engine.Set(button, "selectedToggleButton", Scene<Button>("Select", button.transform));
+            Toggle toggle = Scene<Toggle>("Toggle", button.transform);
+            toggle.graphic = toggle.gameObject.AddComponent<Image>();
+            Engine.Set(button, "selectedToggle", toggle);
+            a_shop = Menu<HouseShopMenu>();
+            Engine.Set(a_shop, "shopButtonPrefab", button);
+            Engine.Set(a_shop, "currencyDisplay", Text("Gems", a_shop.transform));
+            Engine.Set(a_shop, "interiorButtonsRoot", Engine.SceneObject("Interior", a_shop.transform).transform);
+            Engine.Set(a_shop, "exteriorButtonsRoot", Engine.SceneObject("Exterior", a_shop.transform).transform);
+            Scene<HouseShopInitializer>();
+            return rugs;
+        }
+
+        private static bool[] Visible(DecorCosmeticObject[] a_objects) { return a_objects.Select(o => o.gameObject.activeSelf).ToArray(); }
+
+        [Fact]
+        public void M5_DecorShopBuysAndChoosesDecor() {
+            Gems(100);
+            DecorScene(out HouseShopMenu shop, out DecorCosmeticObject[] rugs);
+            Engine.Load();
+            Engine.Step();
+            Assert.Equal(new[] { true, false, false }, Visible(rugs));
+            shop.OpenMenu();
+            Engine.StepSeconds(0.5f);
+            HouseShopButton[] buttons = shop.GetComponentsInChildren<HouseShopButton>();
+            Assert.Equal(new[] { "Red rug", "Blue rug" }, buttons.Select(b => Engine.Get<TMP_Text>(b, "nameDisplay").text));
+
+            buttons[0].TryBuyOption();
+            Engine.Step();
+            buttons[1].TryBuyOption();
+            Engine.Step();
+            Assert.Equal(new[] { false, false, true }, Visible(rugs));
+            buttons[0].TryBuyOption();
+            Engine.Step();
+            Assert.Equal(new[] { false, true, false }, Visible(rugs));
+            Assert.Equal(new[] { true, false }, buttons.Select(b => Engine.Get<Toggle>(b, "selectedToggle").isOn));
+            Assert.Equal("50", Engine.Get<TMP_Text>(shop, "currencyDisplay").text);
+            Assert.True(AchievementTracker.Instance.IsComplete(Achievement.Buy1Decor));
+            shop.CloseMenu();
+            Engine.StepSeconds(0.5f);
+            NoErrors();
+
+            Relaunch();
+            Gems(0);
+            HouseCosmeticProps[] saved = DecorScene(out shop, out rugs);
+            Engine.Load();
+            Engine.Step();
+            Assert.Equal(new[] { false, true, false }, Visible(rugs));
+            Assert.True(saved[2].saveData.unlocked);
+            Assert.Equal(50, PersistentUpgrades.Instance.Currency);
+        }
+
+        // ---- M6 ----
+
+        private static PlayerPet Pet(string a_name, PetType a_type, bool a_free) {
+            PlayerPet pet = Engine.Prefab(a_name).AddComponent<PlayerPet>();
+            Engine.Set(pet, "petName", a_name);
+            Engine.Set(pet, "petType", a_type);
+            Engine.Set(pet, "unlockedByDefault", a_free);
+            pet.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite();
+            pet.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+            Engine.Set(pet.gameObject.AddComponent<PetIdleState>(), "mainAnimation", new AnimationClip { name = a_name + "Idle" });
+            Engine.Set(pet.gameObject.AddComponent<PetWanderState>(), "mainAnimation", new AnimationClip { name = a_name + "Walk" });
+            return pet;
+        }
+
+        /// <summary>The pet looks menu with one option per pet, the holder and the pet walking in the house.</summary>
+        private static PetCosmeticsMenu PetScene(PlayerPet[] a_pets, out HousePet a_housePet) {
+            Pause();
+            Tracker(Cheevo(Achievement.Buy1PetCosmetic, "Buy a pet look"), Cheevo(Achievement.Buy5PetCosmetic, "Buy five pet looks"));
+            Engine.Set(Scene<SelectedPetCosmeticsHolder>(), "allPets", a_pets);
+            a_housePet = Scene<HousePet>();
+            a_housePet.gameObject.AddComponent<Rigidbody2D>();
+            a_housePet.gameObject.AddComponent<Animator>();
+            a_housePet.gameObject.AddComponent<SpriteRenderer>();
+            PetCosmeticsMenu menu = Menu<PetCosmeticsMenu>();
+            Engine.Set(menu, "currencyDisplay", Text("Gems", menu.transform));
+            PetCosmeticsInfoDisplay info = Scene<PetCosmeticsInfoDisplay>("Info", menu.transform);
+            Engine.Set(info, "icon", Img("Icon", info.transform));
+            Engine.Set(info, "petName", Text("Name", info.transform));
+            Engine.Set(menu, "displayInfo", info);
+            foreach (PlayerPet pet in a_pets) {
+                PetCosmeticOptionButton option = Scene<PetCosmeticOptionButton>(pet.PetName, menu.transform);
+                option.gameObject.AddComponent<Image>();
+                Engine.Set(option, "petPrefab", pet);
+                Engine.Set(option, "transactionSuccessFeedbacks", option.gameObject.AddComponent<MMF_Player>());
+                Engine.Set(option, "selectButton", Juice("Select", option.transform).GetComponent<Button>());
+                Engine.Set(option, "petIcon", Img("Icon", option.transform));
+                Engine.Set(option, "buyDisplayRoot", Engine.SceneObject("Buy", option.transform));
+                Engine.Set(option, "costDisplay", Text("Cost", option.transform));
+                Engine.Set(option, "selectedBorder", s_complete);
+                Engine.Set(option, "defaultBorder", s_incomplete);
+            }
+            return menu;
+        }
+
+        private static PlayerPet[] Pets() { return new[] { Pet("Cat", PetType.Combat, true), Pet("Tabby", PetType.Combat, false), Pet("Golden Retriever", PetType.Collector, true) }; }
+
+        [Fact]
+        public void M6_PetLooksAreBoughtChosenAndSetAsTheHousePet() {
+            PlayerPet[] pets = Pets();
+            Gems(1500);
+            PetCosmeticsMenu menu = PetScene(pets, out HousePet housePet);
+            Engine.Load();
+            Engine.Step();
+            Animator walker = housePet.GetComponent<Animator>();
+            Assert.Same(pets[0].GetComponent<Animator>().runtimeAnimatorController, walker.runtimeAnimatorController);
+            menu.OpenMenu();
+            Engine.StepSeconds(0.5f);
+            PetCosmeticOptionButton[] options = menu.GetComponentsInChildren<PetCosmeticOptionButton>();
+            Assert.Equal(new[] { false, true, false }, options.Select(o => Engine.Get<GameObject>(o, "buyDisplayRoot").activeSelf));
+
+            options[1].OnBuy();
+            Assert.Equal("500", Engine.Get<TMP_Text>(menu, "currencyDisplay").text);
+            Assert.Equal(new[] { s_incomplete, s_complete, s_complete }, options.Select(o => o.GetComponent<Image>().sprite));
+            Assert.Same(pets[1].GetComponent<Animator>().runtimeAnimatorController, walker.runtimeAnimatorController);
+            Assert.True(AchievementTracker.Instance.IsComplete(Achievement.Buy1PetCosmetic));
+            options[2].OnHover();
+            Assert.Equal("Golden Retriever", Engine.Get<TMP_Text>(Engine.Get<PetCosmeticsInfoDisplay>(menu, "displayInfo"), "petName").text);
+            menu.SetHousePetToHovered();
+            Assert.Same(pets[2].GetComponent<Animator>().runtimeAnimatorController, walker.runtimeAnimatorController);
+            Engine.StepSeconds(0.2f);
+            Engine.Press("Back");
+            Assert.False(menu.IsOpened);
+            NoErrors();
+
+            Relaunch();
+            Gems(0);
+            pets = Pets();
+            PetScene(pets, out _);
+            Engine.Load();
+            SelectedPetCosmeticsHolder holder = SelectedPetCosmeticsHolder.Instance;
+            Assert.Equal(new[] { "Tabby", "Golden Retriever", "Golden Retriever" }, new[] { holder.SelectedCombat, holder.SelectedCollector, holder.HousePet }.Select(p => p.PetName));
+            Assert.True(holder.IsUnlocked(pets[1]));
+            Assert.True(holder.HasHousePet);
+            Assert.Equal(500, PersistentUpgrades.Instance.Currency);
+        }
+
         // ---- M3 ----
 
         private static PersistentStatUpgrade Upgrade(StatType a_stat, int a_maxTier = 3) {
