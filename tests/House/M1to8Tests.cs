@@ -426,6 +426,130 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(500, PersistentUpgrades.Instance.Currency);
         }
 
+        // ---- M7 ----
+
+        private static readonly Sprite s_frog = new Sprite(), s_sword = new Sprite(), s_gold = new Sprite();
+
+        private static CharacterProps Frog(Character a_character, Achievement a_unlock) {
+            GameObject prefab = Engine.Prefab(a_character.ToString());
+            SpriteRenderer body = Scene<SpriteRenderer>("Body", prefab.transform);
+            body.sprite = s_frog;
+            body.gameObject.tag = Constants.playerSpriteTag;
+            PlayerWeapon sword = Engine.Prefab("Sword").AddComponent<PlayerWeapon>();
+            Engine.Set(sword, "weaponSprite", s_sword);
+            Engine.Set(prefab.AddComponent<WeaponManager>(), "startWeaponPrefab", sword);
+            return Asset<CharacterProps>(("characterPrefab", prefab), ("character", a_character), ("unlockCondition", a_unlock),
+                ("characterStats", new[] { new CustomStatOption { statToChange = StatType.MaxHealth, statValue = 10f } }));
+        }
+
+        private static CharacterSelectionHolder Characters(out CharacterProps[] a_frogs) {
+            a_frogs = new[] { Frog(Character.Joe, Achievement.None), Frog(Character.Penelhoppe, Achievement.WinJoe), Frog(Character.Squeegee, Achievement.WinPenelhoppe) };
+            CharacterSelectionHolder holder = Scene<CharacterSelectionHolder>();
+            Engine.Set(holder, "allCharacters", a_frogs);
+            return Engine.Set(holder, "m_selectedCharacterProps", a_frogs[0]);
+        }
+
+        [Fact]
+        public void M7_ChoosingACharacterIsSaved() {
+            Pause();
+            Gems(0);
+            AchievementTracker tracker = Tracker(new[] { Achievement.WinJoe, Achievement.WinPenelhoppe, Achievement.MaxWinJoe, Achievement.MaxWinPenelhoppe }
+                .Select(a => Cheevo(a, a.ToString())).ToArray());
+            Characters(out CharacterProps[] frogs);
+            CharacterSelectRoot menu = Menu<CharacterSelectRoot>();
+            CharacterSelectOption[] options = frogs.Select(f => {
+                CharacterSelectOption option = Scene<CharacterSelectOption>(f.character.ToString(), menu.transform);
+                Engine.Set(option, "characterProps", f);
+                Engine.Set(option, "characterImage", Img("Image", option.transform));
+                Engine.Set(option, "borderImage", Img("Border", option.transform));
+                Engine.Set(option, "achievementBlockedSprite", s_blocked);
+                return Engine.Set(option, "goldBorderSprite", s_gold);
+            }).ToArray();
+            CharacterInfoDisplay info = Scene<CharacterInfoDisplay>("Info", menu.transform);
+            Engine.Set(info, "useSelectedCharacter", true);
+            foreach (string image in new[] { "characterImage", "startWeaponImage" }) { Engine.Set(info, image, Img(image, info.transform)); }
+            foreach (string text in new[] { "characterNameDisplay", "characterStatsDisplay" }) { Engine.Set(info, text, Text(text, info.transform)); }
+            Engine.Set(info, "achievementBlockedSprite", s_blocked);
+            menu.onCharacterHovered.AddListener(info.UpdateCharacter);
+            menu.onCharacterSelected.AddListener(info.UpdateCharacter);
+            Engine.Load();
+            Engine.Step();
+            tracker.CompleteAchievement(Achievement.WinJoe);
+            tracker.CompleteAchievement(Achievement.MaxWinJoe);
+
+            menu.OpenMenu();
+            Engine.StepSeconds(0.5f);
+            Assert.Equal(new[] { s_frog, s_frog, s_blocked }, options.Select(o => Engine.Get<Image>(o, "characterImage").sprite));
+            Assert.Same(s_gold, Engine.Get<Image>(options[0], "borderImage").sprite);
+            Assert.Null(Engine.Get<Image>(options[1], "borderImage").sprite);
+            options[2].OnHover();
+            Assert.Equal("WinPenelhoppe to unlock", Engine.Get<TMP_Text>(info, "characterStatsDisplay").text);
+            options[2].OnSelected();
+            Assert.Same(frogs[0], CharacterSelectionHolder.Instance.SelectedCharacterProps);
+            options[1].OnSelected();
+            Assert.Same(frogs[1], CharacterSelectionHolder.Instance.SelectedCharacterProps);
+            Assert.Equal("Penelhoppe", Engine.Get<TMP_Text>(info, "characterNameDisplay").text);
+            Assert.Equal("<color=#00B000>+10</color> Max Health\n", Engine.Get<TMP_Text>(info, "characterStatsDisplay").text);
+            Assert.Same(s_sword, Engine.Get<Image>(info, "startWeaponImage").sprite);
+            Engine.StepSeconds(0.2f);
+            Engine.Press("Back");
+            Assert.False(menu.IsOpened);
+            NoErrors();
+
+            Relaunch();
+            Gems(0);
+            Characters(out frogs);
+            Engine.Load();
+            Engine.Step();
+            Assert.Same(frogs[1], CharacterSelectionHolder.Instance.SelectedCharacterProps);
+        }
+
+        // ---- M8 ----
+
+        [Fact]
+        public void M8_ChoosingAMapStartsTheRun() {
+            Engine.OpenScene(Constants.HOUSE_MENU_SCENE_NAME);
+            Pause();
+            Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit"));
+            MapSelectionHolder holder = Scene<MapSelectionHolder>("PersistentManagers");
+            holder.gameObject.AddComponent<DontDestroyInstance>();
+            SceneTransitionPlayer transition = Scene<SceneTransitionPlayer>();
+            Animator fade = Engine.Set(transition, "transitionAnimator", transition.gameObject.AddComponent<Animator>()).GetComponent<Animator>();
+            EnemyWavesProps[] maps = { Asset<EnemyWavesProps>(("mapType", MapType.SummerI), ("sceneToLoad", Constants.FIRST_LEVEL_SCENE_NAME), ("mapSprite", s_icon), ("mapDescription", "Sunny")),
+                Asset<EnemyWavesProps>(("mapType", MapType.SummerII), ("unlockCondition", Achievement.HitlessRun)) };
+            MapSelectMenu menu = Menu<MapSelectMenu>();
+            MapSelectOption[] options = maps.Select(m => {
+                MapSelectOption option = Scene<MapSelectOption>("Map", menu.transform);
+                Engine.Set(option, "mapProps", m);
+                Engine.Set(option, "achievementBlockedSprite", s_blocked);
+                return Engine.Set(option, "mapImage", Img("Image", option.transform));
+            }).ToArray();
+            MapInfoDisplay info = Scene<MapInfoDisplay>("Info", menu.transform);
+            Engine.Set(info, "mapImage", Img("Image", info.transform));
+            Engine.Set(info, "mapNameDisplay", Text("Name", info.transform));
+            Engine.Set(info, "mapInfoDisplayDisplay", Text("About", info.transform));
+            menu.onMapHovered.AddListener(info.UpdateMap);
+            Engine.Load();
+
+            menu.OpenMenu();
+            Engine.StepSeconds(0.5f);
+            Assert.Equal(new[] { s_icon, s_blocked }, options.Select(o => Engine.Get<Image>(o, "mapImage").sprite));
+            options[1].OnHover();
+            Assert.Equal(new[] { "Summer II", "Win without a hit to unlock" }, new[] { "mapNameDisplay", "mapInfoDisplayDisplay" }.Select(t => Engine.Get<TMP_Text>(info, t).text));
+            options[1].OnSelected();
+            Assert.Equal(0, Engine.TriggerCount(fade, "Start"));
+            options[0].OnSelected();
+            options[0].OnSelected();
+            Assert.Equal(1, Engine.TriggerCount(fade, "Start"));
+            Engine.StepSeconds(0.5f);
+            Assert.Equal(Constants.HOUSE_MENU_SCENE_NAME, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Engine.StepSeconds(0.6f);
+            Assert.Equal(Constants.FIRST_LEVEL_SCENE_NAME, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.True(menu == null);
+            Assert.Same(maps[0], MapSelectionHolder.Instance.MapWaves);
+            NoErrors();
+        }
+
         // ---- M3 ----
 
         private static PersistentStatUpgrade Upgrade(StatType a_stat, int a_maxTier = 3) {
