@@ -650,5 +650,125 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(2, closes);
             NoErrors();
         }
+
+        // ---- the rules the jobs rest on ----
+
+        [Fact]
+        public void UpgradeCostsGrowByTierStopAtTheMaxAndNeedEnoughGems() {
+            var (tree, root, leaf) = UpgradeScene(45, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
+            tree.OpenMenu();
+            Engine.Step();
+            root.OnSelected();
+            for (int i = 0; i < 4; i++) { root.TryBuy(); }
+            Assert.Equal(0, PersistentUpgrades.Instance.Currency);
+            Assert.Equal(new[] { "3 / 3", "" }, new[] { "amountDisplay", "cost" }.Select(t => PromptText(tree, t)));
+            Assert.False(PersistentUpgrades.Instance.ChangeStatTier(root.UpgradeData, 1));
+            Assert.True(leaf.IsAvailable);
+            leaf.TryBuy();
+            Assert.Equal(0, leaf.CurrentTier);
+            PersistentUpgrades.Instance.ChangeCurrency(-5);
+            Assert.Equal(0, PersistentUpgrades.Instance.Currency);
+            NoErrors();
+        }
+
+        [Fact]
+        public void UpgradeRefundsReturnTheTierPriceAndKeepDependentsUnlocked() {
+            var (tree, root, leaf) = UpgradeScene(100, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
+            tree.OpenMenu();
+            Engine.Step();
+            leaf.TryBuy();
+            Assert.Equal(100, PersistentUpgrades.Instance.Currency);
+            root.TryBuy();
+            leaf.TryBuy();
+            root.TryRefund();
+            Assert.Equal(new[] { 1, 1 }, new[] { root.CurrentTier, leaf.CurrentTier });
+            leaf.TryRefund();
+            root.TryRefund();
+            root.TryRefund();
+            Assert.Equal(100, PersistentUpgrades.Instance.Currency);
+            Assert.False(leaf.IsAvailable);
+
+            root.TryBuy();
+            root.TryBuy();
+            leaf.TryBuy();
+            tree.RefundAllNodes();
+            Assert.Equal(100, PersistentUpgrades.Instance.Currency);
+            Assert.Equal(new[] { 0, 0 }, new[] { root.CurrentTier, leaf.CurrentTier });
+            Assert.False(leaf.IsAvailable);
+            NoErrors();
+        }
+
+        [Fact]
+        public void DecorKeepsOneSelectedItemPerGroupAndFallsBackToTheDefault() {
+            foreach (string rug in new[] { "i0c1", "i0c2" }) { ESHelper.Save(rug, new HouseCosmeticItemSaveData { unlocked = true, selected = true }, HouseCosmeticsTracker.SAVE_FILE_NAME); }
+            Gems(50);
+            HouseCosmeticProps[] rugs = DecorScene(out HouseShopMenu shop, out DecorCosmeticObject[] objects);
+            Engine.Load();
+            Engine.Step();
+            Assert.Equal(new[] { false, true, false }, rugs.Select(r => r.saveData.selected));
+            Assert.Equal(new[] { false, true, false }, Visible(objects));
+            shop.OpenMenu();
+            Engine.Step();
+            shop.GetComponentsInChildren<HouseShopButton>()[0].TryBuyOption();
+            Assert.Equal(new[] { true, false, false }, rugs.Select(r => r.saveData.selected));
+            Assert.Equal(new[] { true, false, false }, Visible(objects));
+            Assert.Equal(50, PersistentUpgrades.Instance.Currency);
+            NoErrors();
+        }
+
+        [Fact]
+        public void LockedPetLooksCannotBeChosenOrBoughtWithoutEnoughGems() {
+            PlayerPet[] pets = Pets();
+            Gems(999);
+            PetCosmeticsMenu menu = PetScene(pets, out _);
+            Engine.Load();
+            menu.OpenMenu();
+            Engine.Step();
+            PetCosmeticOptionButton tabby = menu.GetComponentsInChildren<PetCosmeticOptionButton>()[1];
+            tabby.OnBuy();
+            tabby.OnSelect();
+            Assert.Equal(999, PersistentUpgrades.Instance.Currency);
+            Assert.True(Engine.Get<GameObject>(tabby, "buyDisplayRoot").activeSelf);
+            Assert.Same(pets[0], SelectedPetCosmeticsHolder.Instance.SelectedCombat);
+            Assert.Same(s_incomplete, tabby.GetComponent<Image>().sprite);
+            Assert.False(SelectedPetCosmeticsHolder.Instance.IsUnlocked(pets[1]));
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheSecretRoomAppearsOnceEveryAchievementIsDoneAndIsBuiltOnce() {
+            Gems(0);
+            AchievementTracker tracker = Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit"));
+            HouseRoomBehaviour secret = Room(9, 0, a_secret: true);
+            Engine.Load();
+            Assert.Equal(new[] { false, false, false, true }, Shown(secret));
+            tracker.CompleteAchievement(Achievement.HitlessRun);
+            Assert.True(tracker.IsComplete(Achievement.UnlockAllAchievements));
+
+            Relaunch();
+            Gems(0);
+            Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit"));
+            secret = Room(9, 0, a_secret: true);
+            Engine.Load();
+            Assert.Equal(new[] { true, false, true, false }, Shown(secret));
+            secret.BuildRoom();
+            secret.BuildRoom();
+            Assert.Equal(1, Engine.Get<MMF_Player>(secret, "roomBuildFeedbacks").PlayCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void FillingEverySeasonFishCompletesItsAchievementButMolaIsNotNeeded() {
+            CompendiumTracker compendium = Compendium(out _);
+            Engine.Load();
+            for (int i = 1000; i <= 1010; i++) { compendium.FillEntry((CompendiumEntry)i); }
+            for (int i = 1025; i <= 1036; i++) { if (i != 1031) { compendium.FillEntry((CompendiumEntry)i); } }
+            AchievementTracker tracker = AchievementTracker.Instance;
+            Assert.True(tracker.IsComplete(Achievement.AllSpringFish));
+            Assert.True(tracker.IsComplete(Achievement.AllSummerFish));
+            Assert.False(tracker.IsComplete(Achievement.AllAutumnFish));
+            Assert.False(compendium.IsComplete(CompendiumEntry.Mola));
+            NoErrors();
+        }
     }
 }
