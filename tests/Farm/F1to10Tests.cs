@@ -1,0 +1,246 @@
+using System.Collections.Generic;
+using MoreMountains.Feedbacks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Elvinor.FrogeSurvivors.Tests {
+    /// <summary>
+    /// Builds the part of the run scene the farm, fishing, mining and pet jobs use: run managers, the
+    /// player (radius 0.5 at the origin), the seed bag and its UI, the loot emitters with their pooled
+    /// drop prefabs, the fishing and ore spawn roots. Tests add their own objects, then call Run.
+    /// </summary>
+    public abstract class FarmTest : GameTest {
+        protected PlayerComponents Components;
+        protected GameObject Player, Farm, FishSpots, OreSpots, PlotIndicator;
+        protected SeedInventory Seeds;
+        protected SeedInventoryUI SeedUI;
+        protected PlayerWaterDisplay WaterDisplay;
+        protected TimeKeeper Clock;
+        protected CompendiumEntryProps PerchEntry, StoneEntry;
+
+        protected FarmTest() {
+            Scene<GlobalSettingsData>().SettingsData = new SettingsData { gameSpeed = 1f };
+            Set(Scene<CharacterSelectionHolder>(), "m_selectedCharacterProps", ScriptableObject.CreateInstance<CharacterProps>());
+            BaseCharacterProps baseStats = ScriptableObject.CreateInstance<BaseCharacterProps>();
+            baseStats.baseStats = new[] {
+                new StatValuePair(StatType.MaxHealth, 100f), new StatValuePair(StatType.PickupRange, 1f),
+                new StatValuePair(StatType.PlantingSpeed, 2f), new StatValuePair(StatType.WateringSpeed, 4f),
+                new StatValuePair(StatType.WateringRange, 1f), new StatValuePair(StatType.WaterCapacity, 2f),
+            };
+            Set(Scene<PlayerStats>(), "baseStatData", baseStats);
+            var achievements = new List<AchievementInstance>();
+            foreach (Achievement id in System.Enum.GetValues(typeof(Achievement))) {
+                achievements.Add(ScriptableObject.CreateInstance<AchievementInstance>());
+                achievements[achievements.Count - 1].achievement = id;
+            }
+            Set(Scene<AchievementTracker>(), "achievementInstances", achievements);
+            var entries = new List<CompendiumEntryProps>();
+            foreach (CompendiumEntry id in System.Enum.GetValues(typeof(CompendiumEntry))) {
+                if (id != CompendiumEntry.None) { entries.Add(Set(ScriptableObject.CreateInstance<CompendiumEntryProps>(), "entryID", id)); }
+            }
+            PerchEntry = entries.Find(a_entry => a_entry.EntryID == CompendiumEntry.Perch);
+            StoneEntry = entries.Find(a_entry => a_entry.EntryID == CompendiumEntry.Stone);
+            Set(Scene<CompendiumTracker>(), "compendiumEntryList", entries);
+            Clock = Set(Scene<TimeKeeper>(), "timerDisplay", Text(), "dayDisplay", Text(), "clockArmPivot", Engine.SceneObject("Clock").transform);
+            Scene<PlayerMovement>("Movement").gameObject.SetActive(false);
+
+            GameObject root = Engine.SceneObject("PlayerRoot");
+            Player = Engine.SceneObject("Player", root.transform);
+            Components = Set(Scene<PlayerComponents>(), "playerObject", Player, "weaponsRoot", Child(root, "Weapons"));
+            Player.AddComponent<CircleCollider2D>();
+            Add<PlayerExp>(Player, "levelUpAnimator", Child(Player, "LevelUp").AddComponent<Animator>(), "firstLevelRequirement", 1e6f);
+            Add<PlayerRunCurrency>(Player, "currencyDisplay", Text());
+            Add<PlayerHealth>(Player, "shieldSprite", Child(Player, "Shield").AddComponent<SpriteRenderer>());
+            Player.AddComponent<PlayerWumbo>();
+            WaterDisplay = Set(Scene<PlayerWaterDisplay>(), "amountDisplay", Text(), "iconImage", Scene<Image>(), "amountChangedFeedbacks", Feedbacks(), "emptyFeedbacks", Feedbacks());
+            Add<PlayerWatering>(Player, "waterDisplay", WaterDisplay);
+            Add<PlayerSeedPlanting>(Player, "selectedPlotIndicator", PlotIndicator = Engine.SceneObject("PlotIndicator"));
+            Player.AddComponent<PlayerFishing>();
+            Player.AddComponent<PlayerMining>();
+
+            Farm = Scene<PlayerFarm>().gameObject;
+            Farm.AddComponent<FarmingPlotManager>();
+            GameObject ui = Engine.SceneObject("SeedUI");
+            SeedUI = Add<SeedInventoryUI>(ui, "displayRoot", Child(ui, "Display"),
+                "forwardSeedSlots", new[] { Slot(ui), Slot(ui), Slot(ui) }, "backwardSeedSlots", new[] { Slot(ui), Slot(ui) });
+            Seeds = Add<SeedInventory>(Engine.SceneObject("Seeds"), "inventoryUI", SeedUI);
+
+            GameObject exp = Engine.Prefab("ExpDrop");
+            exp.AddComponent<PoolableObject>();
+            exp.AddComponent<SpriteRenderer>();
+            exp.AddComponent<TrailRenderer>();
+            Add<ExpDrop>(exp, "tiers", new[] { new SpriteValueColorTiers { tierThreshold = 1 }, new SpriteValueColorTiers { tierThreshold = 100 } });
+            Add<ExpEmitter>(Engine.SceneObject("ExpEmitter"), "expPrefab", exp.GetComponent<ExpDrop>());
+            GameObject coin = Engine.Prefab("CoinDrop");
+            coin.AddComponent<PoolableObject>();
+            coin.AddComponent<SpriteRenderer>();
+            Add<RunCurrencyDrop>(coin, "tiers", new[] { new SpriteValueThresholdTiers { tierThreshold = 1 } });
+            Add<RunCurrencyEmitter>(Engine.SceneObject("CoinEmitter"), "currencyPrefab", coin.GetComponent<RunCurrencyDrop>());
+
+            Add<FishingManager>(Engine.SceneObject("Fishing"), "spawnPointsRoot", FishSpots = Engine.SceneObject("FishSpots"));
+            Add<MiningOreManager>(Engine.SceneObject("Mining"), "spawnPointsRoot", OreSpots = Engine.SceneObject("OreSpots"));
+        }
+
+        /// <summary>Wakes the scene and runs its first frame (every Start).</summary>
+        protected void Run() {
+            Engine.Load();
+            Engine.Step();
+        }
+
+        protected void MovePlayer(float a_x, float a_y) { Player.transform.position = new Vector3(a_x, a_y, 0f); }
+
+        protected static T Set<T>(T a_target, params object[] a_pairs) {
+            for (int i = 0; i < a_pairs.Length; i += 2) { Engine.Set(a_target, (string)a_pairs[i], a_pairs[i + 1]); }
+            return a_target;
+        }
+
+        protected static T Add<T>(GameObject a_object, params object[] a_pairs) where T : Component {
+            return Set(a_object.AddComponent<T>(), a_pairs);
+        }
+
+        protected static GameObject Child(GameObject a_parent, string a_name) {
+            GameObject child = new GameObject(a_name);
+            child.transform.SetParent(a_parent.transform, false);
+            return child;
+        }
+
+        protected static TextMeshProUGUI Text() { return Scene<TextMeshProUGUI>("Text"); }
+        protected static MMF_Player Feedbacks() { return Scene<MMF_Player>("Feedbacks"); }
+
+        protected static string SlotText(Image a_slot) { return a_slot.GetComponentInChildren<TMP_Text>().text; }
+
+        private static Image Slot(GameObject a_ui) {
+            Image slot = Child(a_ui, "Slot").AddComponent<Image>();
+            Child(slot.gameObject, "Count").AddComponent<TextMeshProUGUI>();
+            return slot;
+        }
+
+        protected static Seed NewSeed(string a_name, float a_growthTime = 1f, float a_waterFrequency = 10f, SeedType a_type = SeedType.Exp) {
+            Seed seed = ScriptableObject.CreateInstance<Seed>();
+            seed.name = a_name;
+            seed.seedName = a_name;
+            seed.seedType = a_type;
+            seed.growthTime = a_growthTime;
+            seed.waterFrequency = a_waterFrequency;
+            seed.cropYield = 3f;
+            seed.seedBagSprite = new Sprite();
+            seed.growthStartSprite = new Sprite();
+            seed.growthMidSprite = new Sprite();
+            seed.growthFinishSprite = new Sprite();
+            return seed;
+        }
+
+        protected FarmingPlot Plot(float a_x, float a_y, Transform a_parent = null) {
+            FarmingPlot plot = Scene<FarmingPlot>("Plot", a_parent ?? Farm.transform);
+            Set(plot, "cropRenderer", plot.gameObject.AddComponent<SpriteRenderer>());
+            plot.transform.position = new Vector3(a_x, a_y, 0f);
+            return plot;
+        }
+
+        protected void StartSeeds(params (Seed seed, int amount)[] a_seeds) {
+            var entries = new List<InventoryEntry>();
+            foreach (var (seed, amount) in a_seeds) { entries.Add(new InventoryEntry(seed, amount)); }
+            Set(Seeds, "startSeeds", entries);
+        }
+    }
+
+    public class F1to10Tests : FarmTest {
+        private Image[] ForwardSlots => Engine.Get<Image[]>(SeedUI, "forwardSeedSlots");
+
+        [Fact]
+        public void F1_SeedBagMergesEntriesAndScrollsTheSelection() {
+            Seed carrot = NewSeed("Carrot"), potato = NewSeed("Potato"), beet = NewSeed("Beet");
+            StartSeeds((carrot, 2), (potato, 1));
+            Run();
+            Seeds.AddSeed(NewSeed("Carrot"), 3);
+            Seeds.AddSeed(beet);
+            Image[] backward = Engine.Get<Image[]>(SeedUI, "backwardSeedSlots");
+            Assert.Same(carrot.seedBagSprite, ForwardSlots[0].sprite);
+            Assert.Equal("5", SlotText(ForwardSlots[0]));
+            Assert.Same(beet.seedBagSprite, backward[0].sprite);
+
+            Engine.Press("ScrollSeedForwardDigital");
+            Assert.Same(potato, SeedUI.SelectedEntry.seed);
+            Assert.Equal("1", SlotText(ForwardSlots[0]));
+            Assert.Same(carrot.seedBagSprite, backward[0].sprite);
+            Engine.Press("ScrollSeedAnalog", new Vector2(0f, -1f));
+            Assert.Same(carrot, SeedUI.SelectedEntry.seed);
+            Assert.Same(beet.seedBagSprite, backward[0].sprite);
+            NoErrors();
+        }
+
+        [Fact]
+        public void F2_StandingByAnEmptyPlotPlantsTheSelectedSeed() {
+            Seed carrot = NewSeed("Carrot", 100f), potato = NewSeed("Potato", 100f);
+            StartSeeds((carrot, 2), (potato, 2));
+            FarmingPlot plot = Plot(3f, 0f);
+            FarmingPlot planted = null;
+            Farm.GetComponent<FarmingPlotManager>().onCropPlanted += a_plot => planted = a_plot;
+            Run();
+            Engine.Press("ScrollSeedForwardDigital");
+            Engine.Step(10);
+            Assert.False(plot.IsOccupied);
+
+            MovePlayer(2f, 0f);
+            Engine.Step(10);
+            Assert.Same(potato, plot.PlantedSeed);
+            Assert.Same(plot, planted);
+            Assert.Equal("1", SlotText(ForwardSlots[0]));
+            NoErrors();
+        }
+
+        [Fact]
+        public void F3_WateringFromALimitedCanAndTheWellRefillsIt() {
+            FarmingPlot[] plots = { Plot(1f, 0f), Plot(0f, 1f), Plot(-1f, 0f) };
+            MMF_Player wellFeedbacks = Feedbacks();
+            Set(Scene<WaterWell>("Well"), "interactFeedbacks", wellFeedbacks).transform.position = new Vector3(10f, 0f, 0f);
+            Run();
+            TMP_Text amount = Engine.Get<TMP_Text>(WaterDisplay, "amountDisplay");
+            Assert.Equal("2 / 2", amount.text);
+            Seed thirsty = NewSeed("Carrot", 100f, 1f);
+            foreach (FarmingPlot plot in plots) { plot.PlantSeed(thirsty); }
+
+            Engine.StepSeconds(1.5f);
+            Assert.Equal("<b>0 / 2</b>", amount.text);
+            Assert.Single(plots, a_plot => a_plot.NeedsWater);
+
+            MovePlayer(9f, 0f);
+            Engine.Step(5);
+            Assert.Equal("2 / 2", amount.text);
+            Assert.Equal(1, wellFeedbacks.PlayCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void F4_WateredCropsGrowAndAreHarvestedIntoExp() {
+            FarmingPlot plot = Plot(5f, 0f);
+            SpriteRenderer crop = plot.GetComponent<SpriteRenderer>();
+            Seed carrot = NewSeed("Carrot", 1f);
+            Run();
+            int harvests = 0;
+            Farm.GetComponent<FarmingPlotManager>().onCropHarvest += a_plot => harvests++;
+            plot.PlantSeed(carrot);
+            Engine.StepSeconds(0.5f);
+            Assert.Same(carrot.growthMidSprite, crop.sprite);
+
+            Engine.StepSeconds(0.6f);
+            Assert.False(plot.IsOccupied);
+            Assert.Null(crop.sprite);
+            Assert.Equal(1, harvests);
+            ExpDrop drop = Object.FindObjectOfType<ExpDrop>();
+            Assert.Equal(3f, drop.ExpAmount);
+            Engine.Step(20);
+            Assert.Equal(0f, Components.PlayerExp.CurrentAmount);
+
+            MovePlayer(5f, 0f);
+            Engine.StepSeconds(1f);
+            Assert.Equal(3f, Components.PlayerExp.CurrentAmount);
+            Assert.False(drop.gameObject.activeSelf);
+            Engine.StepSeconds(1f);
+            Assert.Equal(3f, Components.PlayerExp.CurrentAmount);
+            NoErrors();
+        }
+    }
+}
