@@ -18,6 +18,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
         protected SeedInventoryUI SeedUI;
         protected PlayerWaterDisplay WaterDisplay;
         protected TimeKeeper Clock;
+        protected FishingManager Fishing;
+        protected MiningOreManager Mining;
         protected CompendiumEntryProps PerchEntry, StoneEntry;
 
         protected FarmTest() {
@@ -79,8 +81,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Add<RunCurrencyDrop>(coin, "tiers", new[] { new SpriteValueThresholdTiers { tierThreshold = 1 } });
             Add<RunCurrencyEmitter>(Engine.SceneObject("CoinEmitter"), "currencyPrefab", coin.GetComponent<RunCurrencyDrop>());
 
-            Add<FishingManager>(Engine.SceneObject("Fishing"), "spawnPointsRoot", FishSpots = Engine.SceneObject("FishSpots"));
-            Add<MiningOreManager>(Engine.SceneObject("Mining"), "spawnPointsRoot", OreSpots = Engine.SceneObject("OreSpots"));
+            Fishing = Add<FishingManager>(Engine.SceneObject("Fishing"), "spawnPointsRoot", FishSpots = Engine.SceneObject("FishSpots"));
+            Mining = Add<MiningOreManager>(Engine.SceneObject("Mining"), "spawnPointsRoot", OreSpots = Engine.SceneObject("OreSpots"));
         }
 
         /// <summary>Wakes the scene and runs its first frame (every Start).</summary>
@@ -130,6 +132,35 @@ namespace Elvinor.FrogeSurvivors.Tests {
             seed.growthMidSprite = new Sprite();
             seed.growthFinishSprite = new Sprite();
             return seed;
+        }
+
+        protected Fish FishPrefab(CompendiumEntryProps a_entry, float a_yield = 20f) {
+            GameObject prefab = Engine.Prefab("Fish");
+            prefab.AddComponent<PoolableObject>();
+            GameObject fishing = Child(prefab, "FishingAnimation");
+            fishing.AddComponent<SpriteRenderer>();
+            fishing.AddComponent<Animator>();
+            return Add<Fish>(prefab, "fishCompendiumData", a_entry, "rarity", FishRarity.Common, "baseYield", a_yield,
+                "fishingSpotAnimator", Child(prefab, "Spot").AddComponent<Animator>(), "fishingAnimation", fishing.AddComponent<FishingAnimation>(),
+                "spawnFeedbacks", Feedbacks(), "fishingStartFeedbacks", Feedbacks(), "fishCaughtFeedbacks", Feedbacks());
+        }
+
+        protected MiningOre OrePrefab(CompendiumEntryProps a_entry, OreRarity a_rarity = OreRarity.Common, int a_weight = 100) {
+            GameObject prefab = Engine.Prefab("Ore" + a_rarity);
+            prefab.AddComponent<PoolableObject>();
+            GameObject mining = Child(prefab, "MiningAnimation");
+            mining.AddComponent<SpriteRenderer>();
+            mining.AddComponent<Animator>();
+            return Add<MiningOre>(prefab, "oreCompendiumData", a_entry, "rarity", a_rarity, "dropProbability", a_weight,
+                "miningAnimation", mining.AddComponent<MiningAnimation>(),
+                "spawnFeedbacks", Feedbacks(), "miningStrikeFeedbacks", Feedbacks(), "oreBreakFeedbacks", Feedbacks());
+        }
+
+        protected T SpawnPoint<T>(GameObject a_root, float a_x, float a_y) where T : Component {
+            T point = Scene<T>("SpawnPoint", a_root.transform);
+            point.gameObject.AddComponent<SpriteRenderer>();
+            point.transform.position = new Vector3(a_x, a_y, 0f);
+            return point;
         }
 
         protected FarmingPlot Plot(float a_x, float a_y, Transform a_parent = null) {
@@ -240,6 +271,92 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.False(drop.gameObject.activeSelf);
             Engine.StepSeconds(1f);
             Assert.Equal(3f, Components.PlayerExp.CurrentAmount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void F5_BuyingAPlotUnlocksTheNextSegment() {
+            PlotSegment[] segments = { Scene<PlotSegment>("Segment1"), Scene<PlotSegment>("Segment2") };
+            FarmingPlot newPlot = Plot(4f, 0f, segments[0].transform);
+            Set(Scene<PlotUnlocker>(), "lockedSegments", new List<PlotSegment>(segments));
+            Scene<UnityEngine.EventSystems.EventSystem>();
+            GameObject shop = Engine.SceneObject("Shop");
+            shop.SetActive(false);
+            GameObject button = Child(shop, "Buy");
+            Set(button.AddComponent<Button>(), "m_targetGraphic", button.AddComponent<Image>());
+            UIButtonJuice juice = button.AddComponent<UIButtonJuice>();
+            MMF_Player failed = Feedbacks();
+            TMP_Text cost = Text();
+            PlotBuyOption option = Add<PlotBuyOption>(Child(shop, "PlotOption"), "costDisplay", cost, "costRoot", Child(shop, "Cost"), "buttonJuice", juice,
+                "buyButtonGroup", Add<ShopBuyButtonGroup>(shop, "buyButtons", new[] { juice }), "buyConfirmedFeedbacks", Feedbacks(), "buyFailedFeedbacks", failed);
+            Set(Clock, "dayLengthSeconds", 1f);
+            Run();
+            Engine.StepSeconds(1.1f);
+            Components.PlayerRunCurrency.AddCurrency(500);
+            shop.SetActive(true);
+            Assert.Equal("400", cost.text);
+
+            Assert.True(option.TryBuy());
+            Engine.Step();
+            Assert.True(segments[0].gameObject.activeSelf);
+            Assert.Same(newPlot, Farm.GetComponent<FarmingPlotManager>().GetClosestPlot(new Vector2(4f, 0f), a_plot => true));
+            Assert.Equal(100, Components.PlayerRunCurrency.Amount);
+            Assert.Equal(2, PlotUnlocker.Instance.NumPlotsUnlocked);
+            Assert.False(option.TryBuy());
+            Assert.Equal(1, failed.PlayCount);
+            Assert.False(segments[1].gameObject.activeSelf);
+            NoErrors();
+        }
+
+        [Fact]
+        public void F6_FishingCatchesTheFishAtASpotAndDropsItsReward() {
+            FishingSpot spot = SpawnPoint<FishingSpot>(FishSpots, 3f, 0f);
+            Fish perch = FishPrefab(PerchEntry);
+            FishingManager fishing = Set(Fishing, "commonFish", new List<Fish> { perch }, "baseFishRarities", new List<Fish> { perch });
+            int caught = 0;
+            fishing.onFishCaught += () => caught++;
+            Run();
+            Fish fish = Object.FindObjectOfType<Fish>();
+            Assert.True(spot.IsOccupied);
+            Assert.Equal(new Vector3(3f, 0f, 0f), fish.transform.position);
+
+            MovePlayer(1.5f, 0f);
+            Engine.StepSeconds(2.9f);
+            Assert.Equal(0, fishing.NumFishCaught);
+            Engine.StepSeconds(1f);
+            Assert.Equal(1, fishing.NumFishCaught);
+            Assert.Equal(1, caught);
+            Assert.True(CompendiumTracker.Instance.IsComplete(CompendiumEntry.Perch));
+            Assert.Equal(20f, Components.PlayerExp.CurrentAmount);
+            fish.OnFeedbacksEnd();
+            Assert.False(spot.IsOccupied);
+            NoErrors();
+        }
+
+        [Fact]
+        public void F7_MiningBreaksTheOreAndDropsCoins() {
+            OreSpawnPoint point = SpawnPoint<OreSpawnPoint>(OreSpots, 3f, 0f);
+            MiningOre stone = OrePrefab(StoneEntry);
+            MiningOreManager mining = Set(Mining, "commonOre", new List<MiningOre> { stone }, "baseOreRarities", new List<MiningOre> { stone });
+            int mined = 0;
+            mining.onOreMined += () => mined++;
+            Run();
+            MiningOre ore = Object.FindObjectOfType<MiningOre>();
+            Assert.True(point.IsOccupied);
+
+            MovePlayer(1.5f, 0f);
+            Engine.StepSeconds(3.1f);
+            Assert.Equal(1, mining.NumOresMined);
+            Assert.Equal(1, mined);
+            Assert.True(CompendiumTracker.Instance.IsComplete(CompendiumEntry.Stone));
+            Assert.False(ore.gameObject.activeSelf);
+            Assert.False(point.IsOccupied);
+            Assert.Equal(5, RunCurrencyDrop.ActiveDrops.Count);
+
+            MovePlayer(3f, 0f);
+            Engine.StepSeconds(1f);
+            Assert.Equal(300, Components.PlayerRunCurrency.Amount);
+            Assert.Empty(RunCurrencyDrop.ActiveDrops);
             NoErrors();
         }
     }
