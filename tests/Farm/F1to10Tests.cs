@@ -163,6 +163,23 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return point;
         }
 
+        /// <summary>A pet prefab with the idle, wander and given action states; named as the default selection for its type.</summary>
+        protected static PlayerPet PetPrefab<TAction>(PetType a_type, string a_name) where TAction : PlayerPetActionState {
+            GameObject prefab = Engine.Prefab(a_name);
+            prefab.AddComponent<SpriteRenderer>().sprite = new Sprite();
+            prefab.AddComponent<Rigidbody2D>();
+            prefab.AddComponent<PetIdleState>();
+            prefab.AddComponent<PetWanderState>();
+            Add<TAction>(prefab, "minCooldownDuration", 0f, "maxCooldownDuration", 0f);
+            return Add<PlayerPet>(prefab, "petType", a_type, "petName", a_name, "description", a_name + " pet",
+                "animator", prefab.AddComponent<Animator>(), "spriteRenderer", prefab.GetComponent<SpriteRenderer>());
+        }
+
+        protected void PetsOwned(params PlayerPet[] a_pets) {
+            Set(Scene<SelectedPetCosmeticsHolder>(), "allPets", a_pets);
+            Scene<PlayerPetManager>();
+        }
+
         protected FarmingPlot Plot(float a_x, float a_y, Transform a_parent = null) {
             FarmingPlot plot = Scene<FarmingPlot>("Plot", a_parent ?? Farm.transform);
             Set(plot, "cropRenderer", plot.gameObject.AddComponent<SpriteRenderer>());
@@ -357,6 +374,79 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.StepSeconds(1f);
             Assert.Equal(300, Components.PlayerRunCurrency.Amount);
             Assert.Empty(RunCurrencyDrop.ActiveDrops);
+            NoErrors();
+        }
+
+        [Fact]
+        public void F8_ALevelUpCardGivesThePetItShows() {
+            PlayerPet dog = PetPrefab<PetCollectLootState>(PetType.Collector, "Golden Retriever"), toucan = PetPrefab<PetPlantingState>(PetType.Planter, "Toucan");
+            PetsOwned(dog, toucan);
+            GameObject cards = Engine.SceneObject("LevelUpCards");
+            cards.SetActive(false);
+            PetRewardOption Card() {
+                GameObject card = Child(cards, "Card");
+                return Add<PetRewardOption>(card, "petName", Text(), "petImage", card.AddComponent<Image>(), "mainButton", card.AddComponent<Button>(), "allPets", new[] { dog, toucan });
+            }
+            PetRewardOption first = Card(), second = Card();
+            PlayerPet announced = null;
+            Run();
+            PlayerPetManager.Instance.onPetSpawn += a_pet => announced = a_pet;
+            cards.SetActive(true);
+            Assert.NotEqual(first.LinkedPet.PetType, second.LinkedPet.PetType);
+            Assert.Equal(first.LinkedPet.PetName, Engine.Get<TMP_Text>(first, "petName").text);
+
+            first.OnChosen();
+            Assert.Null(announced);
+            Engine.StepSeconds(0.3f);
+            first.OnChosen();
+            Assert.Same(first.LinkedPet, announced);
+            Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(first.LinkedPet.PetType));
+            PlayerPet pet = PlayerPetManager.Instance.GetComponentInChildren<PlayerPet>();
+            Assert.Equal(first.LinkedPet.PetName, pet.PetName);
+            Assert.Equal(0.7f, pet.transform.position.magnitude, 3);
+            NoErrors();
+        }
+
+        [Fact]
+        public void F9_PetsPlantWaterFastGrowFertilizeAndCollectOnTheirOwn() {
+            PetsOwned(PetPrefab<PetPlantingState>(PetType.Planter, "Toucan"), PetPrefab<PetWateringState>(PetType.Waterer, "Elephant"),
+                PetPrefab<PetFastGrowApplyingState>(PetType.FastGrowApplier, "Capybara"), PetPrefab<PetFertilizerApplyingState>(PetType.FertilizerApplier, "Cow"),
+                PetPrefab<PetCollectLootState>(PetType.Collector, "Golden Retriever"));
+            StartSeeds((NewSeed("Carrot", 100f, 1f), 1));
+            FarmingPlot plot = Plot(-2f, 2f);
+            MovePlayer(-10f, 0f);
+            Run();
+            foreach (PetType type in new[] { PetType.Planter, PetType.Waterer, PetType.FastGrowApplier, PetType.FertilizerApplier }) {
+                PlayerPetManager.Instance.SpawnPet(type);
+            }
+            Assert.True(Engine.StepUntil(() => plot.IsOccupied, 600));
+            Assert.True(Engine.StepUntil(() => plot.HasPetFastGrow && plot.HasPetFertilizer, 600));
+            Assert.True(Engine.StepUntil(() => plot.NeedsWater, 600));
+            Assert.True(Engine.StepUntil(() => !plot.NeedsWater, 600));
+
+            PlayerPetManager.Instance.SpawnPet(PetType.Collector);
+            RunCurrencyEmitter.Instance.EmitLoot(new Vector2(3f, -3f), 10f);
+            Assert.True(Engine.StepUntil(() => Components.PlayerRunCurrency.Amount == 10, 900));
+            NoErrors();
+        }
+
+        [Fact]
+        public void F10_GardenLightsFollowTheHourOfTheClock() {
+            GardenTimeKeeper keeper = Scene<GardenTimeKeeper>();
+            GameObject lights = Engine.SceneObject("Lights");
+            Add<GardenLighting>(Engine.SceneObject("Lighting"), "lightingObject", lights);
+            Run();
+            Engine.Set(keeper, "m_currentHour", 22);
+            Engine.Step();
+            Assert.True(keeper.IsNightTime);
+            Assert.True(lights.activeSelf);
+            Engine.Set(keeper, "m_currentHour", 12);
+            Engine.Step();
+            Assert.True(keeper.IsDayTime);
+            Assert.False(lights.activeSelf);
+            Engine.Set(keeper, "m_currentHour", 3);
+            Engine.Step();
+            Assert.True(lights.activeSelf);
             NoErrors();
         }
     }
