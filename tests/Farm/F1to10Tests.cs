@@ -134,13 +134,13 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return seed;
         }
 
-        protected Fish FishPrefab(CompendiumEntryProps a_entry, float a_yield = 20f) {
+        protected Fish FishPrefab(CompendiumEntryProps a_entry, float a_yield = 20f, FishRarity a_rarity = FishRarity.Common, int a_weight = 100) {
             GameObject prefab = Engine.Prefab("Fish");
             prefab.AddComponent<PoolableObject>();
             GameObject fishing = Child(prefab, "FishingAnimation");
             fishing.AddComponent<SpriteRenderer>();
             fishing.AddComponent<Animator>();
-            return Add<Fish>(prefab, "fishCompendiumData", a_entry, "rarity", FishRarity.Common, "baseYield", a_yield,
+            return Add<Fish>(prefab, "fishCompendiumData", a_entry, "rarity", a_rarity, "dropProbability", a_weight, "baseYield", a_yield,
                 "fishingSpotAnimator", Child(prefab, "Spot").AddComponent<Animator>(), "fishingAnimation", fishing.AddComponent<FishingAnimation>(),
                 "spawnFeedbacks", Feedbacks(), "fishingStartFeedbacks", Feedbacks(), "fishCaughtFeedbacks", Feedbacks());
         }
