@@ -211,6 +211,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             Set(h.WeaponLevelUpPopup, "rootObject", popupRoot);
             h.DeathScreen = Set(Node("DeathScreen", hud).AddComponent<DeathScreen>(), "cheevosDisplay", PostGameDisplay(hud));
             h.WinScreen = Set(Node("WinScreen", hud).AddComponent<WinScreen>(), "cheevosDisplay", PostGameDisplay(hud));
+            Scene<SceneTransitionPlayer>("SceneTransition");
 
             // The character is spawned once the managers and the HUD are there and before the
             // gameplay objects that look the player up as they wake.

@@ -17,8 +17,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
         public static RunScene.Handles Start(int a_days = 2, float a_dayLength = 20f, int a_enemies = 6,
                 float a_enemySpeed = 2f, float a_enemyHealth = 10f, float a_enemyDamage = 3f, Action<RunScene.Handles> a_beforeStart = null) {
             Engine.FrameTime = 1f / 30f;
-            Animator transition = Engine.SceneObject("SceneTransition").AddComponent<Animator>();
-            Engine.Set(transition.gameObject.AddComponent<SceneTransitionPlayer>(), "transitionAnimator", transition);
             RunScene.Handles h = RunScene.Build(new RunScene.Options {
                 Days = a_days, DayLengthSeconds = a_dayLength, Enemies = a_enemies, LastDayEndedDuration = 1f,
                 StartExpSeeds = 0, StartWeaponSeeds = 0,
