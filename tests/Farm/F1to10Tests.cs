@@ -378,7 +378,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void F8_ALevelUpCardGivesThePetItShows() {
+        public void F8_ALevelUpCardOrTheShopGivesThePetItShows() {
             PlayerPet dog = PetPrefab<PetCollectLootState>(PetType.Collector, "Golden Retriever"), toucan = PetPrefab<PetPlantingState>(PetType.Planter, "Toucan");
             PetsOwned(dog, toucan);
             GameObject cards = Engine.SceneObject("LevelUpCards");
@@ -388,6 +388,18 @@ namespace Elvinor.FrogeSurvivors.Tests {
                 return Add<PetRewardOption>(card, "petName", Text(), "petImage", card.AddComponent<Image>(), "mainButton", card.AddComponent<Button>(), "allPets", new[] { dog, toucan });
             }
             PetRewardOption first = Card(), second = Card();
+            GameObject shop = Engine.SceneObject("Shop");
+            shop.SetActive(false);
+            GameObject button = Child(shop, "Buy");
+            Set(button.AddComponent<Button>(), "m_targetGraphic", button.AddComponent<Image>());
+            UIButtonJuice juice = button.AddComponent<UIButtonJuice>();
+            Image petImage = Child(shop, "Pet").AddComponent<Image>();
+            TMP_Text cost = Text();
+            MMF_Player bought = Feedbacks();
+            PetBuyOption crate = Add<PetBuyOption>(Child(shop, "PetOption"), "petRewardOption", Add<PetRewardOption>(Child(shop, "Crate"), "petImage", Scene<Image>(), "allPets", new[] { dog, toucan }),
+                "firstDayAvailable", 2, "petImage", petImage, "costRoot", Child(shop, "Cost"), "costDisplay", cost, "buttonJuice", juice,
+                "buyButtonGroup", Add<ShopBuyButtonGroup>(shop, "buyButtons", new[] { juice }), "buyConfirmedFeedbacks", bought, "buyFailedFeedbacks", Feedbacks());
+            Set(Clock, "dayLengthSeconds", 1f);
             PlayerPet announced = null;
             Run();
             PlayerPetManager.Instance.onPetSpawn += a_pet => announced = a_pet;
@@ -404,6 +416,18 @@ namespace Elvinor.FrogeSurvivors.Tests {
             PlayerPet pet = PlayerPetManager.Instance.GetComponentInChildren<PlayerPet>();
             Assert.Equal(first.LinkedPet.PetName, pet.PetName);
             Assert.Equal(0.7f, pet.transform.position.magnitude, 3);
+
+            Engine.StepSeconds(1.1f);
+            Components.PlayerRunCurrency.AddCurrency(350);
+            shop.SetActive(true);
+            Assert.Equal("300", cost.text);
+            Engine.StepSeconds(0.3f);
+            Assert.True(crate.TryBuy());
+            Assert.Same(crate.PetReward, announced);
+            Assert.Equal(50, Components.PlayerRunCurrency.Amount);
+            Assert.Equal(2, PlayerPetManager.Instance.GetComponentsInChildren<PlayerPet>().Length);
+            Assert.Equal(1, bought.PlayCount);
+            Assert.False(petImage.gameObject.activeSelf);
             NoErrors();
         }
 

@@ -139,6 +139,44 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
+        public void F9_ACombatPetHuntsDownAndKillsANearbyEnemy() {
+            PlayerPet cat = PetPrefab<PetAttackState>(PetType.Combat, "Cat");
+            GameObject hitbox = Child(cat.gameObject, "Hitbox");
+            hitbox.transform.localPosition = new Vector3(0.3f, 0f, 0f);
+            hitbox.AddComponent<CircleCollider2D>().isTrigger = true;
+            Set(cat.GetComponent<PetAttackState>(), "stoppingDistance", 1f,
+                "attackHitbox", Add<PlayerPetAttackHitbox>(hitbox, "spriteRenderer", hitbox.AddComponent<SpriteRenderer>()));
+            PetsOwned(cat);
+            GameObject beetle = Engine.Prefab("Beetle"), death = Engine.Prefab("DeathEffect");
+            beetle.layer = Constants.enemyLayer;
+            beetle.AddComponent<Rigidbody2D>();
+            beetle.AddComponent<CircleCollider2D>().radius = 0.4f;
+            Add<Health>(beetle, "maxHealth", 10f);
+            Add<HitFlash>(beetle, "spriteRenderer", beetle.AddComponent<SpriteRenderer>());
+            death.AddComponent<Animator>();
+            Add<Enemy>(beetle, "moveSpeed", 0f, "spriteRenderer", beetle.GetComponent<SpriteRenderer>(), "deathEffectPrefab", death.AddComponent<PoolableObject>());
+            EnemyWavesProps waves = ScriptableObject.CreateInstance<EnemyWavesProps>();
+            waves.SpawnWaves.Add(new SpawnWave { enemyPrefab = beetle.AddComponent<PoolableObject>(), spawnDay = 1, initialAmount = 1, maxAmount = 1,
+                stopAtNightEnd = true, healthMultiplier = 1f, damageMultiplier = 1f, moveSpeedMultiplier = 1f, currencyMultiplier = 1f });
+            Scene<MapSelectionHolder>().MapWaves = waves;
+            Set(Scene<EnemySpawner>(), "spawnDistance", new Vector2(3f, 3f), "despawnDistance", new Vector2(20f, 20f),
+                "gameBoundary", new GameBoundary { minX = -20, maxX = 20, minY = -20, maxY = 20 }, "onEnemyDie", Feedbacks());
+            Scene<DamageNumberSpawner>();
+            KillCounterTracker kills = Scene<KillCounterTracker>();
+            Run();
+            PlayerPetManager.Instance.SpawnPet(PetType.Combat);
+            Assert.True(Engine.StepUntil(() => Object.FindObjectOfType<Enemy>() != null, 10));
+            Health health = Object.FindObjectOfType<Enemy>().GetComponent<Health>();
+
+            Assert.True(Engine.StepUntil(() => health.CurrentHealth < 10f, 600));
+            Assert.Equal(5f, health.CurrentHealth);
+            Assert.True(Engine.StepUntil(() => kills.NumKills == 1, 900));
+            Assert.False(health.gameObject.activeSelf);
+            Assert.NotEmpty(RunCurrencyDrop.ActiveDrops);
+            NoErrors();
+        }
+
+        [Fact]
         public void AWeaponCropIsHarvestedIntoANewWeapon() {
             PlayerWeapon Weapon(WeaponType a_type) {
                 return Add<PlayerWeapon>(Engine.Prefab(a_type.ToString()), "weaponType", a_type, "weaponSprite", new Sprite());
