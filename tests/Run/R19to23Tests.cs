@@ -1,9 +1,14 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Elvinor.FrogeSurvivors.Host;
 using MoreMountains.Feedbacks;
 using Steamworks;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Elvinor.FrogeSurvivors.Tests {
@@ -98,7 +103,191 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.SetDataPath(SaveFolder);
         }
 
-        // ---- R20 achievements ----
+        /// <summary>The run scene with the whole shop: the info panels, the pet, plot and reroll slots, a
+        /// locked plot, two pets to offer and four exp seeds whose price rises by half a base a day.</summary>
+        private class ShopScene {
+            public RunScene.Handles Run;
+            public RunShop Shop;
+            public ExpSeedInfoDisplay ExpInfo;
+            public PetBuyInfoDisplay PetInfo;
+            public PlotBuyInfoDisplay PlotInfo;
+            public PetBuyOption Pet;
+            public PlotBuyOption Plot;
+            public RerollShopOption Reroll;
+            public PlotSegment Segment;
+            public int Coins => Run.PlayerCurrency.Amount;
+            public SeedBuyOption Exp => Run.ExpSeedOptions[0];
+            public SeedBuyOption Weapon => Run.WeaponSeedOptions[0];
+        }
+
+        private ShopScene OpenShop(int a_coins = 2000) {
+            ShopScene s = new ShopScene { Run = RunScene.Build(new RunScene.Options { Days = 5, DayLengthSeconds = 4f, Enemies = 0, StartExpSeeds = 0, StartWeaponSeeds = 0 }) };
+            s.Shop = s.Run.Shop;
+            BuyableSeedsProps buyable = Engine.Get<BuyableSeedsProps>(s.Shop, "buyableSeedsSO");
+            buyable.expSeeds.Add(ScriptableObject.CreateInstance<Seed>());
+            buyable.expSeeds.Add(ScriptableObject.CreateInstance<Seed>());
+            for (int i = 0; i < buyable.expSeeds.Count; i++) {
+                buyable.expSeeds[i].name = buyable.expSeeds[i].seedName = "Exp" + i;
+                buyable.expSeeds[i].dailyBaseCostMultiplier = 1.5f;
+            }
+
+            Transform ui = Engine.Get<GameObject>(s.Shop, "rootShopUI").transform;
+            ShopInfoBoxManager infoBox = Part<ShopInfoBoxManager>("InfoBox", ui);
+            s.ExpInfo = Part<ExpSeedInfoDisplay>("ExpInfo", infoBox.transform);
+            Part<WeaponSeedInfoDisplay>("WeaponInfo", infoBox.transform);
+            s.PlotInfo = Part<PlotBuyInfoDisplay>("PlotInfo", infoBox.transform);
+            s.PetInfo = Part<PetBuyInfoDisplay>("PetInfo", infoBox.transform);
+            Part<RerollBuyInfoDisplay>("RerollInfo", infoBox.transform);
+            s.Pet = Part<PetBuyOption>("PetOption", ui);
+            PetRewardOption reward = Part<PetRewardOption>("PetReward", s.Pet.transform);
+            PlayerPet retriever = PetPrefab("Golden Retriever", PetType.Collector), cat = PetPrefab("Cat", PetType.Combat);
+            Engine.Set(reward, "allPets", new[] { retriever, cat });
+            Engine.Set(s.Pet, "petRewardOption", reward);
+            Singleton<SelectedPetCosmeticsHolder>.Instance.SetSelectedPet(retriever);
+            Singleton<SelectedPetCosmeticsHolder>.Instance.SetSelectedPet(cat);
+            s.Plot = Part<PlotBuyOption>("PlotOption", ui);
+            s.Reroll = Part<RerollShopOption>("RerollOption", ui);
+            Engine.Get<TMP_Text>(s.Reroll, "costDisplay").text = "<sprite=0>";
+            Engine.Set(s.Shop, "infoBoxManager", infoBox);
+            Engine.Set(s.Shop, "petOption", s.Pet);
+            Engine.Set(s.Shop, "playerInfoDisplay", Part<ShopPlayerInfoDisplay>("PlayerInfo", ui));
+
+            s.Segment = Scene<PlotSegment>("PlotSegment");
+            Engine.Set(Scene<PlotUnlocker>(), "lockedSegments", new System.Collections.Generic.List<PlotSegment> { s.Segment });
+            Scene<GameMenuInputHandler>();
+            Engine.Load();
+            s.Run.PlayerCurrency.AddCurrency(a_coins);
+            WalkInAfterTheNight(s);
+            return s;
+        }
+
+        /// <summary>The player waits away from the farm, fish and ore until the night ends, then walks through the door.</summary>
+        private static void WalkInAfterTheNight(ShopScene a_scene) {
+            Transform player = a_scene.Run.Player.PlayerTransform;
+            player.position = new Vector3(10f, 10f, 0f);
+            Assert.True(Engine.StepUntil(() => Engine.Get<PlayerEntryTrigger>(a_scene.Shop, "entryTrigger").gameObject.activeSelf, 3000));
+            player.position = Vector3.zero;
+            Engine.Step();
+            Assert.True(a_scene.Shop.IsOpen);
+            // Rewards ignore clicks made within a quarter second of appearing.
+            Engine.StepSeconds(0.3f);
+        }
+
+        private static void NextShop(ShopScene a_scene) {
+            a_scene.Shop.CloseShop();
+            WalkInAfterTheNight(a_scene);
+        }
+
+        private static PlayerPet PetPrefab(string a_name, PetType a_type) {
+            GameObject root = Engine.Prefab(a_name);
+            root.AddComponent<SpriteRenderer>();
+            root.AddComponent<Rigidbody2D>();
+            PlayerPet pet = Fill(root.AddComponent<PlayerPet>());
+            Engine.Set(pet, "petName", a_name);
+            Engine.Set(pet, "petType", a_type);
+            root.AddComponent<PetIdleState>();
+            Engine.Set(root.AddComponent<PetWanderState>(), "homeTarget", PetWanderState.HomeTarget.Player);
+            root.AddComponent<PetCollectLootState>();
+            return pet;
+        }
+
+        /// <summary>A shop part under a parent, its empty UI references filled with blank parts.</summary>
+        private static T Part<T>(string a_name, Transform a_parent) where T : Component {
+            return Fill(Child(a_name, a_parent).AddComponent<T>());
+        }
+
+        private static GameObject Child(string a_name, Transform a_parent) {
+            GameObject go = new GameObject(a_name);
+            go.transform.SetParent(a_parent, false);
+            return go;
+        }
+
+        private static readonly Type[] s_uiTypes = { typeof(TMP_Text), typeof(Image), typeof(Button), typeof(GameObject),
+            typeof(MMF_Player), typeof(UIButtonJuice), typeof(ShopBuyButtonGroup), typeof(Animator), typeof(SpriteRenderer), typeof(Graphic) };
+
+        private static T Fill<T>(T a_component) where T : Component {
+            for (Type type = a_component.GetType(); type != typeof(Component); type = type.BaseType) {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    if (Array.IndexOf(s_uiTypes, f.FieldType) < 0 || f.GetValue(a_component) is UnityEngine.Object o && o != null) { continue; }
+                    if (f.FieldType == typeof(GameObject)) {
+                        f.SetValue(a_component, Child(f.Name, a_component.transform));
+                    } else if (f.FieldType == typeof(UIButtonJuice)) {
+                        f.SetValue(a_component, Button(f.Name, a_component.transform));
+                    } else if (f.FieldType == typeof(ShopBuyButtonGroup)) {
+                        ShopBuyButtonGroup group = Part<ShopBuyButtonGroup>(f.Name, a_component.transform);
+                        Engine.Set(group, "buyButtons", new[] { Button("Buy1", group.transform), Button("BuyMax", group.transform) });
+                        f.SetValue(a_component, group);
+                    } else {
+                        Type add = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType == typeof(Graphic) ? typeof(Image) : f.FieldType;
+                        f.SetValue(a_component, Fill(Child(f.Name, a_component.transform).AddComponent(add)));
+                    }
+                }
+            }
+            return a_component;
+        }
+
+        private static UIButtonJuice Button(string a_name, Transform a_parent) {
+            GameObject button = Child(a_name, a_parent);
+            Fill(button.AddComponent<Button>());
+            return button.AddComponent<UIButtonJuice>();
+        }
+
+        // ---- R19 the run shop ----
+
+        [Fact]
+        public void R19_TheRunShopOpensAfterANightAndSellsSeedsAPetAPlotAndRerolls() {
+            ShopScene s = OpenShop();
+            Assert.Equal(1, s.Shop.TimesOpened);
+            Assert.True(GameStateManager.Instance.IsPaused);
+            Assert.Equal(1, Engine.Get<MMF_Player>(s.Shop, "shopOpenedFeedbacks").PlayCount);
+
+            // Day 2: exp seeds at their base price and stock; buy three.
+            Assert.Equal("10", Engine.Get<TMP_Text>(s.Exp, "costDisplay").text);
+            Assert.Equal(10, s.Exp.AvailableQuantity);
+            Seed bought = s.Exp.BoundSeed;
+            s.Exp.OnSelect();
+            s.ExpInfo.TryBuy(3);
+            Assert.Equal(1970, s.Coins);
+            Assert.Equal(7, s.Exp.AvailableQuantity);
+            Assert.Equal("x 7", Engine.Get<TMP_Text>(s.ExpInfo, "quantityDisplay").text);
+            Assert.Equal(3, Engine.Get<System.Collections.Generic.List<InventoryEntry>>(s.Run.Seeds, "m_inventory").Single(e => e.seed == bought).amount);
+
+            // A plot, no pet on day 2, then a reroll that offers other seeds and costs more next time.
+            Assert.Equal(400, s.Plot.Cost);
+            s.Plot.OnSelect();
+            s.PlotInfo.TryBuy();
+            Assert.Equal(1570, s.Coins);
+            Assert.Equal(2, PlotUnlocker.Instance.NumPlotsUnlocked);
+            Assert.True(s.Segment.gameObject.activeSelf);
+            Assert.False(Engine.Get<UIButtonJuice>(s.Pet, "buttonJuice").gameObject.activeSelf);
+            Seed[] shown = s.Run.ExpSeedOptions.Select(o => o.BoundSeed).ToArray();
+            Assert.Equal(50, s.Reroll.Cost);
+            s.Reroll.TryBuy();
+            Assert.Equal(1520, s.Coins);
+            Assert.Equal(75, s.Reroll.Cost);
+            Assert.DoesNotContain(s.Exp.BoundSeed, shown);
+
+            // Day 3: prices and stock of the day, the unbought weapon seeds carried over, and a pet.
+            NextShop(s);
+            Assert.Equal(2, s.Shop.TimesOpened);
+            Assert.Equal("15", Engine.Get<TMP_Text>(s.Exp, "costDisplay").text);
+            Assert.Equal(12, s.Exp.AvailableQuantity);
+            Assert.Equal(450, s.Plot.Cost);
+            Assert.Equal(125, s.Reroll.Cost);
+            Assert.Equal(4, s.Weapon.AvailableQuantity);
+            Assert.Equal(350, s.Pet.Cost);
+            PetType type = s.Pet.PetReward.PetType;
+            s.Pet.OnSelect();
+            s.PetInfo.TryBuy();
+            Assert.Equal(1170, s.Coins);
+            Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(type));
+
+            s.Shop.CloseShop();
+            Assert.False(GameStateManager.Instance.IsPaused);
+            Engine.Step();
+            NoErrors();
+        }
+
 
         [Fact]
         public void R20_AchievementsAreEarnedOnceSavedPayGemsPopUpAndReachSteam() {
