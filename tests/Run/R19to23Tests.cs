@@ -157,25 +157,25 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Scene<GameMenuInputHandler>();
             Engine.Load();
             s.Run.PlayerCurrency.AddCurrency(a_coins);
-            WalkInAfterTheNight(s);
+            WalkInAfterTheNight(s.Run);
             return s;
         }
 
         /// <summary>The player waits away from the farm, fish and ore until the night ends, then walks through the door.</summary>
-        private static void WalkInAfterTheNight(ShopScene a_scene) {
-            Transform player = a_scene.Run.Player.PlayerTransform;
+        private static void WalkInAfterTheNight(RunScene.Handles a_run) {
+            Transform player = a_run.Player.PlayerTransform;
             player.position = new Vector3(10f, 10f, 0f);
-            Assert.True(Engine.StepUntil(() => Engine.Get<PlayerEntryTrigger>(a_scene.Shop, "entryTrigger").gameObject.activeSelf, 3000));
+            Assert.True(Engine.StepUntil(() => Engine.Get<PlayerEntryTrigger>(a_run.Shop, "entryTrigger").gameObject.activeSelf, 3000));
             player.position = Vector3.zero;
             Engine.Step();
-            Assert.True(a_scene.Shop.IsOpen);
+            Assert.True(a_run.Shop.IsOpen);
             // Rewards ignore clicks made within a quarter second of appearing.
             Engine.StepSeconds(0.3f);
         }
 
         private static void NextShop(ShopScene a_scene) {
             a_scene.Shop.CloseShop();
-            WalkInAfterTheNight(a_scene);
+            WalkInAfterTheNight(a_scene.Run);
         }
 
         private static PlayerPet PetPrefab(string a_name, PetType a_type) {
@@ -353,6 +353,60 @@ namespace Elvinor.FrogeSurvivors.Tests {
             tracker.CompleteAchievement(Achievement.HitlessRun);
             Assert.True(tracker.IsComplete(Achievement.UnlockAllAchievements));
             Assert.Equal(4, tracker.TotalUnlocked);
+            NoErrors();
+        }
+
+        // ---- R21 end-of-run analytics ----
+
+        private static RunScene.Handles QuietRun(int a_days = 2) {
+            RunScene.Handles h = RunScene.Build(new RunScene.Options { Days = a_days, DayLengthSeconds = 4f, LastDayEndedDuration = 1f, Enemies = 0, StartExpSeeds = 0, StartWeaponSeeds = 0 });
+            h.Player.PlayerTransform.position = new Vector3(10f, 10f, 0f);
+            Engine.Step();
+            return h;
+        }
+
+        private static System.Collections.Generic.IReadOnlyList<Unity.Services.Analytics.RecordedAnalyticsEvent> Sent =>
+            Unity.Services.Analytics.AnalyticsService.Instance.CustomEvents;
+
+        [Fact]
+        public void R21_TheEndOfARunSendsOneAnalyticsEvent() {
+            RunScene.Handles h = QuietRun();
+            Unity.Services.Core.UnityServices.InitializeAsync();
+            WalkInAfterTheNight(h);
+            h.Shop.CloseShop();
+            h.PlayerCurrency.AddCurrency(123);
+            h.PlayerHealth.TakeDamage(1000f);
+            Engine.Step();
+
+            Assert.True(h.DeathScreen.IsVisible);
+            var sent = Assert.Single(Sent);
+            Assert.Equal("RunEnded", sent.Name);
+            Assert.Equal("Died", sent.Data["RunResult"]);
+            Assert.Equal("Summer I", sent.Data["Map"]);
+            Assert.Equal(2, sent.Data["Day"]);
+            Assert.Equal("Joe", sent.Data["Character"]);
+            Assert.Equal(123, sent.Data["EndRunCurrency"]);
+            Assert.Equal(1, sent.Data["NumShopOpened"]);
+            Assert.StartsWith("TongueLash - Lv: ", (string)sent.Data["Weapon0"]);
+            Assert.Equal("Not Equipt", sent.Data["Weapon4"]);
+            NoErrors();
+        }
+
+        [Fact]
+        public void RunEndsSendNothingBeforeInitializationThenQuitAndWon() {
+            RunScene.Handles h = QuietRun(1);
+            h.PlayerHealth.TakeDamage(1000f);
+            Engine.Step();
+            Assert.True(h.DeathScreen.IsVisible);
+            Assert.Empty(Sent);
+            h.DeathScreen.Continue();
+
+            Unity.Services.Core.UnityServices.InitializeAsync();
+            h.DeathScreen.QuitRun();
+            h.DeathScreen.Continue();
+            Assert.True(Engine.StepUntil(() => h.WinScreen.IsVisible, 3000));
+            Assert.Equal(new[] { "Quit", "Won" }, Sent.Select(e => e.Data["RunResult"]));
+            Assert.All(Sent, e => Assert.Equal("RunEnded", e.Name));
             NoErrors();
         }
 
