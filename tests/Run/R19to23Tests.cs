@@ -356,6 +356,81 @@ namespace Elvinor.FrogeSurvivors.Tests {
             NoErrors();
         }
 
+        [Fact]
+        public void SeedsAskedBeyondTheStockOrTheBudgetBuyAsManyAsPossible() {
+            ShopScene s = OpenShop(35);
+            MMF_Player failed = Engine.Get<MMF_Player>(s.Exp, "buyFailedFeedbacks");
+            s.Exp.OnSelect();
+            s.ExpInfo.TryBuy(5);
+            Assert.Equal(5, s.Coins);
+            Assert.Equal(7, s.Exp.AvailableQuantity);
+            s.ExpInfo.TryBuy(0);
+            s.ExpInfo.TryBuyMax();
+            Assert.Equal(2, failed.PlayCount);
+            Assert.Equal(7, s.Exp.AvailableQuantity);
+
+            s.Run.PlayerCurrency.AddCurrency(1000);
+            s.ExpInfo.TryBuy(50);
+            Assert.Equal(935, s.Coins);
+            Assert.Equal(0, s.Exp.AvailableQuantity);
+            Assert.False(s.Exp.CanBuyAny());
+            s.ExpInfo.TryBuy(1);
+            Assert.Equal(935, s.Coins);
+            Assert.Equal(3, failed.PlayCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void PlotsPetsAndRerollsSellOnlyWhatIsAffordableAndLeft() {
+            ShopScene s = OpenShop(60);
+            s.Plot.OnSelect();
+            s.PlotInfo.TryBuy();
+            Assert.Equal(1, PlotUnlocker.Instance.NumPlotsUnlocked);
+            s.Reroll.TryBuy();
+            s.Reroll.TryBuy();
+            Assert.Equal(10, s.Coins);
+            Assert.Equal(75, s.Reroll.Cost);
+            Assert.Equal(1, Engine.Get<MMF_Player>(s.Reroll, "buyFailedFeedbacks").PlayCount);
+
+            // The last plot sells once and its price goes; a pet sells once on its day.
+            s.Run.PlayerCurrency.AddCurrency(2000);
+            s.PlotInfo.TryBuy();
+            s.PlotInfo.TryBuy();
+            Assert.Equal(1610, s.Coins);
+            Assert.False(Engine.Get<GameObject>(s.Plot, "costRoot").activeSelf);
+            NextShop(s);
+            s.Pet.OnSelect();
+            s.PetInfo.TryBuy();
+            s.PetInfo.TryBuy();
+            Assert.Equal(1260, s.Coins);
+            Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(s.Pet.PetReward.PetType));
+            NoErrors();
+        }
+
+        [Fact]
+        public void BackLeavesTheBuyButtonsToTheRerollPanelAndClosesThemForASeed() {
+            ShopScene s = OpenShop();
+            EventSystem events = EventSystem.current;
+            GameObject seedButton = s.Exp.GetComponent<UIButtonJuice>().gameObject;
+            events.SetSelectedGameObject(seedButton);
+            s.Exp.OnSelect();
+            ShopBuyButtonGroup group = ShopBuyButtonGroup.ActiveGroup;
+            Assert.True(group.IsBuyButtonSelected());
+
+            s.Reroll.OnSelect();
+            Engine.Press("Back");
+            Assert.Same(group, ShopBuyButtonGroup.ActiveGroup);
+            Assert.True(group.transform.GetChild(0).gameObject.activeSelf);
+
+            s.Exp.OnSelect();
+            Engine.Press("Back");
+            Assert.Same(seedButton, events.currentSelectedGameObject);
+            Assert.Null(ShopBuyButtonGroup.ActiveGroup);
+            Assert.False(group.transform.GetChild(0).gameObject.activeSelf);
+            Assert.True(s.Shop.IsOpen);
+            NoErrors();
+        }
+
         // ---- R21 end-of-run analytics ----
 
         private static RunScene.Handles QuietRun(int a_days = 2) {
