@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +7,8 @@ using Elvinor.FrogeSurvivors.Host;
 using MoreMountains.Feedbacks;
 using Steamworks;
 using TMPro;
+using Unity.Services.Analytics;
+using Unity.Services.Core;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -41,28 +44,26 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return (popup, body);
         }
 
-        /// <summary>The player's body (layer and tag the triggers check) with its currency.</summary>
-        private static GameObject Player(int a_coins = 0) {
+        /// <summary>The player's body, with the layer and tag the triggers check.</summary>
+        private static GameObject Player() {
             PlayerComponents components = Scene<PlayerComponents>("PlayerRoot");
             GameObject body = Engine.SceneObject("Player", components.transform);
             body.layer = LayerMask.NameToLayer("Player");
             body.tag = "Player";
             body.AddComponent<CircleCollider2D>();
-            Engine.Set(body.AddComponent<PlayerRunCurrency>(), "currencyDisplay", Scene<TextMeshProUGUI>("Coins"));
             Engine.Set(components, "playerObject", body);
-            if (a_coins > 0) { Engine.Set(body.GetComponent<PlayerRunCurrency>(), "<Amount>k__BackingField", a_coins); }
             return body;
         }
 
         /// <summary>A run of one short day: settings, clock, the (sleeping) movement and full health.</summary>
-        private static TimeKeeper RunClock(float a_dayLength = 2f, int a_days = 1) {
+        private static TimeKeeper RunClock() {
             Scene<GlobalSettingsData>().SettingsData = new SettingsData { gameSpeed = 1f };
             TimeKeeper keeper = Scene<TimeKeeper>();
             Engine.Set(keeper, "timerDisplay", Scene<TextMeshProUGUI>("Timer"));
             Engine.Set(keeper, "dayDisplay", Scene<TextMeshProUGUI>("Day"));
             Engine.Set(keeper, "clockArmPivot", new GameObject("Clock").transform);
-            Engine.Set(keeper, "dayLengthSeconds", a_dayLength);
-            Engine.Set(keeper, "totalNumDays", a_days);
+            Engine.Set(keeper, "dayLengthSeconds", 2f);
+            Engine.Set(keeper, "totalNumDays", 1);
             GameObject asleep = Engine.SceneObject("Asleep");
             asleep.SetActive(false);
             Engine.SceneObject("Movement", asleep.transform).AddComponent<PlayerMovement>();
@@ -153,7 +154,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Set(s.Shop, "playerInfoDisplay", Part<ShopPlayerInfoDisplay>("PlayerInfo", ui));
 
             s.Segment = Scene<PlotSegment>("PlotSegment");
-            Engine.Set(Scene<PlotUnlocker>(), "lockedSegments", new System.Collections.Generic.List<PlotSegment> { s.Segment });
+            Engine.Set(Scene<PlotUnlocker>(), "lockedSegments", new List<PlotSegment> { s.Segment });
             Scene<GameMenuInputHandler>();
             Engine.Load();
             s.Run.PlayerCurrency.AddCurrency(a_coins);
@@ -212,10 +213,10 @@ namespace Elvinor.FrogeSurvivors.Tests {
                     if (f.FieldType == typeof(GameObject)) {
                         f.SetValue(a_component, Child(f.Name, a_component.transform));
                     } else if (f.FieldType == typeof(UIButtonJuice)) {
-                        f.SetValue(a_component, Button(f.Name, a_component.transform));
+                        f.SetValue(a_component, BuyButton(f.Name, a_component.transform));
                     } else if (f.FieldType == typeof(ShopBuyButtonGroup)) {
                         ShopBuyButtonGroup group = Part<ShopBuyButtonGroup>(f.Name, a_component.transform);
-                        Engine.Set(group, "buyButtons", new[] { Button("Buy1", group.transform), Button("BuyMax", group.transform) });
+                        Engine.Set(group, "buyButtons", new[] { BuyButton("Buy1", group.transform), BuyButton("BuyMax", group.transform) });
                         f.SetValue(a_component, group);
                     } else {
                         Type add = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType == typeof(Graphic) ? typeof(Image) : f.FieldType;
@@ -226,7 +227,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return a_component;
         }
 
-        private static UIButtonJuice Button(string a_name, Transform a_parent) {
+        private static UIButtonJuice BuyButton(string a_name, Transform a_parent) {
             GameObject button = Child(a_name, a_parent);
             Fill(button.AddComponent<Button>());
             return button.AddComponent<UIButtonJuice>();
@@ -250,7 +251,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(1970, s.Coins);
             Assert.Equal(7, s.Exp.AvailableQuantity);
             Assert.Equal("x 7", Engine.Get<TMP_Text>(s.ExpInfo, "quantityDisplay").text);
-            Assert.Equal(3, Engine.Get<System.Collections.Generic.List<InventoryEntry>>(s.Run.Seeds, "m_inventory").Single(e => e.seed == bought).amount);
+            Assert.Equal(3, Engine.Get<List<InventoryEntry>>(s.Run.Seeds, "m_inventory").Single(e => e.seed == bought).amount);
 
             // A plot, no pet on day 2, then a reroll that offers other seeds and costs more next time.
             Assert.Equal(400, s.Plot.Cost);
@@ -288,73 +289,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             NoErrors();
         }
 
-
-        [Fact]
-        public void R20_AchievementsAreEarnedOnceSavedPayGemsPopUpAndReachSteam() {
-            (MMF_Player popup, TMP_Text body) = Popup();
-            AchievementTracker tracker = Tracker(Cheevo(Achievement.PetRosco100, "Pet Rosco 100 times", 5), Cheevo(Achievement.Catch50Fish, "Catch 50 fish"), Cheevo(Achievement.HitlessRun));
-            Engine.Load();
-            Engine.Step();
-
-            tracker.CompleteAchievement(Achievement.PetRosco100);
-            Engine.Step();
-            Assert.True(tracker.IsComplete(Achievement.PetRosco100));
-            Assert.Equal(1, tracker.TotalUnlocked);
-            Assert.Equal(5, PersistentUpgrades.Instance.Currency);
-            Assert.Equal("Pet Rosco 100 times", body.text);
-            Assert.Equal(1, popup.PlayCount);
-            Assert.Equal(0, SteamUserStats.StoreCount);
-
-            // Steam starts: the earlier unlock is pushed, a new one goes straight up.
-            Engine.SetSteamRunning(true);
-            Engine.Step();
-            Assert.True(OnSteam(Achievement.PetRosco100));
-            tracker.CompleteAchievement(Achievement.Catch50Fish);
-            Assert.True(OnSteam(Achievement.Catch50Fish));
-            Assert.Equal("Catch 50 fish", body.text);
-
-            // The save is written once the debounce runs out, before any quit.
-            Engine.StepSeconds(11.5f);
-            Assert.True(File.Exists(Path.Combine(SaveFolder, AchievementTracker.SAVE_FILE_NAME)));
-            Reopen();
-            AchievementTracker loaded = Tracker(Cheevo(Achievement.PetRosco100), Cheevo(Achievement.Catch50Fish), Cheevo(Achievement.HitlessRun));
-            Engine.Load();
-            Assert.Equal(2, loaded.TotalUnlocked);
-            Assert.True(loaded.IsComplete(Achievement.Catch50Fish));
-            Assert.False(loaded.IsComplete(Achievement.HitlessRun));
-            Assert.Equal(5, PersistentUpgrades.Instance.Currency);
-            NoErrors();
-        }
-
-        [Fact]
-        public void AnAchievementCompletedTwicePaysAndShowsOnceAndHiddenOnesDoNotPopUp() {
-            (MMF_Player popup, TMP_Text body) = Popup();
-            AchievementTracker tracker = Tracker(Cheevo(Achievement.Catch50Fish, "Catch 50 fish", 3), Cheevo(Achievement.HitlessRun, "No hits"), Cheevo(Achievement.PetRosco100, "Secret", 2, a_hidden: true));
-            Engine.SetSteamRunning(true);
-            Engine.Load();
-            Engine.Step();
-
-            tracker.CompleteAchievement(Achievement.Catch50Fish);
-            tracker.CompleteAchievement(Achievement.Catch50Fish);
-            Engine.Step(3);
-            Assert.Equal(1, tracker.TotalUnlocked);
-            Assert.Equal(3, PersistentUpgrades.Instance.Currency);
-            Assert.Equal(1, popup.PlayCount);
-            Assert.Equal(1, SteamUserStats.StoreCount);
-
-            // Hidden: paid and sent to Steam, but no popup, and not needed for "all".
-            tracker.CompleteAchievement(Achievement.PetRosco100);
-            Engine.Step(3);
-            Assert.Equal(5, PersistentUpgrades.Instance.Currency);
-            Assert.Equal(1, popup.PlayCount);
-            Assert.Equal("Catch 50 fish", body.text);
-            Assert.True(OnSteam(Achievement.PetRosco100));
-            Assert.False(tracker.IsComplete(Achievement.UnlockAllAchievements));
-            tracker.CompleteAchievement(Achievement.HitlessRun);
-            Assert.True(tracker.IsComplete(Achievement.UnlockAllAchievements));
-            Assert.Equal(4, tracker.TotalUnlocked);
-            NoErrors();
-        }
 
         [Fact]
         public void SeedsAskedBeyondTheStockOrTheBudgetBuyAsManyAsPossible() {
@@ -431,6 +365,75 @@ namespace Elvinor.FrogeSurvivors.Tests {
             NoErrors();
         }
 
+        // ---- R20 achievements ----
+
+        [Fact]
+        public void R20_AchievementsAreEarnedOnceSavedPayGemsPopUpAndReachSteam() {
+            (MMF_Player popup, TMP_Text body) = Popup();
+            AchievementTracker tracker = Tracker(Cheevo(Achievement.PetRosco100, "Pet Rosco 100 times", 5), Cheevo(Achievement.Catch50Fish, "Catch 50 fish"), Cheevo(Achievement.HitlessRun));
+            Engine.Load();
+            Engine.Step();
+
+            tracker.CompleteAchievement(Achievement.PetRosco100);
+            Engine.Step();
+            Assert.True(tracker.IsComplete(Achievement.PetRosco100));
+            Assert.Equal(1, tracker.TotalUnlocked);
+            Assert.Equal(5, PersistentUpgrades.Instance.Currency);
+            Assert.Equal("Pet Rosco 100 times", body.text);
+            Assert.Equal(1, popup.PlayCount);
+            Assert.Equal(0, SteamUserStats.StoreCount);
+
+            // Steam starts: the earlier unlock is pushed, a new one goes straight up.
+            Engine.SetSteamRunning(true);
+            Engine.Step();
+            Assert.True(OnSteam(Achievement.PetRosco100));
+            tracker.CompleteAchievement(Achievement.Catch50Fish);
+            Assert.True(OnSteam(Achievement.Catch50Fish));
+            Assert.Equal("Catch 50 fish", body.text);
+
+            // The save is written once the debounce runs out, before any quit.
+            Engine.StepSeconds(11.5f);
+            Assert.True(File.Exists(Path.Combine(SaveFolder, AchievementTracker.SAVE_FILE_NAME)));
+            Reopen();
+            AchievementTracker loaded = Tracker(Cheevo(Achievement.PetRosco100), Cheevo(Achievement.Catch50Fish), Cheevo(Achievement.HitlessRun));
+            Engine.Load();
+            Assert.Equal(2, loaded.TotalUnlocked);
+            Assert.True(loaded.IsComplete(Achievement.Catch50Fish));
+            Assert.False(loaded.IsComplete(Achievement.HitlessRun));
+            Assert.Equal(5, PersistentUpgrades.Instance.Currency);
+            NoErrors();
+        }
+
+        [Fact]
+        public void AnAchievementCompletedTwicePaysAndShowsOnceAndHiddenOnesDoNotPopUp() {
+            (MMF_Player popup, TMP_Text body) = Popup();
+            AchievementTracker tracker = Tracker(Cheevo(Achievement.Catch50Fish, "Catch 50 fish", 3), Cheevo(Achievement.HitlessRun, "No hits"), Cheevo(Achievement.PetRosco100, "Secret", 2, a_hidden: true));
+            Engine.SetSteamRunning(true);
+            Engine.Load();
+            Engine.Step();
+
+            tracker.CompleteAchievement(Achievement.Catch50Fish);
+            tracker.CompleteAchievement(Achievement.Catch50Fish);
+            Engine.Step(3);
+            Assert.Equal(1, tracker.TotalUnlocked);
+            Assert.Equal(3, PersistentUpgrades.Instance.Currency);
+            Assert.Equal(1, popup.PlayCount);
+            Assert.Equal(1, SteamUserStats.StoreCount);
+
+            // Hidden: paid and sent to Steam, but no popup, and not needed for "all".
+            tracker.CompleteAchievement(Achievement.PetRosco100);
+            Engine.Step(3);
+            Assert.Equal(5, PersistentUpgrades.Instance.Currency);
+            Assert.Equal(1, popup.PlayCount);
+            Assert.Equal("Catch 50 fish", body.text);
+            Assert.True(OnSteam(Achievement.PetRosco100));
+            Assert.False(tracker.IsComplete(Achievement.UnlockAllAchievements));
+            tracker.CompleteAchievement(Achievement.HitlessRun);
+            Assert.True(tracker.IsComplete(Achievement.UnlockAllAchievements));
+            Assert.Equal(4, tracker.TotalUnlocked);
+            NoErrors();
+        }
+
         // ---- R21 end-of-run analytics ----
 
         private static RunScene.Handles QuietRun(int a_days = 2) {
@@ -440,13 +443,13 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return h;
         }
 
-        private static System.Collections.Generic.IReadOnlyList<Unity.Services.Analytics.RecordedAnalyticsEvent> Sent =>
-            Unity.Services.Analytics.AnalyticsService.Instance.CustomEvents;
+        private static IReadOnlyList<RecordedAnalyticsEvent> Sent =>
+            AnalyticsService.Instance.CustomEvents;
 
         [Fact]
         public void R21_TheEndOfARunSendsOneAnalyticsEvent() {
             RunScene.Handles h = QuietRun();
-            Unity.Services.Core.UnityServices.InitializeAsync();
+            UnityServices.InitializeAsync();
             WalkInAfterTheNight(h);
             h.Shop.CloseShop();
             h.PlayerCurrency.AddCurrency(123);
@@ -476,7 +479,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Empty(Sent);
             h.DeathScreen.Continue();
 
-            Unity.Services.Core.UnityServices.InitializeAsync();
+            UnityServices.InitializeAsync();
             h.DeathScreen.QuitRun();
             h.DeathScreen.Continue();
             Assert.True(Engine.StepUntil(() => h.WinScreen.IsVisible, 3000));
