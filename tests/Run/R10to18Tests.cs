@@ -34,6 +34,32 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         internal static T Text<T>(Component a_owner, string a_field) where T : Object { return Engine.Get<T>(a_owner, a_field); }
 
+        /// <summary>A reward prefab with its fields set, as the reward asset references it.</summary>
+        private static T RewardPrefab<T>(params object[] a_fields) where T : CustomLevelReward {
+            T reward = Engine.Prefab(typeof(T).Name).AddComponent<T>();
+            Engine.Set(reward, "rewardText", typeof(T).Name);
+            for (int i = 0; i < a_fields.Length; i += 2) { Engine.Set(reward, (string)a_fields[i], a_fields[i + 1]); }
+            return reward;
+        }
+
+        /// <summary>A level-up card holding these custom rewards, clicked; the spawned rewards start on the next frame.</summary>
+        private static LevelUpRewardInstance Take(RunScene.Handles h, params CustomLevelReward[] a_rewards) {
+            LevelUpRewardProps props = ScriptableObject.CreateInstance<LevelUpRewardProps>();
+            props.displayTitle = "Custom";
+            props.maxQuantity = 3;
+            props.reward = new LevelUpReward();
+            props.reward.customRewardPrefabs.AddRange(a_rewards);
+            LevelUpRewardInstance instance = new LevelUpRewardInstance(props);
+            Pick(h, instance);
+            return instance;
+        }
+
+        private static void Pick(RunScene.Handles h, LevelUpRewardInstance a_instance) {
+            h.RewardButtons[0].BindReward(a_instance);
+            h.RewardButtons[0].ChooseReward();
+            Engine.Step();
+        }
+
         [Fact]
         public void R10_ExpDropsArePickedUpAndLevelThePlayerUp() {
             RunScene.Handles h = Run();
@@ -89,6 +115,101 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(before + change.statValue, h.Stats.GetStatModifier(change.statToChange), 4);
             Assert.False(h.LevelUpMenu.IsOpened);
             Assert.False(h.GameState.IsPaused);
+            NoErrors();
+        }
+
+        [Fact]
+        public void R12_FarmRewardsReactToPlantingWateringHarvestAndCatches() {
+            RunScene.Handles h = Run();
+            CustomStatOption perPlot = new CustomStatOption { statChangeType = StatChangeType.Add, statToChange = StatType.Damage, statValue = 0.1f };
+            LevelUpRewardInstance expOnPlant = Take(h, RewardPrefab<BoostStatPerPlotOccupiedReward>("statChangePerPlotOccupied", perPlot),
+                RewardPrefab<ExpOnPlantReward>("expPerRewardTier", 10f), RewardPrefab<ExpOnWaterReward>("expPerRewardTier", 10f),
+                RewardPrefab<CropMatureOnFishOrMineReward>(),
+                RewardPrefab<TempStatChangeOnHarvest>("stat", StatType.MoveSpeed, "statAmount", 0.2f, "statDuration", 1f));
+            Assert.Equal(5, h.RewardHolder.transform.childCount);
+            Assert.StartsWith("BoostStatPerPlotOccupiedReward\nExpOnPlantReward\n", Text<TMP_Text>(h.RewardButtons[0], "statChangesDisplay").text);
+            Pick(h, expOnPlant);
+
+            FarmingPlot plot = h.Plots[0];
+            plot.PlantSeed(h.ExpSeeds[0], true);
+            Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.Damage), 4);
+            plot.WaterCrop(true);
+            Engine.StepSeconds(1f);
+            // Picked twice, each exp reward gives two tiers of 10.
+            Assert.Equal(40f, h.PlayerExp.CurrentAmount);
+
+            h.Fishing.FishCaught(h.FishPrefab);
+            Engine.Step();
+            Assert.False(plot.IsOccupied);
+            Assert.Equal(0f, h.Stats.GetStatModifier(StatType.Damage), 4);
+            Assert.Equal(0.2f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
+            Engine.StepSeconds(1.2f);
+            Assert.Equal(0f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
+            // The harvested carrot's 100 exp was picked up too.
+            Assert.Equal(140f, h.PlayerExp.CurrentAmount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void R12_DayNightShieldAndMissingHealthRewards() {
+            RunScene.Handles h = Run(a_dayLength: 2f);
+            Take(h, RewardPrefab<AddShieldReward>(), RewardPrefab<DayOnlyStatChange>("stat", StatType.MoveSpeed, "statAmount", 0.3f),
+                RewardPrefab<NightOnlyStatChange>("stat", StatType.Damage, "statAmount", 0.4f),
+                RewardPrefab<StatChangePerMissingHealth>("stat", StatType.CropYield, "amountPerMissingPercent", 0.01f));
+            SpriteRenderer shield = Text<SpriteRenderer>(h.PlayerHealth, "shieldSprite");
+            Assert.True(shield.enabled);
+            Assert.Equal(0.3f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
+            Assert.Equal(0f, h.Stats.GetStatModifier(StatType.Damage), 4);
+            h.PlayerHealth.TakeDamage(30f);
+            Assert.Equal(100f, h.PlayerHealth.CurrentHealth);
+
+            Assert.True(Engine.StepUntil(() => h.TimeKeeper.IsNightTime, 60));
+            Assert.Equal(0f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
+            Assert.Equal(0.4f, h.Stats.GetStatModifier(StatType.Damage), 4);
+            Assert.False(shield.enabled);
+            Engine.StepSeconds(0.2f);
+            h.PlayerHealth.TakeDamage(40f);
+            float missing = 1f - h.PlayerHealth.CurrentHealth / 100f;
+            Assert.Equal(missing, h.Stats.GetStatModifier(StatType.CropYield), 4);
+            Assert.True(missing > 0.35f);
+
+            Assert.True(Engine.StepUntil(() => h.TimeKeeper.CurrentDay == 2, 60));
+            Assert.True(shield.enabled);
+            Assert.Equal(0.3f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
+            Assert.Equal(0f, h.Stats.GetStatModifier(StatType.Damage), 4);
+            NoErrors();
+        }
+
+        private static void PetPrefabs(RunScene.Handles h) {
+            foreach (PetType type in System.Enum.GetValues(typeof(PetType))) {
+                GameObject pet = Engine.Prefab(type + "Pet");
+                pet.AddComponent<SpriteRenderer>();
+                pet.AddComponent<Animator>();
+                pet.AddComponent<Rigidbody2D>();
+                pet.AddComponent<PetIdleState>();
+                pet.AddComponent<PetWanderState>();
+                pet.AddComponent<PetCollectLootState>();
+                PlayerPet prefab = pet.AddComponent<PlayerPet>();
+                Engine.Set(prefab, "petType", type);
+                Engine.Set(prefab, "petName", type.ToString());
+                Engine.Set(prefab, "animator", pet.GetComponent<Animator>());
+                Engine.Set(prefab, "spriteRenderer", pet.GetComponent<SpriteRenderer>());
+                Singleton<SelectedPetCosmeticsHolder>.Instance.SetSelectedPet(prefab);
+            }
+        }
+
+        [Fact]
+        public void R12_PetRewardsSpawnPets() {
+            RunScene.Handles h = Run();
+            PetPrefabs(h);
+            Take(h, RewardPrefab<GainEachPetReward>(), RewardPrefab<AdditionalPetChanceReward>("chancePerTier", 1f));
+            foreach (PetType type in System.Enum.GetValues(typeof(PetType))) { Assert.Equal(1, h.Pets.GetPetQuantity(type)); }
+
+            // A pet bought in the shop brings a second one with it.
+            h.Pets.SpawnPet(PetType.Waterer);
+            Assert.Equal(3, h.Pets.GetPetQuantity(PetType.Waterer));
+            Assert.Equal(8, h.Pets.GetComponentsInChildren<PlayerPet>().Length);
+            Engine.Step(5);
             NoErrors();
         }
     }
