@@ -212,5 +212,86 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Step(5);
             NoErrors();
         }
+
+        private static CustomStatOption Option(StatChangeType a_type, StatType a_stat, float a_value) {
+            return new CustomStatOption { statChangeType = a_type, statToChange = a_stat, statValue = a_value };
+        }
+
+        [Fact]
+        public void R13_StartingStatsFromCharacterAndUpgradesAndTheStatsDisplay() {
+            PersistentStatUpgrade upgrade = ScriptableObject.CreateInstance<PersistentStatUpgrade>();
+            upgrade.statData = Option(StatChangeType.Add, StatType.Damage, 0.05f);
+            ESHelper.Save((int)StatType.Damage + "add", 2, PersistentUpgrades.SAVE_FILE_NAME);
+            CharacterProps character = ScriptableObject.CreateInstance<CharacterProps>();
+            character.characterStats = new[] {
+                Option(StatChangeType.Effectiveness, StatType.MoveSpeed, 0.5f), Option(StatChangeType.Add, StatType.MoveSpeed, 0.1f),
+                Option(StatChangeType.PerLevel, StatType.Rerolls, 1f),
+            };
+            BaseCharacterProps baseStats = ScriptableObject.CreateInstance<BaseCharacterProps>();
+            baseStats.baseStats = new[] { new StatValuePair(StatType.MaxHealth, 100f) };
+            Scene<GameStateManager>();
+            Engine.Set(Scene<PersistentUpgrades>(), "upgradeProps", new[] { upgrade });
+            Engine.Set(Scene<CharacterSelectionHolder>(), "m_selectedCharacterProps", character);
+            Scene<CustomStatChangeManager>();
+            PlayerStats stats = Engine.Set(Scene<PlayerStats>(), "baseStatData", baseStats);
+            StatsDisplay display = Scene<StatsDisplay>();
+            TMP_Text text = Scene<TextMeshProUGUI>("StatsText", display.transform);
+            Engine.Set(display, "display", text);
+            Engine.Set(display, "rootObject", display.gameObject);
+            display.gameObject.SetActive(false);
+            Engine.Load();
+
+            // Effectiveness is applied after the character's own change, so it only scales later ones.
+            Assert.Equal(0.1f, stats.GetStatModifier(StatType.MoveSpeed), 4);
+            Assert.Equal(0.1f, stats.GetStatModifier(StatType.Damage), 4);
+            display.gameObject.SetActive(true);
+            Assert.Contains("Move Speed<line-height=0>\n<align=right><color=#00B000>+10%</color>", text.text);
+            Assert.Contains("Damage<line-height=0>\n<align=right><color=#00B000>+10%</color>", text.text);
+            Assert.Contains("Max Health<line-height=0>\n<align=right><color=#000000>100</color>", text.text);
+            Assert.Contains("Rerolls<line-height=0>\n<align=right><color=#00B000>3</color>", text.text);
+
+            Option(StatChangeType.Add, StatType.MoveSpeed, 0.1f).ApplyStatChange();
+            display.gameObject.SetActive(false);
+            display.gameObject.SetActive(true);
+            Assert.Contains("Move Speed<line-height=0>\n<align=right><color=#00B000>+25%</color>", text.text);
+            NoErrors();
+        }
+
+        [Fact]
+        public void R13_StatsGrowOnLevelUpHarvestOreFishDayStartAndApple() {
+            RunScene.Handles h = Run(a_dayLength: 8f);
+            Option(StatChangeType.PerLevel, StatType.Damage, 0.1f).ApplyStatChange();
+            Option(StatChangeType.OnCropHarvest, StatType.CropYield, 0.1f).ApplyStatChange();
+            Option(StatChangeType.OnWeaponHarvest, StatType.AttackSize, 0.1f).ApplyStatChange();
+            Option(StatChangeType.OnOreMined, StatType.MiningYield, 0.1f).ApplyStatChange();
+            Option(StatChangeType.OnFishCaught, StatType.FishingYield, 0.1f).ApplyStatChange();
+            Option(StatChangeType.OnDayStart, StatType.MoveSpeed, 0.1f).ApplyStatChange();
+            Option(StatChangeType.OnApplePickup, StatType.AppleHealing, 0.1f).ApplyStatChange();
+            Assert.Equal(0f, h.Stats.GetStatModifier(StatType.CropYield));
+
+            h.Plots[0].PlantSeed(h.ExpSeeds[0], true);
+            h.Plots[1].PlantSeed(h.WeaponSeed, true);
+            h.PlayerHealth.TakeDamage(30f);
+            h.AppleTree.SpawnApple();
+            Assert.True(Engine.StepUntil(() => h.TimeKeeper.CurrentDay == 2, 300));
+            h.Fishing.FishCaught(h.FishPrefab);
+            h.Mining.OreMined(h.OrePrefab);
+
+            // A weapon harvest is a crop harvest too.
+            Assert.Equal(0.2f, h.Stats.GetStatModifier(StatType.CropYield), 4);
+            Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.AttackSize), 4);
+            Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.AppleHealing), 4);
+            Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
+            Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.FishingYield), 4);
+            Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.MiningYield), 4);
+            Assert.Equal(0f, h.Stats.GetStatModifier(StatType.Damage));
+
+            Assert.True(Engine.StepUntil(() => h.Shop.IsOpen, 30));
+            h.Shop.CloseShop();
+            h.PlayerExp.AddExp(150f);
+            Assert.True(Engine.StepUntil(() => h.LevelUpMenu.IsOpened, 60));
+            Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.Damage), 4);
+            NoErrors();
+        }
     }
 }
