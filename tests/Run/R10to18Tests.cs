@@ -293,5 +293,28 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.Damage), 4);
             NoErrors();
         }
+
+        [Fact]
+        public void R14_CoinsAreCollectedAndShown() {
+            RunScene.Handles h = Run(a_enemies: 2);
+            h.Stats.AddModifier(0.5f, StatType.CoinGain);
+            h.Stats.AddModifier(1f, StatType.PickupRange);
+            TMP_Text coins = Text<TMP_Text>(h.PlayerCurrency, "currencyDisplay");
+            Assert.Equal("0", coins.text);
+
+            // Issue 5: a coin in pickup range flies in, pays once and goes back to the pool.
+            h.CurrencyEmitter.EmitLoot(Near(h), 10f);
+            RunCurrencyDrop drop = Object.FindObjectOfType<RunCurrencyDrop>();
+            Assert.True(Engine.StepUntil(() => drop.IsBeingCollected, 12));
+            Assert.True(Engine.StepUntil(() => !drop.gameObject.activeSelf, 30));
+            Assert.Equal(15, h.PlayerCurrency.Amount);
+            Assert.True(((Vector2)drop.transform.position - h.Player.PlayerPosition2D).magnitude < 0.45f);
+
+            // The two beetles of the day walk into the weapon and drop 10 coins each.
+            Assert.True(Engine.StepUntil(() => h.Kills.NumKills == 2 && RunCurrencyDrop.ActiveDrops.Count == 0, 600));
+            Assert.Equal(45, h.PlayerCurrency.Amount);
+            Assert.Equal("45", coins.text);
+            NoErrors();
+        }
     }
 }
