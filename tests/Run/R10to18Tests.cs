@@ -316,5 +316,82 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal("45", coins.text);
             NoErrors();
         }
+
+        [Fact]
+        public void R15_TheBossChestAndTheDailyGems() {
+            GameObject gem = Engine.Prefab("Gem");
+            gem.AddComponent<SpriteRenderer>();
+            gem.AddComponent<PoolableObject>();
+            Engine.Set(Scene<MetaCurrencyEmitter>(), "currencyPrefab", gem.AddComponent<MetaCurrencyDrop>());
+            Scene<DailyMetaCurrencyDropper>();
+            Scene<RunMetaCurrencyTracker>();
+            GameObject chestPrefab = Engine.Prefab("Chest");
+            chestPrefab.AddComponent<PoolableObject>();
+            GameObject canvas = new GameObject("Canvas");
+            canvas.transform.SetParent(chestPrefab.transform);
+            ChestDrop chest = chestPrefab.AddComponent<ChestDrop>();
+            Engine.Set(chest, "canvasRoot", canvas);
+            Engine.Set(chest, "canvasGroup", canvas.AddComponent<CanvasGroup>());
+            Engine.Set(chest, "chestOpenFeedbacks", canvas.AddComponent<MMF_Player>());
+            RunScene.Handles h = Run(a_dayLength: 4f);
+
+            // The boss dies next to the player and leaves its chest.
+            chest = h.Pool.GetObject(chestPrefab.GetComponent<PoolableObject>(), Near(h), true).GetComponent<ChestDrop>();
+            Engine.Step();
+            canvas = Text<GameObject>(chest, "canvasRoot");
+            Assert.True(canvas.activeSelf);
+            Assert.True(h.GameState.IsPaused);
+            Assert.Equal(120, h.PersistentUpgrades.Currency);
+            Assert.Equal(120, Singleton<RunMetaCurrencyTracker>.Instance.RunTotal);
+            Assert.Equal(3, MetaCurrencyDrop.ActiveDrops.Count);
+            Assert.Equal(12, RunCurrencyDrop.ActiveDrops.Count);
+            MMF_Player open = Text<MMF_Player>(chest, "chestOpenFeedbacks");
+            chest.ShakeLock();
+            chest.ShakeLock();
+            Assert.Equal(0, open.PlayCount);
+            chest.ShakeLock();
+            Assert.Equal(1, open.PlayCount);
+            chest.FadeCanvasGroupAndClose();
+            Engine.StepSeconds(1f);
+            Assert.False(chest.gameObject.activeSelf);
+            Assert.False(h.GameState.IsPaused);
+
+            // Twelve coins of 500 / 12 = 41 each are picked up.
+            Assert.True(Engine.StepUntil(() => RunCurrencyDrop.ActiveDrops.Count == 0, 60));
+            Assert.Equal(492, h.PlayerCurrency.Amount);
+
+            // At dawn the daily gems come: 20 on the first.
+            Assert.True(Engine.StepUntil(() => h.TimeKeeper.CurrentDay == 2, 150));
+            Assert.Equal(140, h.PersistentUpgrades.Currency);
+            Assert.Equal(140, Singleton<RunMetaCurrencyTracker>.Instance.RunTotal);
+            PersistentUpgrades.StoreCachedFile();
+            Assert.Equal(140, ESHelper.Load("currency", PersistentUpgrades.SAVE_FILE_NAME, 0));
+            NoErrors();
+        }
+
+        [Fact]
+        public void R16_ApplesGrowOnTreesAndHeal() {
+            RunScene.Handles h = Run();
+            h.Apples.enabled = true;
+            h.Stats.AddModifier(0.5f, StatType.AppleHealing);
+            AppleDrop apple = Text<AppleDrop>(h.AppleTree, "apple");
+            int eaten = 0;
+            float healed = 0f;
+            h.PlayerHealth.onAppleCollected += () => eaten++;
+            h.PlayerHealth.onHealthAdded += a_amount => healed = a_amount;
+
+            // The apple falls into reach but stays on the ground while the player has full health.
+            Assert.True(Engine.StepUntil(() => apple.gameObject.activeSelf, 200));
+            Engine.StepSeconds(2f);
+            Assert.True(apple.gameObject.activeSelf);
+            Assert.Equal(0, eaten);
+
+            h.PlayerHealth.TakeDamage(50f);
+            Assert.True(Engine.StepUntil(() => eaten == 1, 60));
+            Assert.Equal(30f, healed);
+            Assert.False(apple.gameObject.activeSelf);
+            Assert.InRange(h.PlayerHealth.CurrentHealth, 80f, 81f);
+            NoErrors();
+        }
     }
 }
