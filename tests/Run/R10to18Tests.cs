@@ -393,5 +393,92 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.InRange(h.PlayerHealth.CurrentHealth, 80f, 81f);
             NoErrors();
         }
+
+        [Fact]
+        public void R17_WeaponDropsGiveANewWeaponOrWeaponLevels() {
+            NewWeaponPopup popup = Scene<NewWeaponPopup>();
+            GameObject root = Engine.SceneObject("Root", popup.transform);
+            Engine.Set(popup, "rootObject", root);
+            TMP_Text name = Scene<TextMeshProUGUI>("Name", root.transform);
+            Engine.Set(popup, "weaponNameDisplay", name);
+            Image image = Scene<Image>("Image", root.transform);
+            Engine.Set(popup, "weaponImageDisplay", image);
+            GameObject katana = Engine.Prefab("Katana");
+            GameObject hitbox = new GameObject("Hitbox");
+            hitbox.transform.SetParent(katana.transform);
+            hitbox.AddComponent<SpriteRenderer>();
+            hitbox.AddComponent<CircleCollider2D>().radius = 1f;
+            hitbox.AddComponent<PlayerAttackHitbox>();
+            PlayerWeapon katanaPrefab = katana.AddComponent<PlayerWeapon>();
+            Engine.Set(katanaPrefab, "weaponType", WeaponType.Katana);
+            Engine.Set(katanaPrefab, "weaponSprite", new Sprite());
+            Seed seed = ScriptableObject.CreateInstance<Seed>();
+            seed.seedType = SeedType.Weapon;
+            seed.growthTime = 1f;
+            seed.weaponPrefab = katanaPrefab;
+            RunScene.Handles h = Run();
+
+            // The start weapon comes without a popup.
+            Assert.False(root.activeSelf);
+            Assert.False(h.GameState.IsPaused);
+            h.Plots[0].PlantSeed(seed, true);
+            Assert.True(Engine.StepUntil(() => root.activeSelf, 90));
+            Assert.Equal(2, h.Weapons.NumWeapons);
+            Assert.Equal("Katana", name.text);
+            Assert.Same(katanaPrefab.WeaponSprite, image.sprite);
+            float time = h.TimeKeeper.TotalTimeElapsed;
+            Engine.Step(10);
+            Assert.True(h.GameState.IsPaused);
+            Assert.Equal(time, h.TimeKeeper.TotalTimeElapsed);
+            popup.ClosePopup();
+            Assert.False(h.GameState.IsPaused);
+
+            // Two drops of the owned start weapon raise it to level 1 and offer two options.
+            PlayerWeapon lash = h.Weapons.GetWeapon(WeaponType.TongueLash);
+            WeaponLevelUpPopup levelUp = h.WeaponLevelUpPopup;
+            GameObject levelRoot = Text<GameObject>(levelUp, "rootObject");
+            h.WeaponDropEmitter.EmitLoot(h.StartWeaponPrefab, Near(h));
+            h.WeaponDropEmitter.EmitLoot(h.StartWeaponPrefab, Near(h));
+            Assert.True(Engine.StepUntil(() => levelRoot.activeSelf, 60));
+            Assert.Equal(2, h.Weapons.NumWeapons);
+            Assert.Equal("LV 1", Text<TMP_Text>(levelUp, "weaponLevelDisplay").text);
+            Assert.Equal("Tongue Lash", Text<TMP_Text>(levelUp, "weaponNameDisplay").text);
+            Assert.Equal("<color=#00B000>+20%</color> Attack Frequency\n", Text<TMP_Text>(levelUp, "option2Display").text);
+            Assert.True(h.GameState.IsPaused);
+            levelUp.SelectOptionTwo();
+            levelUp.FadeCanvasGroupAndClose();
+            Engine.StepSeconds(1f);
+            Assert.False(levelRoot.activeSelf);
+            Assert.False(h.GameState.IsPaused);
+            Assert.Equal(0.2f, lash.CurrentFrequencyMod, 4);
+            Assert.Equal(0f, lash.CurrentDamageMod, 4);
+            NoErrors();
+        }
+
+        [Fact]
+        public void R18_OnTheLastDayThePlayerTurnsHugeAndCrushesWhatItTouches() {
+            RunScene.Handles h = Run(a_days: 1, a_dayLength: 2f);
+            PlayerWumbo wumbo = h.Player.Wumbo;
+            Assert.True(Engine.StepUntil(() => h.TimeKeeper.IsPastLastDay, 90));
+            Engine.Step();
+            Assert.True(wumbo.IsWumbo);
+            Assert.Equal(1, Text<MMF_Player>(wumbo, "wumboStartFeedbacks").PlayCount);
+            Assert.Equal(4f, h.Player.FlatPickupRadiusIncrease);
+            Assert.True(h.Player.IsWithinPickupRange(h.Player.PlayerPosition2D + new Vector2(5.5f, 0f)));
+            h.Weapons.AddWeapon(h.StartWeaponPrefab.gameObject);
+            Assert.Equal(1, h.Weapons.NumWeapons);
+
+            GameObject beetle = new GameObject("Beetle");
+            beetle.transform.position = new Vector3(6f, 0f, 0f);
+            beetle.AddComponent<CircleCollider2D>().isTrigger = true;
+            Health health = Engine.Set(beetle.AddComponent<Health>(), "maxHealth", 500f);
+            Engine.Step();
+            Assert.True(health.IsAlive);
+            beetle.transform.position = h.Player.PlayerPosition3D;
+            Engine.Step();
+            Assert.False(health.IsAlive);
+            Assert.Contains(Object.FindObjectsOfType<DamageNumber>(), d => d.GetComponent<TMP_Text>().text == "999999");
+            NoErrors();
+        }
     }
 }
