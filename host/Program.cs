@@ -106,6 +106,10 @@ namespace Elvinor.FrogeSurvivors.Host {
             } else if (!popup.activeSelf) {
                 s_weaponPopupAnswered = false;
             }
+            if (Engine.Get<GameObject>(h.NewWeaponPopup, "rootObject").activeSelf) {
+                Print($"New weapon: {Engine.Get<TMP_Text>(h.NewWeaponPopup, "weaponNameDisplay").text}");
+                h.NewWeaponPopup.ClosePopup();
+            }
             if (h.Shop.IsOpen) {
                 Print($"Shop opened (times: {h.Shop.TimesOpened})");
                 foreach (SeedBuyOption option in h.ExpSeedOptions) {
@@ -136,7 +140,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             Console.WriteLine($"Level {h.PlayerExp.CurrentLevel}, health {h.PlayerHealth.CurrentHealth:0}/{h.PlayerHealth.MaxHealth:0}, coins {h.PlayerCurrency.Amount}");
             Console.WriteLine($"Kills {h.Kills.NumKills}, harvests {h.Farm.NumCropsHarvested}, fish {h.Fishing.NumFishCaught}, ore {h.Mining.NumOresMined}");
             Console.WriteLine($"Weapons {string.Join(", ", h.Weapons.ActiveWeapons.Select(w => $"{w.WeaponType} LV {w.CurrentLevel}"))}");
-            Console.WriteLine($"Achievements this run {h.RunAchievements.RunAchievements.Count}, gems {h.PersistentUpgrades.Currency}, shop opened {h.Shop.TimesOpened} times");
+            Console.WriteLine($"Achievements this run {h.RunAchievements.RunAchievements.Count}, gems {h.PersistentUpgrades.Currency} ({h.RunGems.RunTotal} this run), shop opened {h.Shop.TimesOpened} times");
             Console.WriteLine($"Errors {Engine.Errors.Count}");
         }
     }

@@ -54,6 +54,8 @@ namespace Elvinor.FrogeSurvivors.Host {
             public ExpEmitter ExpEmitter;
             public RunCurrencyEmitter CurrencyEmitter;
             public WeaponDropEmitter WeaponDropEmitter;
+            public MetaCurrencyEmitter GemEmitter;
+            public RunMetaCurrencyTracker RunGems;
             public DamageNumberSpawner DamageNumbers;
             public FarmingPlotManager Farm;
             public FarmingPlot[] Plots;
@@ -70,6 +72,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             public LevelUpMenu LevelUpMenu;
             public LevelUpRewardButton[] RewardButtons;
             public WeaponLevelUpPopup WeaponLevelUpPopup;
+            public NewWeaponPopup NewWeaponPopup;
             public OwnedWeaponsUI OwnedWeapons;
             public RunShop Shop;
             public SeedBuyOption[] ExpSeedOptions;
@@ -209,6 +212,10 @@ namespace Elvinor.FrogeSurvivors.Host {
             GameObject popupRoot = Node("PopupRoot", h.WeaponLevelUpPopup.gameObject);
             popupRoot.SetActive(false);
             Set(h.WeaponLevelUpPopup, "rootObject", popupRoot);
+            h.NewWeaponPopup = Node("NewWeaponPopup", hud).AddComponent<NewWeaponPopup>();
+            GameObject newWeaponRoot = Node("PopupRoot", h.NewWeaponPopup.gameObject);
+            newWeaponRoot.SetActive(false);
+            Set(h.NewWeaponPopup, "rootObject", newWeaponRoot);
             h.DeathScreen = Set(Node("DeathScreen", hud).AddComponent<DeathScreen>(), "cheevosDisplay", PostGameDisplay(hud));
             h.WinScreen = Set(Node("WinScreen", hud).AddComponent<WinScreen>(), "cheevosDisplay", PostGameDisplay(hud));
             Scene<SceneTransitionPlayer>("SceneTransition");
@@ -223,6 +230,9 @@ namespace Elvinor.FrogeSurvivors.Host {
             h.ExpEmitter = Set(Scene<ExpEmitter>("ExpEmitter"), "expPrefab", ExpDropPrefab());
             h.CurrencyEmitter = Set(Scene<RunCurrencyEmitter>("RunCurrencyEmitter"), "currencyPrefab", CoinPrefab());
             h.WeaponDropEmitter = Set(Scene<WeaponDropEmitter>("WeaponDropEmitter"), "weaponDropPrefab", WeaponDropPrefab());
+            h.GemEmitter = Set(Scene<MetaCurrencyEmitter>("MetaCurrencyEmitter"), "currencyPrefab", GemPrefab());
+            h.RunGems = Scene<RunMetaCurrencyTracker>("RunMetaCurrencyTracker");
+            Scene<DailyMetaCurrencyDropper>("DailyMetaCurrencyDropper");
             h.DamageNumbers = Set(Scene<DamageNumberSpawner>("DamageNumberSpawner"), "damageNumberPrefab", DamageNumberPrefab());
             h.Pets = Scene<PlayerPetManager>("PlayerPetManager");
 
@@ -362,6 +372,13 @@ namespace Elvinor.FrogeSurvivors.Host {
                 new SpriteValueThresholdTiers { tierSprite = new Sprite(), tierThreshold = 1 },
                 new SpriteValueThresholdTiers { tierSprite = new Sprite(), tierThreshold = 50 },
             });
+        }
+
+        private static MetaCurrencyDrop GemPrefab() {
+            GameObject root = Prefab("Gem");
+            root.AddComponent<SpriteRenderer>();
+            root.AddComponent<PoolableObject>();
+            return root.AddComponent<MetaCurrencyDrop>();
         }
 
         private static WeaponDrop WeaponDropPrefab() {

@@ -102,9 +102,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void LootIsSplitIntoDropsOfTheLargestTierAndCoinsMergeAtTheCap() {
-            GameObject gem = Engine.Prefab("Gem");
-            gem.AddComponent<PoolableObject>();
-            Engine.Set(Scene<MetaCurrencyEmitter>(), "currencyPrefab", gem.AddComponent<MetaCurrencyDrop>());
             RunScene.Handles h = Run();
             Vector2 far = new Vector2(15f, 0f);
             h.ExpEmitter.EmitLoot(far, 120f);

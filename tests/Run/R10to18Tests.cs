@@ -319,12 +319,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void R15_TheBossChestAndTheDailyGems() {
-            GameObject gem = Engine.Prefab("Gem");
-            gem.AddComponent<SpriteRenderer>();
-            gem.AddComponent<PoolableObject>();
-            Engine.Set(Scene<MetaCurrencyEmitter>(), "currencyPrefab", gem.AddComponent<MetaCurrencyDrop>());
-            Scene<DailyMetaCurrencyDropper>();
-            Scene<RunMetaCurrencyTracker>();
             GameObject chestPrefab = Engine.Prefab("Chest");
             chestPrefab.AddComponent<PoolableObject>();
             GameObject canvas = new GameObject("Canvas");
@@ -396,13 +390,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void R17_WeaponDropsGiveANewWeaponOrWeaponLevels() {
-            NewWeaponPopup popup = Scene<NewWeaponPopup>();
-            GameObject root = Engine.SceneObject("Root", popup.transform);
-            Engine.Set(popup, "rootObject", root);
-            TMP_Text name = Scene<TextMeshProUGUI>("Name", root.transform);
-            Engine.Set(popup, "weaponNameDisplay", name);
-            Image image = Scene<Image>("Image", root.transform);
-            Engine.Set(popup, "weaponImageDisplay", image);
             GameObject katana = Engine.Prefab("Katana");
             GameObject hitbox = new GameObject("Hitbox");
             hitbox.transform.SetParent(katana.transform);
@@ -417,6 +404,10 @@ namespace Elvinor.FrogeSurvivors.Tests {
             seed.growthTime = 1f;
             seed.weaponPrefab = katanaPrefab;
             RunScene.Handles h = Run();
+            NewWeaponPopup popup = h.NewWeaponPopup;
+            GameObject root = Text<GameObject>(popup, "rootObject");
+            TMP_Text name = Text<TMP_Text>(popup, "weaponNameDisplay");
+            Image image = Text<Image>(popup, "weaponImageDisplay");
 
             // The start weapon comes without a popup.
             Assert.False(root.activeSelf);
