@@ -57,24 +57,12 @@ public static class ES3 {
         return node == null ? default : node.Deserialize<T>(s_options);
     }
 
-    public static bool KeyExists(string key, ES3Settings settings) {
-        string fullPath = FullPath(settings.path);
-        JsonObject file = settings.location == Location.Cache ? Cached(fullPath) : ReadFromDisk(fullPath);
-        return file.ContainsKey(key);
-    }
-
     /// <summary>Writes the cached copy of the file to disk; does nothing if it is not cached.</summary>
     public static void StoreCachedFile(string filePath) {
         string fullPath = FullPath(filePath);
         if (s_cache.TryGetValue(fullPath, out JsonObject file)) {
             WriteToDisk(fullPath, file);
         }
-    }
-
-    /// <summary>Loads the file from disk into the cache, replacing any cached copy.</summary>
-    public static void CacheFile(string filePath) {
-        string fullPath = FullPath(filePath);
-        s_cache[fullPath] = ReadFromDisk(fullPath);
     }
 
     public static bool FileExists(string filePath) {

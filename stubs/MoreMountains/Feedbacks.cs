@@ -1,5 +1,5 @@
 // Stand-in for Feel (MoreMountains.Feedbacks): MMFeedbacks and MMF_Player record how often they
-// were initialised, played, played in reverse and stopped. Nothing is left playing, so IsPlaying
+// were played, played in reverse and stopped. Nothing is left playing, so IsPlaying
 // is always false.
 using UnityEngine;
 
@@ -21,11 +21,7 @@ namespace MoreMountains.Feedbacks {
         /// <summary>Stand-in record: number of StopFeedbacks calls.</summary>
         public int StopCount { get; private set; }
 
-        /// <summary>Stand-in record: Initialization was called.</summary>
-        public bool Initialized { get; private set; }
-
         public virtual void Initialization() {
-            Initialized = true;
         }
 
         public virtual void PlayFeedbacks() {

@@ -13,16 +13,12 @@ namespace TMPro {
         public class OptionData {
             [SerializeField] private string m_text;
 
-            public OptionData() {
-            }
-
             public OptionData(string a_text) {
                 m_text = a_text;
             }
 
             public string text {
                 get { return m_text; }
-                set { m_text = value; }
             }
         }
 
@@ -36,12 +32,6 @@ namespace TMPro {
 
         public List<OptionData> options {
             get { return m_options; }
-            set { m_options = value; }
-        }
-
-        public DropdownEvent onValueChanged {
-            get { return m_onValueChanged; }
-            set { m_onValueChanged = value; }
         }
 
         public int value {

@@ -57,13 +57,9 @@ namespace UnityEngine.EventSystems {
     }
 
     public class BaseEventData {
-        public BaseEventData(EventSystem a_eventSystem) {
-        }
     }
 
     public class PointerEventData : BaseEventData {
-        public PointerEventData(EventSystem a_eventSystem) : base(a_eventSystem) {
-        }
     }
 
     /// <summary>Receives pointer events; the game overrides OnPointerEnter.</summary>

@@ -9,16 +9,12 @@ namespace UnityEngine.Events {
 
     [Serializable]
     public abstract class UnityEventBase {
-        public void RemoveAllListeners() { ClearListeners(); }
-        protected abstract void ClearListeners();
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase {
         [NonSerialized] private List<UnityAction> m_listeners = new List<UnityAction>();
         public void AddListener(UnityAction a_call) { m_listeners.Add(a_call); }
-        public void RemoveListener(UnityAction a_call) { m_listeners.Remove(a_call); }
-        protected override void ClearListeners() { m_listeners.Clear(); }
         public void Invoke() { foreach (UnityAction call in m_listeners.ToArray()) { call(); } }
     }
 
@@ -26,8 +22,6 @@ namespace UnityEngine.Events {
     public class UnityEvent<T0> : UnityEventBase {
         [NonSerialized] private List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a_call) { m_listeners.Add(a_call); }
-        public void RemoveListener(UnityAction<T0> a_call) { m_listeners.Remove(a_call); }
-        protected override void ClearListeners() { m_listeners.Clear(); }
         public void Invoke(T0 a_arg0) { foreach (UnityAction<T0> call in m_listeners.ToArray()) { call(a_arg0); } }
     }
 }

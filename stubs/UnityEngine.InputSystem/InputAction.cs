@@ -43,14 +43,6 @@ namespace UnityEngine.InputSystem {
             s_actions.Add(new WeakReference<InputAction>(this));
         }
 
-        public string name {
-            get { return m_name; }
-        }
-
-        public bool enabled {
-            get { return m_enabled; }
-        }
-
         public void Enable() {
             m_enabled = true;
         }

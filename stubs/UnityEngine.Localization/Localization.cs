@@ -27,10 +27,6 @@ namespace UnityEngine.Localization.Settings {
 
     /// <summary>A finished operation: yielding it in a coroutine resumes at once.</summary>
     public sealed class LocalizationInitializationOperation : IEnumerator {
-        public bool IsDone {
-            get { return true; }
-        }
-
         public object Current {
             get { return null; }
         }

@@ -34,7 +34,6 @@ namespace UnityEngine.UI {
 
         /// <summary>Clamped to 0..1 like Unity's.</summary>
         public float fillAmount {
-            get { return m_fillAmount; }
             set { m_fillAmount = Mathf.Clamp01(value); }
         }
 

@@ -8,7 +8,6 @@ namespace UnityEngine.UI {
 
         public Vector2 normalizedPosition {
             get { return m_normalizedPosition; }
-            set { m_normalizedPosition = value; }
         }
 
         public float verticalNormalizedPosition {

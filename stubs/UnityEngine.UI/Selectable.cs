@@ -1,6 +1,6 @@
 // Stand-in for Unity UI (UnityEngine.UI) controls: Selectable, ColorBlock, Button, Toggle, Slider.
 // They hold the values the game sets and reads; setting Toggle.isOn or Slider.value raises
-// onValueChanged when the value changes, as Unity does. Clicks are delivered by invoking onClick.
+// onValueChanged when the value changes, as Unity does.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -32,7 +32,6 @@ namespace UnityEngine.UI {
 
         public ColorBlock colors {
             get { return m_colors; }
-            set { m_colors = value; }
         }
 
         /// <summary>
@@ -55,16 +54,6 @@ namespace UnityEngine.UI {
     }
 
     public class Button : Selectable {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent {
-        }
-
-        [SerializeField] private ButtonClickedEvent m_onClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick {
-            get { return m_onClick; }
-            set { m_onClick = value; }
-        }
     }
 
     public class Toggle : Selectable {
@@ -97,11 +86,6 @@ namespace UnityEngine.UI {
 
         [SerializeField] private float m_value;
         [SerializeField] private SliderEvent m_onValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged {
-            get { return m_onValueChanged; }
-            set { m_onValueChanged = value; }
-        }
 
         public float value {
             get { return m_value; }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's coroutines and yield instructions: a coroutine steps once a frame
-// after Update and waits on null, WaitForSeconds (scaled), WaitForSecondsRealtime, WaitUntil, WaitWhile,
+// after Update and waits on null, WaitForSeconds (scaled), WaitForSecondsRealtime, WaitUntil,
 // another coroutine or a nested enumerator.
 using System;
 using System.Collections;
@@ -12,9 +12,6 @@ namespace UnityEngine {
         internal readonly float m_seconds;
         public WaitForSeconds(float a_seconds) { m_seconds = a_seconds; }
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator {
         public abstract bool keepWaiting { get; }
@@ -43,15 +40,8 @@ namespace UnityEngine {
         public override bool keepWaiting => !m_predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction {
-        private readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> a_predicate) { m_predicate = a_predicate; }
-        public override bool keepWaiting => m_predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction {
         internal readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_root;
         private readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         private object m_waitingOn;
         private float m_waitUntil;
@@ -59,7 +49,6 @@ namespace UnityEngine {
 
         internal Coroutine(MonoBehaviour a_owner, IEnumerator a_routine) {
             m_owner = a_owner;
-            m_root = a_routine;
             m_stack.Push(a_routine);
         }
 

@@ -10,28 +10,16 @@ namespace UnityEngine {
         public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
         public static Vector2 down => new Vector2(0f, -1f);
-        public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 right => new Vector2(1f, 0f);
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public float sqrMagnitude => x * x + y * y;
         public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? new Vector2(x / m, y / m) : zero; } }
-        public void Normalize() { this = normalized; }
         public static float Distance(Vector2 a_a, Vector2 a_b) { return (a_a - a_b).magnitude; }
-        public static float Dot(Vector2 a_a, Vector2 a_b) { return a_a.x * a_b.x + a_a.y * a_b.y; }
-        public static Vector2 Lerp(Vector2 a_a, Vector2 a_b, float a_t) { a_t = Mathf.Clamp01(a_t); return a_a + (a_b - a_a) * a_t; }
-        public static Vector2 MoveTowards(Vector2 a_current, Vector2 a_target, float a_maxDelta) {
-            Vector2 d = a_target - a_current; float m = d.magnitude;
-            return m <= a_maxDelta || m == 0f ? a_target : a_current + d / m * a_maxDelta;
-        }
-        public static float Angle(Vector2 a_from, Vector2 a_to) { return Vector3.Angle(a_from, a_to); }
-        public static float SignedAngle(Vector2 a_from, Vector2 a_to) { return Vector3.SignedAngle(a_from, a_to, Vector3.forward); }
         public static Vector2 operator +(Vector2 a_a, Vector2 a_b) { return new Vector2(a_a.x + a_b.x, a_a.y + a_b.y); }
         public static Vector2 operator -(Vector2 a_a, Vector2 a_b) { return new Vector2(a_a.x - a_b.x, a_a.y - a_b.y); }
         public static Vector2 operator -(Vector2 a_a) { return new Vector2(-a_a.x, -a_a.y); }
         public static Vector2 operator *(Vector2 a_a, float a_d) { return new Vector2(a_a.x * a_d, a_a.y * a_d); }
         public static Vector2 operator *(float a_d, Vector2 a_a) { return new Vector2(a_a.x * a_d, a_a.y * a_d); }
-        public static Vector2 operator *(Vector2 a_a, Vector2 a_b) { return new Vector2(a_a.x * a_b.x, a_a.y * a_b.y); }
-        public static Vector2 operator /(Vector2 a_a, float a_d) { return new Vector2(a_a.x / a_d, a_a.y / a_d); }
         public static bool operator ==(Vector2 a_a, Vector2 a_b) { return (a_a - a_b).sqrMagnitude < 1e-10f; }
         public static bool operator !=(Vector2 a_a, Vector2 a_b) { return !(a_a == a_b); }
         public static implicit operator Vector3(Vector2 a_v) { return new Vector3(a_v.x, a_v.y, 0f); }
@@ -45,30 +33,20 @@ namespace UnityEngine {
     public struct Vector3 : IEquatable<Vector3> {
         public float x, y, z;
         public Vector3(float a_x, float a_y, float a_z) { x = a_x; y = a_y; z = a_z; }
-        public Vector3(float a_x, float a_y) { x = a_x; y = a_y; z = 0f; }
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 down => new Vector3(0f, -1f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         public float sqrMagnitude => x * x + y * y + z * z;
         public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-        public void Normalize() { this = normalized; }
-        public static float Distance(Vector3 a_a, Vector3 a_b) { return (a_a - a_b).magnitude; }
         public static float Dot(Vector3 a_a, Vector3 a_b) { return a_a.x * a_b.x + a_a.y * a_b.y + a_a.z * a_b.z; }
         public static Vector3 Cross(Vector3 a_a, Vector3 a_b) {
             return new Vector3(a_a.y * a_b.z - a_a.z * a_b.y, a_a.z * a_b.x - a_a.x * a_b.z, a_a.x * a_b.y - a_a.y * a_b.x);
         }
         public static Vector3 Lerp(Vector3 a_a, Vector3 a_b, float a_t) { a_t = Mathf.Clamp01(a_t); return a_a + (a_b - a_a) * a_t; }
-        public static Vector3 MoveTowards(Vector3 a_current, Vector3 a_target, float a_maxDelta) {
-            Vector3 d = a_target - a_current; float m = d.magnitude;
-            return m <= a_maxDelta || m == 0f ? a_target : a_current + d / m * a_maxDelta;
-        }
-        public static Vector3 Scale(Vector3 a_a, Vector3 a_b) { return new Vector3(a_a.x * a_b.x, a_a.y * a_b.y, a_a.z * a_b.z); }
         public static float Angle(Vector3 a_from, Vector3 a_to) {
             float d = (float)Math.Sqrt(a_from.sqrMagnitude * a_to.sqrMagnitude);
             if (d < 1e-15f) { return 0f; }
@@ -117,7 +95,6 @@ namespace UnityEngine {
                 float ez = (float)Math.Atan2(m10, m11);
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
-            set { this = Euler(value); }
         }
         private static float Wrap(float a_degrees) {
             a_degrees %= 360f;
@@ -131,7 +108,6 @@ namespace UnityEngine {
             if (axis.sqrMagnitude < 1e-12f) { axis = Math.Abs(a_from.x) < 0.9f ? Vector3.Cross(a_from, Vector3.right) : Vector3.Cross(a_from, Vector3.up); }
             return AngleAxis(angle, axis);
         }
-        public static Quaternion LookRotation(Vector3 a_forward) { return LookRotation(a_forward, Vector3.up); }
         public static Quaternion LookRotation(Vector3 a_forward, Vector3 a_up) {
             if (a_forward.sqrMagnitude < 1e-12f) { return identity; }
             Quaternion toForward = FromToRotation(Vector3.forward, a_forward);
@@ -144,21 +120,6 @@ namespace UnityEngine {
         public static float Angle(Quaternion a_a, Quaternion a_b) {
             float dot = Math.Min(Math.Abs(a_a.x * a_b.x + a_a.y * a_b.y + a_a.z * a_b.z + a_a.w * a_b.w), 1f);
             return dot > 0.999999f ? 0f : (float)(Math.Acos(dot) * 2.0 * Mathf.Rad2Deg);
-        }
-        public static Quaternion Lerp(Quaternion a_a, Quaternion a_b, float a_t) { return Slerp(a_a, a_b, a_t); }
-        public static Quaternion Slerp(Quaternion a_a, Quaternion a_b, float a_t) {
-            a_t = Mathf.Clamp01(a_t);
-            float dot = a_a.x * a_b.x + a_a.y * a_b.y + a_a.z * a_b.z + a_a.w * a_b.w;
-            if (dot < 0f) { a_b = new Quaternion(-a_b.x, -a_b.y, -a_b.z, -a_b.w); dot = -dot; }
-            float wa = 1f - a_t, wb = a_t;
-            if (dot < 0.9995f) {
-                double theta = Math.Acos(dot), s = Math.Sin(theta);
-                wa = (float)(Math.Sin((1 - a_t) * theta) / s);
-                wb = (float)(Math.Sin(a_t * theta) / s);
-            }
-            Quaternion q = new Quaternion(wa * a_a.x + wb * a_b.x, wa * a_a.y + wb * a_b.y, wa * a_a.z + wb * a_b.z, wa * a_a.w + wb * a_b.w);
-            float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-            return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
         public static Quaternion operator *(Quaternion a_a, Quaternion a_b) {
             return new Quaternion(
@@ -182,36 +143,23 @@ namespace UnityEngine {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float Epsilon = float.Epsilon;
         public static float Abs(float a_v) { return Math.Abs(a_v); }
-        public static int Abs(int a_v) { return Math.Abs(a_v); }
         public static float Sign(float a_v) { return a_v >= 0f ? 1f : -1f; }
         public static float Min(float a_a, float a_b) { return a_a < a_b ? a_a : a_b; }
-        public static float Min(params float[] a_values) { float m = a_values[0]; foreach (float v in a_values) { m = Math.Min(m, v); } return m; }
         public static int Min(int a_a, int a_b) { return a_a < a_b ? a_a : a_b; }
         public static float Max(float a_a, float a_b) { return a_a > a_b ? a_a : a_b; }
-        public static float Max(params float[] a_values) { float m = a_values[0]; foreach (float v in a_values) { m = Math.Max(m, v); } return m; }
         public static int Max(int a_a, int a_b) { return a_a > a_b ? a_a : a_b; }
         public static float Clamp(float a_v, float a_min, float a_max) { return a_v < a_min ? a_min : a_v > a_max ? a_max : a_v; }
-        public static int Clamp(int a_v, int a_min, int a_max) { return a_v < a_min ? a_min : a_v > a_max ? a_max : a_v; }
         public static float Clamp01(float a_v) { return Clamp(a_v, 0f, 1f); }
         public static float Lerp(float a_a, float a_b, float a_t) { return a_a + (a_b - a_a) * Clamp01(a_t); }
-        public static float InverseLerp(float a_a, float a_b, float a_v) { return a_a != a_b ? Clamp01((a_v - a_a) / (a_b - a_a)) : 0f; }
-        public static float MoveTowards(float a_current, float a_target, float a_maxDelta) {
-            return Math.Abs(a_target - a_current) <= a_maxDelta ? a_target : a_current + Sign(a_target - a_current) * a_maxDelta;
-        }
         public static float SmoothStep(float a_from, float a_to, float a_t) {
             a_t = Clamp01(a_t);
             a_t = -2f * a_t * a_t * a_t + 3f * a_t * a_t;
             return a_to * a_t + a_from * (1f - a_t);
         }
         public static float Pow(float a_f, float a_p) { return (float)Math.Pow(a_f, a_p); }
-        public static float Sqrt(float a_f) { return (float)Math.Sqrt(a_f); }
         public static float Sin(float a_f) { return (float)Math.Sin(a_f); }
-        public static float Cos(float a_f) { return (float)Math.Cos(a_f); }
         public static float Tan(float a_f) { return (float)Math.Tan(a_f); }
-        public static float Atan(float a_f) { return (float)Math.Atan(a_f); }
         public static float Atan2(float a_y, float a_x) { return (float)Math.Atan2(a_y, a_x); }
         /// <summary>Rounds halves to even, as Unity does.</summary>
         public static float Round(float a_f) { return (float)Math.Round(a_f); }
@@ -219,9 +167,6 @@ namespace UnityEngine {
         public static int FloorToInt(float a_f) { return (int)Math.Floor(a_f); }
         public static int CeilToInt(float a_f) { return (int)Math.Ceiling(a_f); }
         public static float Floor(float a_f) { return (float)Math.Floor(a_f); }
-        public static float Ceil(float a_f) { return (float)Math.Ceiling(a_f); }
-        public static float Repeat(float a_t, float a_length) { return Clamp(a_t - Floor(a_t / a_length) * a_length, 0f, a_length); }
-        public static float PingPong(float a_t, float a_length) { a_t = Repeat(a_t, a_length * 2f); return a_length - Math.Abs(a_t - a_length); }
         public static bool Approximately(float a_a, float a_b) {
             return Math.Abs(a_b - a_a) < Math.Max(1E-06f * Math.Max(Math.Abs(a_a), Math.Abs(a_b)), float.Epsilon * 8f);
         }
@@ -240,11 +185,6 @@ namespace UnityEngine {
         public static Color magenta => new Color(1f, 0f, 1f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f);
         public static Color grey => gray;
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        public static Color Lerp(Color a_a, Color a_b, float a_t) {
-            a_t = Mathf.Clamp01(a_t);
-            return new Color(a_a.r + (a_b.r - a_a.r) * a_t, a_a.g + (a_b.g - a_a.g) * a_t, a_a.b + (a_b.b - a_a.b) * a_t, a_a.a + (a_b.a - a_a.a) * a_t);
-        }
         public static Color HSVToRGB(float a_h, float a_s, float a_v) {
             if (a_s == 0f) { return new Color(a_v, a_v, a_v); }
             float h = (a_h - Mathf.Floor(a_h)) * 6f;
@@ -259,9 +199,6 @@ namespace UnityEngine {
                 default: return new Color(a_v, p, q);
             }
         }
-        public static Color operator *(Color a_c, float a_f) { return new Color(a_c.r * a_f, a_c.g * a_f, a_c.b * a_f, a_c.a * a_f); }
-        public static Color operator *(Color a_x, Color a_y) { return new Color(a_x.r * a_y.r, a_x.g * a_y.g, a_x.b * a_y.b, a_x.a * a_y.a); }
-        public static Color operator +(Color a_x, Color a_y) { return new Color(a_x.r + a_y.r, a_x.g + a_y.g, a_x.b + a_y.b, a_x.a + a_y.a); }
         public static bool operator ==(Color a_x, Color a_y) { return a_x.r == a_y.r && a_x.g == a_y.g && a_x.b == a_y.b && a_x.a == a_y.a; }
         public static bool operator !=(Color a_x, Color a_y) { return !(a_x == a_y); }
         public override bool Equals(object a_other) { return a_other is Color c && this == c; }
@@ -284,14 +221,12 @@ namespace UnityEngine {
                 return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
             }
         }
-        public static Vector2 onUnitCircle { get { double angle = s_random.NextDouble() * Math.PI * 2.0; return new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)); } }
     }
 
     [Serializable]
     public struct Keyframe {
         public float time, value, inTangent, outTangent;
         public Keyframe(float a_time, float a_value) { time = a_time; value = a_value; inTangent = 0f; outTangent = 0f; }
-        public Keyframe(float a_time, float a_value, float a_inTangent, float a_outTangent) { time = a_time; value = a_value; inTangent = a_inTangent; outTangent = a_outTangent; }
     }
 
     [Serializable]
@@ -300,10 +235,6 @@ namespace UnityEngine {
         public AnimationCurve(params Keyframe[] a_keys) { keys = a_keys ?? new Keyframe[0]; }
         public static AnimationCurve EaseInOut(float a_timeStart, float a_valueStart, float a_timeEnd, float a_valueEnd) {
             return new AnimationCurve(new Keyframe(a_timeStart, a_valueStart), new Keyframe(a_timeEnd, a_valueEnd));
-        }
-        public static AnimationCurve Linear(float a_timeStart, float a_valueStart, float a_timeEnd, float a_valueEnd) {
-            float slope = (a_valueEnd - a_valueStart) / (a_timeEnd - a_timeStart);
-            return new AnimationCurve(new Keyframe(a_timeStart, a_valueStart, 0f, slope), new Keyframe(a_timeEnd, a_valueEnd, slope, 0f));
         }
         /// <summary>Hermite interpolation between keys; clamped outside them.</summary>
         public float Evaluate(float a_time) {
@@ -330,24 +261,10 @@ namespace UnityEngine {
         public Vector3 extents => size * 0.5f;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-        public bool Contains(Vector3 a_point) {
-            Vector3 mn = min, mx = max;
-            return a_point.x >= mn.x && a_point.x <= mx.x && a_point.y >= mn.y && a_point.y <= mx.y && a_point.z >= mn.z && a_point.z <= mx.z;
-        }
-        public bool Intersects(Bounds a_other) {
-            return min.x <= a_other.max.x && max.x >= a_other.min.x && min.y <= a_other.max.y && max.y >= a_other.min.y && min.z <= a_other.max.z && max.z >= a_other.min.z;
-        }
-        public Vector3 ClosestPoint(Vector3 a_point) {
-            Vector3 mn = min, mx = max;
-            return new Vector3(Mathf.Clamp(a_point.x, mn.x, mx.x), Mathf.Clamp(a_point.y, mn.y, mx.y), Mathf.Clamp(a_point.z, mn.z, mx.z));
-        }
     }
 
     public struct Rect {
         public float x, y, width, height;
         public Rect(float a_x, float a_y, float a_width, float a_height) { x = a_x; y = a_y; width = a_width; height = a_height; }
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public Vector2 size => new Vector2(width, height);
-        public bool Contains(Vector2 a_point) { return a_point.x >= x && a_point.x < x + width && a_point.y >= y && a_point.y < y + height; }
     }
 }

@@ -34,10 +34,8 @@ namespace UnityEngine {
 
         public static T Instantiate<T>(T a_original) where T : Object { return (T)Cloner.Clone(a_original, null, null, null, false); }
         public static T Instantiate<T>(T a_original, Transform a_parent) where T : Object { return (T)Cloner.Clone(a_original, null, null, a_parent, false); }
-        public static T Instantiate<T>(T a_original, Transform a_parent, bool a_worldPositionStays) where T : Object { return (T)Cloner.Clone(a_original, null, null, a_parent, a_worldPositionStays); }
         public static T Instantiate<T>(T a_original, Vector3 a_position, Quaternion a_rotation) where T : Object { return (T)Cloner.Clone(a_original, a_position, a_rotation, null, true); }
         public static T Instantiate<T>(T a_original, Vector3 a_position, Quaternion a_rotation, Transform a_parent) where T : Object { return (T)Cloner.Clone(a_original, a_position, a_rotation, a_parent, true); }
-        public static Object Instantiate(Object a_original) { return Cloner.Clone(a_original, null, null, null, false); }
 
         public static void Destroy(Object a_object) { Destroy(a_object, 0f); }
         public static void Destroy(Object a_object, float a_delay) {
@@ -52,8 +50,6 @@ namespace UnityEngine {
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType<T>(false); }
         public static T FindObjectOfType<T>(bool a_includeInactive) where T : Object { return (T)Engine.Find(typeof(T), a_includeInactive).FirstOrDefault(); }
-        public static Object FindObjectOfType(Type a_type) { return Engine.Find(a_type, false).FirstOrDefault(); }
-        public static Object FindObjectOfType(Type a_type, bool a_includeInactive) { return Engine.Find(a_type, a_includeInactive).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType<T>(false); }
         public static T[] FindObjectsOfType<T>(bool a_includeInactive) where T : Object { return Engine.Find(typeof(T), a_includeInactive).Cast<T>().ToArray(); }
     }
@@ -69,7 +65,6 @@ namespace UnityEngine {
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string a_name) : this(a_name, new Type[0]) { }
         public GameObject(string a_name, params Type[] a_components) {
             name = a_name;
@@ -83,8 +78,6 @@ namespace UnityEngine {
         public GameObject gameObject => this;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => m_activeSelf && !m_destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic => false;
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         internal GameObject Root => transform.root.gameObject;
         internal bool IsPrefab => Root.m_isPrefab;
@@ -157,7 +150,6 @@ namespace UnityEngine {
             a_found.AddRange(a_object.GetComponents<T>());
             foreach (Transform child in a_object.transform.Children) { Collect(child.gameObject, a_includeInactive, a_found); }
         }
-        public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool a_includeInactive) {
             for (Transform t = transform; t != null; t = t.parent) {
                 if (!a_includeInactive && !t.gameObject.activeInHierarchy) { continue; }
@@ -166,20 +158,12 @@ namespace UnityEngine {
             }
             return default;
         }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
         public T[] GetComponentsInParent<T>(bool a_includeInactive) {
             List<T> found = new List<T>();
             for (Transform t = transform; t != null; t = t.parent) {
                 if (a_includeInactive || t.gameObject.activeInHierarchy) { found.AddRange(t.gameObject.GetComponents<T>()); }
             }
             return found.ToArray();
-        }
-
-        public static GameObject Find(string a_name) {
-            return Engine.Find(typeof(Transform), false).Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == a_name);
-        }
-        public static GameObject FindWithTag(string a_tag) {
-            return Engine.Find(typeof(Transform), false).Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.tag == a_tag);
         }
     }
 
@@ -189,13 +173,11 @@ namespace UnityEngine {
 
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject?.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag { set => gameObject.tag = value; }
         public bool CompareTag(string a_tag) { return gameObject.CompareTag(a_tag); }
 
-        public Component GetComponent(Type a_type) { return gameObject.GetComponent(a_type); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public bool TryGetComponent<T>(out T a_component) { return gameObject.TryGetComponent(out a_component); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool a_includeInactive) { return gameObject.GetComponentInChildren<T>(a_includeInactive); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
@@ -204,7 +186,6 @@ namespace UnityEngine {
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool a_includeInactive) { return gameObject.GetComponentInParent<T>(a_includeInactive); }
         public T[] GetComponentsInParent<T>() { return gameObject.GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool a_includeInactive) { return gameObject.GetComponentsInParent<T>(a_includeInactive); }
     }
 
     public class Behaviour : Component {
@@ -233,10 +214,7 @@ namespace UnityEngine {
             return StartCoroutine((IEnumerator)method.Invoke(this, null));
         }
         public void StopCoroutine(Coroutine a_routine) { Engine.StopCoroutine(a_routine); }
-        public void StopCoroutine(IEnumerator a_routine) { Engine.StopCoroutine(this, a_routine); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-
-        public static void print(object a_message) { Debug.Log(a_message); }
     }
 
     public class ScriptableObject : Object {

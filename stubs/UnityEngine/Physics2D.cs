@@ -4,29 +4,17 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
     public class Rigidbody2D : Component {
         public Vector2 velocity;
-        public float angularVelocity;
-        public float gravityScale = 1f;
-        public float mass = 1f;
-        public float drag;
         public bool simulated = true;
-        public bool isKinematic;
-        public RigidbodyType2D bodyType;
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public void MovePosition(Vector2 a_position) { position = a_position; }
-        public void AddForce(Vector2 a_force) { velocity += a_force / Mathf.Max(mass, 0.0001f) * Time.fixedDeltaTime; }
     }
 
     public class Collider2D : Behaviour {
         public bool isTrigger;
         public Vector2 offset;
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         internal Vector2 Center => (Vector2)transform.position + new Vector2(offset.x * transform.lossyScale.x, offset.y * transform.lossyScale.y);
         public virtual Bounds bounds => new Bounds(Center, Vector3.zero);
-        public bool OverlapPoint(Vector2 a_point) { return Physics2D.Overlaps(this, a_point); }
     }
 
     public class CircleCollider2D : Collider2D {
@@ -40,18 +28,10 @@ namespace UnityEngine {
         public override Bounds bounds => new Bounds(Center, new Vector3(Mathf.Abs(size.x * transform.lossyScale.x), Mathf.Abs(size.y * transform.lossyScale.y), 0f));
     }
 
-    public class CapsuleCollider2D : BoxCollider2D { }
-    public class PolygonCollider2D : BoxCollider2D { }
-
     public static class Physics2D {
         private static readonly HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
 
         static Physics2D() { Engine.Resetting += () => s_touching.Clear(); }
-
-        internal static bool Overlaps(Collider2D a_collider, Vector2 a_point) {
-            if (a_collider is CircleCollider2D circle) { return (a_point - circle.Center).sqrMagnitude <= circle.WorldRadius * circle.WorldRadius; }
-            return a_collider.bounds.Contains(new Vector3(a_point.x, a_point.y, a_collider.bounds.center.z));
-        }
 
         private static bool Overlaps(Collider2D a_a, Collider2D a_b) {
             if (a_a is CircleCollider2D ca && a_b is CircleCollider2D cb) {

@@ -4,14 +4,11 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public class Texture : Object { public int width = 1, height = 1; }
+    public class Texture : Object { }
     public class Texture2D : Texture { }
 
     /// <summary>Blank art: only a name and a size.</summary>
     public class Sprite : Object {
-        public Rect rect = new Rect(0f, 0f, 1f, 1f);
-        public Texture2D texture;
-        public static Sprite Create(string a_name) { return new Sprite { name = a_name }; }
     }
 
     public class Shader : Object {
@@ -27,17 +24,13 @@ namespace UnityEngine {
         public Color color = Color.white;
         public Material(Shader a_shader) { shader = a_shader; }
         public Material(Material a_source) { shader = a_source.shader; color = a_source.color; name = a_source.name; }
-        public void SetFloat(string a_name, float a_value) { }
-        public void SetColor(string a_name, Color a_value) { }
     }
 
     public class Renderer : Component {
         private Material m_sharedMaterial = new Material(Shader.Find("Sprites/Default"));
         private Material m_material;
         public bool enabled = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public Material sharedMaterial { get => m_sharedMaterial; set { m_sharedMaterial = value; m_material = null; } }
+        public Material sharedMaterial => m_sharedMaterial;
         /// <summary>Like Unity, the first read makes an instance of the shared material for this renderer.</summary>
         public Material material {
             get {
@@ -46,7 +39,6 @@ namespace UnityEngine {
             }
             set { m_material = value; m_sharedMaterial = value; }
         }
-        public Bounds bounds => new Bounds(transform.position, Vector3.one);
         /// <summary>Whether a camera would draw it: enabled, active and within the main camera's view.</summary>
         public bool isVisible {
             get {
@@ -62,12 +54,10 @@ namespace UnityEngine {
     public class SpriteRenderer : Renderer {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
     }
 
     public class TrailRenderer : Renderer {
-        public float time = 1f;
-        public bool emitting = true;
         public Color startColor = Color.white, endColor = Color.white;
         internal int clearCount { get; private set; }
         public void Clear() { clearCount++; }
@@ -76,9 +66,7 @@ namespace UnityEngine {
     public class LineRenderer : Renderer {
         private Vector3[] m_positions = new Vector3[2];
         public Color startColor = Color.white, endColor = Color.white;
-        public int positionCount { get => m_positions.Length; set => System.Array.Resize(ref m_positions, value); }
         public void SetPosition(int a_index, Vector3 a_position) { m_positions[a_index] = a_position; }
-        public Vector3 GetPosition(int a_index) { return m_positions[a_index]; }
     }
 
     public class ParticleSystem : Component {
@@ -90,51 +78,41 @@ namespace UnityEngine {
         internal int playCount { get; private set; }
         public MainModule main => m_main;
         public void Play() { isPlaying = true; playCount++; }
-        public void Stop() { isPlaying = false; }
         public void Clear() { }
 
         /// <summary>Like Unity's, a copy of the module still changes the live system.</summary>
         public struct MainModule {
             private readonly ParticleSystem m_system;
             internal MainModule(ParticleSystem a_system) { m_system = a_system; }
-            public float duration { get => m_system.duration; set => m_system.duration = value; }
-            public Color startColor { get => m_system.startColor; set => m_system.startColor = value; }
+            public float duration => m_system.duration;
+            public Color startColor { set => m_system.startColor = value; }
         }
     }
 
     public class CanvasGroup : Behaviour {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
-    public class Canvas : Behaviour { public int sortingOrder; }
+    public class Canvas : Behaviour { }
 
     public class AnimationClip : Object {
-        public float length = 1f;
-        public float frameRate = 60f;
     }
 
     public class RuntimeAnimatorController : Object {
-        public AnimationClip[] animationClips = new AnimationClip[0];
     }
 
     public struct AnimatorStateInfo {
         internal string m_name;
         public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
         public int fullPathHash => Animator.StringToHash(m_name ?? "");
-        public int shortNameHash => fullPathHash;
-        public bool IsName(string a_name) { return m_name == a_name; }
     }
 
     public class Animator : Behaviour {
         private readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
-        private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
         private readonly Dictionary<string, int> m_triggers = new Dictionary<string, int>();
         internal string m_state = "";
         internal float m_stateLength = 1f;
-        internal float m_stateTime;
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
 
@@ -147,19 +125,15 @@ namespace UnityEngine {
         }
 
         public void Play(string a_state) { Play(a_state, 0, 0f); }
-        public void Play(string a_state, int a_layer) { Play(a_state, a_layer, 0f); }
-        public void Play(string a_state, int a_layer, float a_normalizedTime) { m_state = a_state; m_stateTime = a_normalizedTime; }
-        public void Play(int a_stateHash, int a_layer, float a_normalizedTime) { m_stateTime = a_normalizedTime; }
+        public void Play(string a_state, int a_layer, float a_normalizedTime) { m_state = a_state; }
+        public void Play(int a_stateHash, int a_layer, float a_normalizedTime) { }
         public void SetTrigger(string a_name) { m_triggers[a_name] = m_triggers.TryGetValue(a_name, out int n) ? n + 1 : 1; }
-        public void ResetTrigger(string a_name) { m_triggers.Remove(a_name); }
         public void SetBool(string a_name, bool a_value) { m_bools[a_name] = a_value; }
         public bool GetBool(string a_name) { return m_bools.TryGetValue(a_name, out bool value) && value; }
-        public void SetFloat(string a_name, float a_value) { m_floats[a_name] = a_value; }
-        public float GetFloat(string a_name) { return m_floats.TryGetValue(a_name, out float value) ? value : 0f; }
         /// <summary>Times the trigger was set (a record for the host and tests).</summary>
         internal int TriggerCount(string a_name) { return m_triggers.TryGetValue(a_name, out int n) ? n : 0; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int a_layer) {
-            return new AnimatorStateInfo { m_name = m_state, length = m_stateLength, normalizedTime = m_stateTime };
+            return new AnimatorStateInfo { m_name = m_state, length = m_stateLength };
         }
     }
 }

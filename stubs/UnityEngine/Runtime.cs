@@ -11,8 +11,6 @@ namespace UnityEngine {
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float a_deltaTime) {
@@ -32,9 +30,7 @@ namespace UnityEngine {
 
     public static class Debug {
         public static void Log(object a_message) { if (Engine.Verbose) { Console.WriteLine(a_message); } }
-        public static void Log(object a_message, Object a_context) { Log(a_message); }
         public static void LogWarning(object a_message) { if (Engine.Verbose) { Console.WriteLine("Warning: " + a_message); } }
-        public static void LogWarning(object a_message, Object a_context) { LogWarning(a_message); }
         public static void LogError(object a_message) {
             Engine.Errors.Add(a_message?.ToString());
             Console.Error.WriteLine("Error: " + a_message);
@@ -62,21 +58,13 @@ namespace UnityEngine {
             openedUrls.Add(a_url);
             Console.WriteLine("OpenURL: " + a_url);
         }
-        public static void Quit() { isQuitting = true; }
-        public static bool isQuitting { get; internal set; }
-        public static bool isEditor => false;
+        public static void Quit() { }
     }
 
     public struct Resolution {
         public int width, height;
-        public RefreshRate refreshRateRatio;
         public int refreshRate { get; set; }
         public override string ToString() { return $"{width} x {height} @ {refreshRate}Hz"; }
-    }
-
-    public struct RefreshRate {
-        public uint numerator, denominator;
-        public double value => denominator == 0 ? 0 : (double)numerator / denominator;
     }
 
     public static class Screen {
@@ -101,15 +89,13 @@ namespace UnityEngine {
 
     public static class QualitySettings {
         public static int vSyncCount = 1;
-        public static int qualityLevel { get; private set; }
-        public static void SetQualityLevel(int a_index) { qualityLevel = a_index; }
+        public static void SetQualityLevel(int a_index) { }
     }
 
     public enum CursorMode { Auto, ForceSoftware }
 
     public static class Cursor {
-        public static Texture2D currentTexture { get; private set; }
-        public static void SetCursor(Texture2D a_texture, Vector2 a_hotspot, CursorMode a_mode) { currentTexture = a_texture; }
+        public static void SetCursor(Texture2D a_texture, Vector2 a_hotspot, CursorMode a_mode) { }
     }
 
     /// <summary>The legacy input: the mouse position and buttons, set by the host or a test through Engine.</summary>
@@ -154,18 +140,14 @@ namespace UnityEngine {
 
     public struct LayerMask {
         private static readonly string[] s_layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "Player", "Enemy", "Wind" };
-        public int value;
         public static int NameToLayer(string a_name) { return Array.IndexOf(s_layers, a_name); }
-        public static string LayerToName(int a_layer) { return a_layer >= 0 && a_layer < s_layers.Length ? s_layers[a_layer] : ""; }
-        public static implicit operator int(LayerMask a_mask) { return a_mask.value; }
-        public static implicit operator LayerMask(int a_value) { return new LayerMask { value = a_value }; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string a_header) { } }
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public class TooltipAttribute : Attribute { public TooltipAttribute(string a_tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float a_height) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute(float a_height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a_minLines, int a_maxLines) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a_min, float a_max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName; public string menuName; public int order; }
@@ -173,11 +155,10 @@ namespace UnityEngine {
     public class RequireComponent : Attribute {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type a_type) { m_Type0 = a_type; }
-        public RequireComponent(Type a_type, Type a_type2) { m_Type0 = a_type; m_Type1 = a_type2; }
     }
 }
 
 namespace UnityEngine.Serialization {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string a_oldName) { } }
+    public class FormerlySerializedAsAttribute : Attribute { }
 }

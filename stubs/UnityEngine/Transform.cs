@@ -24,28 +24,11 @@ namespace UnityEngine {
 
         public Transform parent {
             get => m_parent;
-            set => SetParent(value, true);
         }
         public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
         public Transform GetChild(int a_index) { return m_children[a_index]; }
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
-        public void SetSiblingIndex(int a_index) {
-            if (m_parent == null) { return; }
-            m_parent.m_children.Remove(this);
-            m_parent.m_children.Insert(Mathf.Clamp(a_index, 0, m_parent.m_children.Count), this);
-        }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public bool IsChildOf(Transform a_parent) {
-            for (Transform t = this; t != null; t = t.m_parent) { if (t == a_parent) { return true; } }
-            return false;
-        }
-        public Transform Find(string a_name) {
-            foreach (Transform child in m_children) { if (child.name == a_name) { return child; } }
-            return null;
-        }
 
         public void SetParent(Transform a_parent) { SetParent(a_parent, true); }
         public void SetParent(Transform a_parent, bool a_worldPositionStays) {
@@ -65,12 +48,10 @@ namespace UnityEngine {
             Engine.ActivationChanged(gameObject, wasLive);
         }
         private static float Divide(float a_value, float a_by) { return a_by == 0f ? a_value : a_value / a_by; }
-        public void DetachChildren() { foreach (Transform child in Children) { child.SetParent(null); } }
 
         public Vector3 localPosition { get => m_localPosition; set => m_localPosition = value; }
         public Quaternion localRotation { get => m_localRotation; set => m_localRotation = value; }
         public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
 
         public Vector3 lossyScale {
             get {
@@ -88,9 +69,7 @@ namespace UnityEngine {
             get => m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition);
             set => m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value);
         }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        public Vector3 forward => rotation * Vector3.forward;
+        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 a_point) {
             Vector3 s = lossyScale;
@@ -101,24 +80,19 @@ namespace UnityEngine {
             Vector3 local = Quaternion.Inverse(rotation) * (a_point - position);
             return new Vector3(Divide(local.x, s.x), Divide(local.y, s.y), Divide(local.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 a_direction) { return rotation * a_direction; }
-        public Vector3 InverseTransformDirection(Vector3 a_direction) { return Quaternion.Inverse(rotation) * a_direction; }
 
-        public void Translate(Vector3 a_translation) { position += a_translation; }
         public void Rotate(Vector3 a_eulers) { localRotation = localRotation * Quaternion.Euler(a_eulers); }
         public void Rotate(float a_x, float a_y, float a_z) { Rotate(new Vector3(a_x, a_y, a_z)); }
-        public void Rotate(Vector3 a_axis, float a_angle) { localRotation = localRotation * Quaternion.AngleAxis(a_angle, a_axis); }
         public void RotateAround(Vector3 a_point, Vector3 a_axis, float a_angle) {
             Quaternion turn = Quaternion.AngleAxis(a_angle, a_axis);
             position = a_point + turn * (position - a_point);
             rotation = turn * rotation;
         }
-        public void LookAt(Vector3 a_target) { rotation = Quaternion.LookRotation(a_target - position, Vector3.up); }
     }
 
     public class RectTransform : Transform {
         public Vector2 sizeDelta = new Vector2(100f, 100f);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        public Vector2 anchoredPosition { set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
         /// <summary>Bottom left, top left, top right, bottom right, in world space.</summary>

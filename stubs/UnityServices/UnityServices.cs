@@ -39,8 +39,6 @@ namespace Unity.Services.Core {
 
 namespace Unity.Services.Analytics {
     public class ConsentCheckException : Exception {
-        public ConsentCheckException(string message) : base(message) {
-        }
     }
 
     /// <summary>Stand-in record of one CustomData call.</summary>
