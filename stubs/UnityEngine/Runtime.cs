@@ -58,7 +58,6 @@ namespace UnityEngine {
             openedUrls.Add(a_url);
             Console.WriteLine("OpenURL: " + a_url);
         }
-        public static void Quit() { }
     }
 
     public struct Resolution {
