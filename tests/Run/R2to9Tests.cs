@@ -126,6 +126,38 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
+        public void AMouseDragMovesThePlayerAndManualAimTurnsItByStickOrCursor() {
+            Scene<Camera>("Main Camera");
+            RunScene.Handles h = RunTest.Start(a_enemies: 0);
+            PlayerMovement movement = h.Player.PlayerObject.GetComponent<PlayerMovement>();
+
+            // The press places the joystick; dragging 100 px up moves the player up at full speed.
+            Engine.SetMouse(new Vector3(500f, 300f, 0f), true);
+            Engine.Step();
+            Engine.SetMouse(new Vector3(500f, 400f, 0f), true);
+            Engine.StepSeconds(0.5f);
+            Assert.InRange(h.Player.PlayerPosition2D.y, 1.8f, 2.05f);
+            Assert.Equal(Vector3.up, movement.LookDirection);
+            Engine.SetMouse(new Vector3(500f, 400f, 0f), false, true);
+            Engine.Step(3);
+            Vector2 stopped = h.Player.PlayerPosition2D;
+            Engine.Step(3);
+            Assert.Equal(stopped, h.Player.PlayerPosition2D);
+
+            // With manual aim the aim stick turns the player, and a moved cursor turns it towards the cursor.
+            h.Settings.SettingsData.manualAim = true;
+            Engine.Hold("Aim", new Vector2(0f, -1f));
+            Engine.Step();
+            Assert.Equal(Vector3.down, movement.LookDirection);
+            Engine.Hold("Aim", Vector2.zero);
+            Vector3 right = Camera.main.WorldToScreenPoint((Vector3)stopped + Vector3.right * 3f);
+            Engine.SetMouse(right);
+            Engine.Step();
+            Assert.Equal(Vector3.right, movement.LookDirection);
+            NoErrors();
+        }
+
+        [Fact]
         public void R5_EnemyWavesSpawnOverTheDayAndAreClearedAtNightEnd() {
             RunScene.Handles h = RunTest.Start(a_dayLength: 8f, a_enemies: 6, a_enemySpeed: 0f);
             // The first frame queues the day's wave; at most three spawn a frame.
