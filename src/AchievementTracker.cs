@@ -176,6 +176,7 @@ namespace Elvinor.FrogeSurvivors
 
 		private void TryLoadSaveData()
 		{
+			TotalUnlocked = 0;
 			for (int i = 0; i < achievementInstances.Count; ++i)
 			{
 				// A missing key loads as false, so new achievements start locked.

@@ -42,6 +42,7 @@ namespace Elvinor.FrogeSurvivors
 			settings.Init();
 			// This only records the choice; data collection starts below, and only on opt-in.
 			settings.SetDataOptInNoAnalyticsUpdate(isOptedIn);
+			ESHelper.StoreCachedFile(SettingsMenu.SETTINGS_FILE_NAME);
 			if (isOptedIn)
 			{
 				AnalyticsService.Instance.StartDataCollection();

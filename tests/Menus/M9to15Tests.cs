@@ -87,10 +87,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         /// <summary>The main menu of one launch: persistent managers, its settings screen (an active object) and the consent popup.</summary>
-        protected static AnalyticsConsentPopup AnalyticsLaunch(out SettingsMenu a_settings) {
+        protected static AnalyticsConsentPopup AnalyticsLaunch(out SettingsMenu a_settings, bool a_settingsShown = true) {
             Engine.OpenScene(Constants.MAIN_MENU_SCENE_NAME);
             Tracker(Achievement.AnalyticsConsent);
             a_settings = Settings();
+            a_settings.gameObject.SetActive(a_settingsShown);
             AnalyticsConsentPopup popup = Scene<AnalyticsConsentPopup>("Consent");
             Engine.Set(popup, "optInToggle", Scene<Toggle>("OptIn", popup.transform));
             popup.gameObject.SetActive(false);
@@ -100,8 +101,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return popup;
         }
 
+        /// <summary>The achievements the demo-check launches know; all but the first are earned in the demo.</summary>
+        protected static readonly Achievement[] s_demoAchievements = { Achievement.FirstFullReleaseOpen, Achievement.FirstRunTutorial, Achievement.AnalyticsConsent, Achievement.Mine50Ore };
+
         protected static void DemoLaunch(out DemoProgressCheckMenu a_menu, out GameObject a_display, out CanvasGroup a_mainMenu) {
-            Tracker(Achievement.FirstFullReleaseOpen);
+            Tracker(s_demoAchievements);
             Scene<PersistentUpgrades>();
             a_mainMenu = Scene<CanvasGroup>("MainMenu");
             a_menu = Scene<DemoProgressCheckMenu>("DemoCheck");
@@ -260,7 +264,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void M12_ConsentPopupAsksOnceAndTheOptInStartsCollectionOnLaterLaunches() {
-            AnalyticsConsentPopup popup = AnalyticsLaunch(out _);
+            AnalyticsConsentPopup popup = AnalyticsLaunch(out _, false);
             Assert.True(popup.gameObject.activeSelf);
             Assert.Equal(0f, Time.timeScale);
             Engine.Get<Toggle>(popup, "optInToggle").isOn = true;
@@ -280,12 +284,16 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void M13_OldSavesGateTheMainMenuUntilProgressIsResetAndTheChoiceStays() {
+            AchievementTracker demo = Tracker(s_demoAchievements);
+            Engine.Load();
+            foreach (Achievement achievement in s_demoAchievements[1..]) { demo.CompleteAchievement(achievement); }
             Singleton<PersistentUpgrades>.Instance.ChangeCurrency(50);
             NewLaunch();
             DemoLaunch(out DemoProgressCheckMenu menu, out GameObject display, out CanvasGroup mainMenu);
             Assert.True(display.activeSelf);
             Assert.False(mainMenu.interactable);
             Assert.Equal(50, Singleton<PersistentUpgrades>.Instance.Currency);
+            Assert.Equal(3, Singleton<AchievementTracker>.Instance.TotalUnlocked);
 
             menu.ResetProgress();
             Assert.Equal("Reset?", Engine.Get<TMP_Text>(menu, "confirmationDisplay").text);
@@ -294,6 +302,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.False(display.activeSelf);
             Assert.True(mainMenu.interactable);
             Assert.Equal(0, Singleton<PersistentUpgrades>.Instance.Currency);
+            Assert.Equal(1, Singleton<AchievementTracker>.Instance.TotalUnlocked);
 
             NewLaunch();
             DemoLaunch(out _, out display, out mainMenu);
