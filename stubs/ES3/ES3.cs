@@ -2,7 +2,7 @@
 // under Application.persistentDataPath (relative paths are joined to it), each file an object of
 // key -> value. Values are serialized with System.Text.Json over fields, as Unity serializes
 // [Serializable] structs. Location.Cache works on an in-memory copy of the file, loaded from disk
-// on first touch and written back by StoreCachedFile; Location.File works on the disk directly.
+// on first touch and written back by StoreCachedFile.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,17 +15,14 @@ using UnityEngine;
 
 public class ES3Settings {
     internal readonly string path;
-    internal readonly ES3.Location location;
 
     public ES3Settings(string path, ES3.Location location) {
         this.path = path;
-        this.location = location;
     }
 }
 
 public static class ES3 {
     public enum Location {
-        File,
         Cache,
     }
 
@@ -34,22 +31,16 @@ public static class ES3 {
     private static readonly JsonSerializerOptions s_options = CreateOptions();
 
     static ES3() {
-        Engine.Resetting += ResetState;
+        Engine.Resetting += DeleteEntireCache;
     }
 
     public static void Save<T>(string key, T value, ES3Settings settings) {
-        string fullPath = FullPath(settings.path);
-        JsonObject file = settings.location == Location.Cache ? Cached(fullPath) : ReadFromDisk(fullPath);
-        file[key] = JsonSerializer.SerializeToNode(value, s_options);
-        if (settings.location == Location.File) {
-            WriteToDisk(fullPath, file);
-        }
+        Cached(FullPath(settings.path))[key] = JsonSerializer.SerializeToNode(value, s_options);
     }
 
     /// <summary>The saved value, or defaultValue when the key or the file is missing.</summary>
     public static T Load<T>(string key, T defaultValue, ES3Settings settings) {
-        string fullPath = FullPath(settings.path);
-        JsonObject file = settings.location == Location.Cache ? Cached(fullPath) : ReadFromDisk(fullPath);
+        JsonObject file = Cached(FullPath(settings.path));
         if (!file.TryGetPropertyValue(key, out JsonNode node)) {
             return defaultValue;
         }
@@ -77,12 +68,8 @@ public static class ES3 {
         }
     }
 
+    /// <summary>Also run on engine reset between tests.</summary>
     public static void DeleteEntireCache() {
-        s_cache.Clear();
-    }
-
-    /// <summary>Stand-in only: empties the cache (engine reset between tests).</summary>
-    internal static void ResetState() {
         s_cache.Clear();
     }
 
@@ -148,11 +135,5 @@ public static class ES3 {
             NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
             TypeInfoResolver = resolver,
         };
-    }
-}
-
-namespace ES3Internal {
-    /// <summary>Easy Save's internal namespace; the game only imports it.</summary>
-    internal static class ES3InternalNamespace {
     }
 }

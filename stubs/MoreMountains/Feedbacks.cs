@@ -1,6 +1,5 @@
 // Stand-in for Feel (MoreMountains.Feedbacks): MMFeedbacks and MMF_Player record how often they
-// were played, played in reverse and stopped. Nothing is left playing, so IsPlaying
-// is always false.
+// were played forward. Nothing is left playing, so IsPlaying is always false.
 using UnityEngine;
 
 namespace MoreMountains.Feedbacks {
@@ -15,19 +14,12 @@ namespace MoreMountains.Feedbacks {
         /// <summary>Stand-in record: number of forward plays.</summary>
         public int PlayCount { get; private set; }
 
-        /// <summary>Stand-in record: number of plays in reverse.</summary>
-        public int ReversePlayCount { get; private set; }
-
-        /// <summary>Stand-in record: number of StopFeedbacks calls.</summary>
-        public int StopCount { get; private set; }
-
         public virtual void Initialization() {
         }
 
         public virtual void PlayFeedbacks() {
             if (ShouldRevertOnNextPlay) {
                 ShouldRevertOnNextPlay = false;
-                ReversePlayCount++;
                 return;
             }
 
@@ -35,11 +27,9 @@ namespace MoreMountains.Feedbacks {
         }
 
         public virtual void PlayFeedbacksInReverse() {
-            ReversePlayCount++;
         }
 
         public virtual void StopFeedbacks() {
-            StopCount++;
         }
     }
 

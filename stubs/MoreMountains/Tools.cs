@@ -4,10 +4,8 @@ using UnityEngine;
 
 namespace MoreMountains.Tools {
     public enum MMSoundManagerTrack {
-        Master,
         Music,
         Sfx,
-        UI,
     }
 
     public class MMSoundManager : MonoBehaviour {

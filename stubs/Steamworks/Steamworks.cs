@@ -7,7 +7,6 @@ using UnityEngine;
 namespace Steamworks {
     public enum EActivateGameOverlayToWebPageMode {
         k_EActivateGameOverlayToWebPageMode_Default,
-        k_EActivateGameOverlayToWebPageMode_Modal,
     }
 
     public static class SteamAPI {

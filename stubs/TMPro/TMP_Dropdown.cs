@@ -1,10 +1,8 @@
 // Stand-in for TextMeshPro (TMPro) TMP_Dropdown: the option list and the chosen index. Setting
-// value keeps it within the options and raises onValueChanged when it changes, as the real
-// dropdown does; nothing is drawn.
+// value keeps it within the options, as the real dropdown does; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro {
@@ -22,13 +20,8 @@ namespace TMPro {
             }
         }
 
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int> {
-        }
-
         [SerializeField] private List<OptionData> m_options = new List<OptionData>();
         [SerializeField] private int m_value;
-        [SerializeField] private DropdownEvent m_onValueChanged = new DropdownEvent();
 
         public List<OptionData> options {
             get { return m_options; }
@@ -41,13 +34,7 @@ namespace TMPro {
                     return;
                 }
 
-                int clamped = Math.Clamp(value, 0, m_options.Count - 1);
-                if (clamped == m_value) {
-                    return;
-                }
-
-                m_value = clamped;
-                m_onValueChanged.Invoke(m_value);
+                m_value = Math.Clamp(value, 0, m_options.Count - 1);
             }
         }
 

@@ -56,10 +56,7 @@ namespace UnityEngine.EventSystems {
         }
     }
 
-    public class BaseEventData {
-    }
-
-    public class PointerEventData : BaseEventData {
+    public class PointerEventData {
     }
 
     /// <summary>Receives pointer events; the game overrides OnPointerEnter.</summary>

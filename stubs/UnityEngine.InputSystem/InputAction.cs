@@ -9,7 +9,6 @@ namespace UnityEngine.InputSystem {
     public enum InputActionType {
         Value,
         Button,
-        PassThrough,
     }
 
     public sealed class InputAction {

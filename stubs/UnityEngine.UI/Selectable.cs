@@ -1,8 +1,6 @@
 // Stand-in for Unity UI (UnityEngine.UI) controls: Selectable, ColorBlock, Button, Toggle, Slider.
-// They hold the values the game sets and reads; setting Toggle.isOn or Slider.value raises
-// onValueChanged when the value changes, as Unity does.
+// They hold the values the game sets and reads.
 using System;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
@@ -57,46 +55,22 @@ namespace UnityEngine.UI {
     }
 
     public class Toggle : Selectable {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool> {
-        }
-
         public Graphic graphic;
-        public ToggleEvent onValueChanged = new ToggleEvent();
 
         [SerializeField] private bool m_isOn = true;
 
         public bool isOn {
             get { return m_isOn; }
-            set {
-                if (m_isOn == value) {
-                    return;
-                }
-
-                m_isOn = value;
-                onValueChanged.Invoke(value);
-            }
+            set { m_isOn = value; }
         }
     }
 
     public class Slider : Selectable {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> {
-        }
-
         [SerializeField] private float m_value;
-        [SerializeField] private SliderEvent m_onValueChanged = new SliderEvent();
 
         public float value {
             get { return m_value; }
-            set {
-                if (m_value == value) {
-                    return;
-                }
-
-                m_value = value;
-                m_onValueChanged.Invoke(value);
-            }
+            set { m_value = value; }
         }
     }
 }

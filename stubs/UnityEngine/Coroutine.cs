@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's coroutines and yield instructions: a coroutine steps once a frame
 // after Update and waits on null, WaitForSeconds (scaled), WaitForSecondsRealtime, WaitUntil,
-// another coroutine or a nested enumerator.
+// another coroutine or a nested enumerator. A nested enumerator runs to its first yield at once; the
+// code after the yield that gave it runs on a later frame, even if it is already finished.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,11 +23,11 @@ namespace UnityEngine {
 
     public class WaitForSecondsRealtime : CustomYieldInstruction {
         private float m_until = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float a_time) { waitTime = a_time; }
+        private readonly float m_waitTime;
+        public WaitForSecondsRealtime(float a_time) { m_waitTime = a_time; }
         public override bool keepWaiting {
             get {
-                if (m_until < 0f) { m_until = Time.unscaledTime + waitTime; }
+                if (m_until < 0f) { m_until = Time.unscaledTime + m_waitTime; }
                 if (Time.unscaledTime < m_until) { return true; }
                 m_until = -1f;
                 return false;
@@ -68,6 +69,7 @@ namespace UnityEngine {
             if (m_owner == null || !m_owner.gameObject.activeInHierarchy) { m_done = true; return; }
             if (StillWaiting()) { return; }
             m_waitingOn = null;
+            IEnumerator pushed = null;
             while (m_stack.Count > 0) {
                 IEnumerator top = m_stack.Peek();
                 bool more;
@@ -79,10 +81,10 @@ namespace UnityEngine {
                     return;
                 }
                 if (m_done) { return; }
-                if (!more) { m_stack.Pop(); continue; }
+                if (!more) { m_stack.Pop(); if (top == pushed) { return; } continue; }
                 object yielded = top.Current;
                 if (yielded is IEnumerator nested && !(yielded is CustomYieldInstruction)) {
-                    m_stack.Push(nested);
+                    m_stack.Push(pushed = nested);
                     continue;
                 }
                 m_waitingOn = yielded;

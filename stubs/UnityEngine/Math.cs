@@ -7,7 +7,6 @@ namespace UnityEngine {
         public float x, y;
         public Vector2(float a_x, float a_y) { x = a_x; y = a_y; }
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
         public static Vector2 down => new Vector2(0f, -1f);
         public static Vector2 right => new Vector2(1f, 0f);

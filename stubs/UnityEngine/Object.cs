@@ -114,9 +114,7 @@ namespace UnityEngine {
                 return transform;
             }
             foreach (RequireComponent require in a_type.GetCustomAttributes(typeof(RequireComponent), true)) {
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 }) {
-                    if (needed != null && GetComponent(needed) == null) { AddComponent(needed); }
-                }
+                if (GetComponent(require.m_Type0) == null) { AddComponent(require.m_Type0); }
             }
             Component component = (Component)Activator.CreateInstance(a_type, true);
             Attach(component);

@@ -6,14 +6,12 @@ using System.Collections.Generic;
 namespace UnityEngine {
     public class Rigidbody2D : Component {
         public Vector2 velocity;
-        public bool simulated = true;
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
     }
 
     public class Collider2D : Behaviour {
         public bool isTrigger;
-        public Vector2 offset;
-        internal Vector2 Center => (Vector2)transform.position + new Vector2(offset.x * transform.lossyScale.x, offset.y * transform.lossyScale.y);
+        internal Vector2 Center => transform.position;
         public virtual Bounds bounds => new Bounds(Center, Vector3.zero);
     }
 
@@ -24,7 +22,7 @@ namespace UnityEngine {
     }
 
     public class BoxCollider2D : Collider2D {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1f, 1f);
         public override Bounds bounds => new Bounds(Center, new Vector3(Mathf.Abs(size.x * transform.lossyScale.x), Mathf.Abs(size.y * transform.lossyScale.y), 0f));
     }
 
@@ -54,7 +52,7 @@ namespace UnityEngine {
         /// <summary>Moves bodies by their velocity and sends the trigger messages.</summary>
         internal static void Simulate(float a_deltaTime) {
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>()) {
-                if (body.simulated && body.velocity != Vector2.zero) { body.position += body.velocity * a_deltaTime; }
+                if (body.velocity != Vector2.zero) { body.position += body.velocity * a_deltaTime; }
             }
             List<Collider2D> colliders = new List<Collider2D>();
             foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>()) { if (c.enabled) { colliders.Add(c); } }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's assets and visual components (Sprite, Texture2D, Material, Shader,
 // renderers, ParticleSystem, CanvasGroup, Animator): plain records of the values the game sets. The
-// Animator keeps its current state, triggers and bools; a state's length is set by the host or a test.
+// Animator keeps its current state, triggers and bools; a state lasts one second.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -59,8 +59,7 @@ namespace UnityEngine {
 
     public class TrailRenderer : Renderer {
         public Color startColor = Color.white, endColor = Color.white;
-        internal int clearCount { get; private set; }
-        public void Clear() { clearCount++; }
+        public void Clear() { }
     }
 
     public class LineRenderer : Renderer {
@@ -75,9 +74,8 @@ namespace UnityEngine {
         public Color startColor = Color.white;
         public float duration = 1f;
         public bool isPlaying { get; private set; }
-        internal int playCount { get; private set; }
         public MainModule main => m_main;
-        public void Play() { isPlaying = true; playCount++; }
+        public void Play() { isPlaying = true; }
         public void Clear() { }
 
         /// <summary>Like Unity's, a copy of the module still changes the live system.</summary>
@@ -112,7 +110,6 @@ namespace UnityEngine {
         private readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
         private readonly Dictionary<string, int> m_triggers = new Dictionary<string, int>();
         internal string m_state = "";
-        internal float m_stateLength = 1f;
         public float speed = 1f;
         public RuntimeAnimatorController runtimeAnimatorController;
 
@@ -133,7 +130,7 @@ namespace UnityEngine {
         /// <summary>Times the trigger was set (a record for the host and tests).</summary>
         internal int TriggerCount(string a_name) { return m_triggers.TryGetValue(a_name, out int n) ? n : 0; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int a_layer) {
-            return new AnimatorStateInfo { m_name = m_state, length = m_stateLength };
+            return new AnimatorStateInfo { m_name = m_state, length = 1f };
         }
     }
 }

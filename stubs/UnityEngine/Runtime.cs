@@ -28,9 +28,10 @@ namespace UnityEngine {
         }
     }
 
+    /// <summary>Log and LogWarning print nothing; errors go to Engine.Errors and the console.</summary>
     public static class Debug {
-        public static void Log(object a_message) { if (Engine.Verbose) { Console.WriteLine(a_message); } }
-        public static void LogWarning(object a_message) { if (Engine.Verbose) { Console.WriteLine("Warning: " + a_message); } }
+        public static void Log(object a_message) { }
+        public static void LogWarning(object a_message) { }
         public static void LogError(object a_message) {
             Engine.Errors.Add(a_message?.ToString());
             Console.Error.WriteLine("Error: " + a_message);
@@ -112,17 +113,16 @@ namespace UnityEngine {
     }
 
     /// <summary>A plain screen/world mapping: the screen's centre is the camera's position, one unit is
-    /// pixelsPerUnit pixels.</summary>
+    /// a tenth of the screen's height (an orthographic size of 5).</summary>
     public class Camera : Behaviour {
         internal static Camera s_main;
-        public float orthographicSize = 5f;
         public static Camera main {
             get {
                 if (s_main == null) { s_main = FindObjectOfType<Camera>(); }
                 return s_main;
             }
         }
-        private float PixelsPerUnit => Screen.height / (2f * orthographicSize);
+        private float PixelsPerUnit => Screen.height / 10f;
         public Vector3 ScreenToWorldPoint(Vector3 a_position) {
             Vector3 p = transform.position;
             return new Vector3(p.x + (a_position.x - Screen.width / 2f) / PixelsPerUnit, p.y + (a_position.y - Screen.height / 2f) / PixelsPerUnit, a_position.z);
@@ -152,7 +152,7 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName; public string menuName; public int order; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type a_type) { m_Type0 = a_type; }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for Unity Gaming Services: Unity.Services.Core (UnityServices, its initialization
 // state) and Unity.Services.Analytics (AnalyticsService, ConsentCheckException). Nothing goes over
 // the network: initialization finishes at once and analytics calls are recorded in memory, where
-// tests read them (AnalyticsService.Instance.DataCollectionStarted, .CustomEvents).
+// tests read them (AnalyticsService.Instance.DataCollectionStarted, .CustomEvents); an event counts
+// as sent, and is recorded, only while data collection runs.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -9,7 +10,6 @@ using System.Threading.Tasks;
 namespace Unity.Services.Core {
     public enum ServicesInitializationState {
         Uninitialized,
-        Initializing,
         Initialized,
     }
 
@@ -63,7 +63,7 @@ namespace Unity.Services.Analytics {
         /// <summary>Stand-in record: StartDataCollection was called, and StopDataCollection not since.</summary>
         public bool DataCollectionStarted { get; private set; }
 
-        /// <summary>Stand-in record: each CustomData event, oldest first.</summary>
+        /// <summary>Stand-in record: each CustomData event sent while data collection ran, oldest first.</summary>
         public IReadOnlyList<RecordedAnalyticsEvent> CustomEvents {
             get { return m_customEvents; }
         }
@@ -77,6 +77,10 @@ namespace Unity.Services.Analytics {
         }
 
         public void CustomData(string eventName, IDictionary<string, object> eventParams) {
+            if (!DataCollectionStarted) {
+                return;
+            }
+
             var copy = new Dictionary<string, object>(eventParams);
             m_customEvents.Add(new RecordedAnalyticsEvent(eventName, copy));
         }

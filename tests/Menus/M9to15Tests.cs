@@ -194,8 +194,12 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(new[] { "English", "Français" }, dropdown.options.ConvertAll(o => o.text));
             Assert.Equal(0, dropdown.value);
             language.SetLocale(1);
+            Assert.Same(english, LocalizationSettings.SelectedLocale);
             Engine.Step();
             Assert.Same(french, LocalizationSettings.SelectedLocale);
+            language.SetLocale(0);
+            Engine.Step();
+            Assert.Same(english, LocalizationSettings.SelectedLocale);
             NoErrors();
         }
 

@@ -450,6 +450,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         public void R21_TheEndOfARunSendsOneAnalyticsEvent() {
             RunScene.Handles h = QuietRun();
             UnityServices.InitializeAsync();
+            AnalyticsService.Instance.StartDataCollection();
             WalkInAfterTheNight(h);
             h.Shop.CloseShop();
             h.PlayerCurrency.AddCurrency(123);
@@ -467,12 +468,19 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(1, sent.Data["NumShopOpened"]);
             Assert.StartsWith("TongueLash - Lv: ", (string)sent.Data["Weapon0"]);
             Assert.Equal("Not Equipt", sent.Data["Weapon4"]);
+
+            // Once the player opts out, a run that ends sends nothing.
+            AnalyticsService.Instance.StopDataCollection();
+            h.DeathScreen.Continue();
+            h.DeathScreen.QuitRun();
+            Assert.Single(Sent);
             NoErrors();
         }
 
         [Fact]
         public void RunEndsSendNothingBeforeInitializationThenQuitAndWon() {
             RunScene.Handles h = QuietRun(1);
+            AnalyticsService.Instance.StartDataCollection();
             h.PlayerHealth.TakeDamage(1000f);
             Engine.Step();
             Assert.True(h.DeathScreen.IsVisible);
