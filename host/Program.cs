@@ -40,6 +40,8 @@ namespace Elvinor.FrogeSurvivors.Host {
                 frame++;
             } while (frame < maxFrames && !h.WinScreen.IsVisible && !h.DeathScreen.IsVisible);
             Summary(h, frame);
+            // Quitting unloads the scene: each object's own OnDisable writes its save file.
+            Engine.Quit();
             return 0;
         }
 

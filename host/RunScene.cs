@@ -22,13 +22,9 @@ namespace Elvinor.FrogeSurvivors.Host {
             /// <summary>TimeKeeper.totalNumDays: the run is won once this many days have passed.</summary>
             public int Days = 3;
             public float DayLengthSeconds = 20f;
-            public float BetweenDaysLengthSeconds = 2f;
             public float LastDayEndedDuration = 2f;
             /// <summary>Enemies of each day's wave: the initial amount and the maximum alive.</summary>
             public int Enemies = 6;
-            public Character Character = Character.Joe;
-            /// <summary>The character's start weapon; null gives the scene's own weapon prefab.</summary>
-            public PlayerWeapon StartWeaponPrefab;
             /// <summary>Exp seeds and weapon seeds in the bag at the start.</summary>
             public int StartExpSeeds = 6;
             public int StartWeaponSeeds = 2;
@@ -41,8 +37,6 @@ namespace Elvinor.FrogeSurvivors.Host {
             public GlobalSettingsData Settings;
             public PersistentUpgrades PersistentUpgrades;
             public AchievementTracker Achievements;
-            public CompendiumTracker Compendium;
-            public CharacterSelectionHolder CharacterSelection;
             public MapSelectionHolder MapSelection;
             public CustomStatChangeManager StatChanges;
             public CustomRewardHolder RewardHolder;
@@ -54,9 +48,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             public ExpEmitter ExpEmitter;
             public RunCurrencyEmitter CurrencyEmitter;
             public WeaponDropEmitter WeaponDropEmitter;
-            public MetaCurrencyEmitter GemEmitter;
             public RunMetaCurrencyTracker RunGems;
-            public DamageNumberSpawner DamageNumbers;
             public FarmingPlotManager Farm;
             public FarmingPlot[] Plots;
             public SeedInventory Seeds;
@@ -83,7 +75,6 @@ namespace Elvinor.FrogeSurvivors.Host {
             public TMP_Text DayText;
             public TMP_Text KillsText;
             // prefabs and assets
-            public PlayerSpawner PlayerSpawner;
             public CharacterProps CharacterProps;
             public GameObject CharacterPrefab;
             public PlayerWeapon StartWeaponPrefab;
@@ -136,11 +127,11 @@ namespace Elvinor.FrogeSurvivors.Host {
             };
 
             // ---- prefabs ----
-            h.StartWeaponPrefab = o.StartWeaponPrefab ?? WeaponPrefab();
-            h.CharacterPrefab = CharacterPrefab(o.Character, h.StartWeaponPrefab);
-            h.CharacterProps = Asset<CharacterProps>(o.Character.ToString());
+            h.StartWeaponPrefab = WeaponPrefab();
+            h.CharacterPrefab = CharacterPrefab(Character.Joe, h.StartWeaponPrefab);
+            h.CharacterProps = Asset<CharacterProps>(Character.Joe.ToString());
             h.CharacterProps.characterPrefab = h.CharacterPrefab;
-            h.CharacterProps.character = o.Character;
+            h.CharacterProps.character = Character.Joe;
             h.EnemyPrefab = EnemyPrefab();
             h.Waves = Asset<EnemyWavesProps>("SummerI");
             Set(h.Waves, "mapType", MapType.SummerI, "sceneToLoad", Constants.FIRST_LEVEL_SCENE_NAME);
@@ -176,8 +167,8 @@ namespace Elvinor.FrogeSurvivors.Host {
             };
             h.PersistentUpgrades = Scene<PersistentUpgrades>("PersistentUpgrades");
             h.Achievements = Set(Scene<AchievementTracker>("AchievementTracker"), "achievementInstances", achievements);
-            h.Compendium = Set(Scene<CompendiumTracker>("CompendiumTracker"), "compendiumEntryList", entries);
-            h.CharacterSelection = Set(Scene<CharacterSelectionHolder>("CharacterSelectionHolder"),
+            Set(Scene<CompendiumTracker>("CompendiumTracker"), "compendiumEntryList", entries);
+            Set(Scene<CharacterSelectionHolder>("CharacterSelectionHolder"),
                 "allCharacters", new[] { h.CharacterProps }, "m_selectedCharacterProps", h.CharacterProps);
             h.MapSelection = Scene<MapSelectionHolder>("MapSelectionHolder");
             h.MapSelection.MapWaves = h.Waves;
@@ -195,7 +186,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             h.DayText = Node("Day", hud).AddComponent<TextMeshProUGUI>();
             h.TimeKeeper = Set(Node("TimeKeeper", hud).AddComponent<TimeKeeper>(),
                 "timerDisplay", h.TimerText, "dayDisplay", h.DayText, "dayLengthSeconds", o.DayLengthSeconds,
-                "betweenDaysLengthSeconds", o.BetweenDaysLengthSeconds, "totalNumDays", o.Days,
+                "betweenDaysLengthSeconds", 2f, "totalNumDays", o.Days,
                 "lastDayEndedDuration", o.LastDayEndedDuration);
             h.OwnedWeapons = Node("OwnedWeapons", hud).AddComponent<OwnedWeaponsUI>();
             WeaponCooldownUI[] slots = new WeaponCooldownUI[5];
@@ -222,7 +213,7 @@ namespace Elvinor.FrogeSurvivors.Host {
 
             // The character is spawned once the managers and the HUD are there and before the
             // gameplay objects that look the player up as they wake.
-            h.PlayerSpawner = Scene<PlayerSpawner>("PlayerSpawner");
+            Scene<PlayerSpawner>("PlayerSpawner");
 
             // ---- gameplay ----
             h.EnemySpawner = Set(Scene<EnemySpawner>("EnemySpawner"), "spawnDistance", new Vector2(8f, 5f),
@@ -230,10 +221,10 @@ namespace Elvinor.FrogeSurvivors.Host {
             h.ExpEmitter = Set(Scene<ExpEmitter>("ExpEmitter"), "expPrefab", ExpDropPrefab());
             h.CurrencyEmitter = Set(Scene<RunCurrencyEmitter>("RunCurrencyEmitter"), "currencyPrefab", CoinPrefab());
             h.WeaponDropEmitter = Set(Scene<WeaponDropEmitter>("WeaponDropEmitter"), "weaponDropPrefab", WeaponDropPrefab());
-            h.GemEmitter = Set(Scene<MetaCurrencyEmitter>("MetaCurrencyEmitter"), "currencyPrefab", GemPrefab());
+            Set(Scene<MetaCurrencyEmitter>("MetaCurrencyEmitter"), "currencyPrefab", GemPrefab());
             h.RunGems = Scene<RunMetaCurrencyTracker>("RunMetaCurrencyTracker");
             Scene<DailyMetaCurrencyDropper>("DailyMetaCurrencyDropper");
-            h.DamageNumbers = Set(Scene<DamageNumberSpawner>("DamageNumberSpawner"), "damageNumberPrefab", DamageNumberPrefab());
+            Set(Scene<DamageNumberSpawner>("DamageNumberSpawner"), "damageNumberPrefab", DamageNumberPrefab());
             h.Pets = Scene<PlayerPetManager>("PlayerPetManager");
 
             h.Farm = Scene<FarmingPlotManager>("FarmingPlotManager");
@@ -287,7 +278,6 @@ namespace Elvinor.FrogeSurvivors.Host {
         private static GameObject CharacterPrefab(Character a_character, PlayerWeapon a_startWeapon) {
             GameObject root = Prefab(a_character.ToString());
             PlayerComponents components = root.AddComponent<PlayerComponents>();
-            WeaponManager weapons = Set(root.AddComponent<WeaponManager>(), "startWeaponPrefab", a_startWeapon);
             GameObject player = Node("Player", root);
             player.layer = Constants.playerLayer;
             player.tag = "Player";
@@ -309,6 +299,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             player.AddComponent<PlayerSeedPlanting>();
             player.AddComponent<PlayerFishing>();
             player.AddComponent<PlayerMining>();
+            Set(player.AddComponent<WeaponManager>(), "startWeaponPrefab", a_startWeapon);
             GameObject levelDisplay = Node("LevelDisplay", player);
             levelDisplay.AddComponent<TextMeshProUGUI>();
             Set(levelDisplay.AddComponent<LevelDisplay>(), "expReference", exp);
@@ -451,7 +442,9 @@ namespace Elvinor.FrogeSurvivors.Host {
             GameObject button = Prefab("AchievementButton");
             AchievementDisplayButton display = button.AddComponent<AchievementDisplayButton>();
             PostGameAchievementsDisplay cheevos = Node("PostGameAchievements", a_hud).AddComponent<PostGameAchievementsDisplay>();
-            return Set(cheevos, "buttonPrefab", display, "parentCanvasGroup", cheevos.gameObject.AddComponent<CanvasGroup>());
+            GameObject displayRoot = Node("DisplayRoot", cheevos.gameObject);
+            return Set(cheevos, "buttonPrefab", display, "parentCanvasGroup", cheevos.gameObject.AddComponent<CanvasGroup>(),
+                "displayRoot", displayRoot, "buttonParent", Node("Buttons", displayRoot).transform);
         }
 
         private static RunShop Shop(Handles h) {

@@ -399,20 +399,19 @@ namespace Elvinor.FrogeSurvivors.Tests {
             PlayerWeapon katanaPrefab = katana.AddComponent<PlayerWeapon>();
             Engine.Set(katanaPrefab, "weaponType", WeaponType.Katana);
             Engine.Set(katanaPrefab, "weaponSprite", new Sprite());
-            Seed seed = ScriptableObject.CreateInstance<Seed>();
-            seed.seedType = SeedType.Weapon;
-            seed.growthTime = 1f;
-            seed.weaponPrefab = katanaPrefab;
-            RunScene.Handles h = Run();
+            RunScene.Handles h = RunTest.Start(a_enemies: 1, a_enemySpeed: 0f, a_enemyHealth: 500f);
             NewWeaponPopup popup = h.NewWeaponPopup;
             GameObject root = Text<GameObject>(popup, "rootObject");
             TMP_Text name = Text<TMP_Text>(popup, "weaponNameDisplay");
             Image image = Text<Image>(popup, "weaponImageDisplay");
 
-            // The start weapon comes without a popup.
+            // The start weapon comes without a popup; the new one is picked up away from the spawn point.
             Assert.False(root.activeSelf);
             Assert.False(h.GameState.IsPaused);
-            h.Plots[0].PlantSeed(seed, true);
+            Engine.Hold("Move", new Vector2(1f, 0f));
+            Engine.StepSeconds(1.5f);
+            Engine.Hold("Move", Vector2.zero);
+            h.WeaponDropEmitter.EmitLoot(katanaPrefab, Near(h));
             Assert.True(Engine.StepUntil(() => root.activeSelf, 90));
             Assert.Equal(2, h.Weapons.NumWeapons);
             Assert.Equal("Katana", name.text);
@@ -423,6 +422,9 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(time, h.TimeKeeper.TotalTimeElapsed);
             popup.ClosePopup();
             Assert.False(h.GameState.IsPaused);
+            PlayerWeapon newKatana = h.Weapons.GetWeapon(WeaponType.Katana);
+            RunTest.EnemyAt(h.Player.PlayerPosition2D + new Vector2(0.5f, 0f));
+            Assert.True(Engine.StepUntil(() => newKatana.TotalDamage > 0f, 60));
 
             // Two drops of the owned start weapon raise it to level 1 and offer two options.
             PlayerWeapon lash = h.Weapons.GetWeapon(WeaponType.TongueLash);
