@@ -475,15 +475,17 @@ namespace Elvinor.FrogeSurvivors.Host {
             option.AddComponent<UIButtonJuice>();
             GameObject bags = Node("Bags", option);
             for (int i = 0; i < 3; i++) { Node("Bag" + i, bags).AddComponent<Image>(); }
-            ShopBuyButtonGroup group = Node("BuyButtons", option).AddComponent<ShopBuyButtonGroup>();
-            UIButtonJuice[] buttons = new UIButtonJuice[2];
-            for (int i = 0; i < buttons.Length; i++) {
-                GameObject button = Node("Buy" + i, group.gameObject);
-                button.AddComponent<Button>();
-                buttons[i] = button.AddComponent<UIButtonJuice>();
-            }
-            Set(group, "buyButtons", buttons);
-            return Set(option.AddComponent<SeedBuyOption>(), "seedType", a_type, "buyButtonGroup", group, "bgBagsRoot", bags);
+            return Set(option.AddComponent<SeedBuyOption>(), "seedType", a_type, "buyButtonGroup", BuyButtons(Node("BuyButtons", option)), "bgBagsRoot", bags);
+        }
+
+        /// <summary>A shop option's buy buttons: buy one and buy the most.</summary>
+        private static ShopBuyButtonGroup BuyButtons(GameObject a_object) {
+            return Set(a_object.AddComponent<ShopBuyButtonGroup>(), "buyButtons", new[] { Juice(Node("Buy1", a_object)), Juice(Node("BuyMax", a_object)) });
+        }
+
+        private static UIButtonJuice Juice(GameObject a_object) {
+            a_object.AddComponent<Button>();
+            return a_object.AddComponent<UIButtonJuice>();
         }
 
         // ---- assets ----
@@ -553,14 +555,15 @@ namespace Elvinor.FrogeSurvivors.Host {
             typeof(GameObject), typeof(Transform), typeof(SpriteRenderer), typeof(TrailRenderer), typeof(LineRenderer),
             typeof(ParticleSystem), typeof(Animator), typeof(CanvasGroup), typeof(Image), typeof(TMP_Text),
             typeof(TextMeshProUGUI), typeof(Graphic), typeof(Button), typeof(Selectable), typeof(MMF_Player), typeof(MMFeedbacks),
+            typeof(UIButtonJuice), typeof(ShopBuyButtonGroup),
         };
 
         /// <summary>
         /// Blank art: every visual or UI reference left empty (a renderer, a text, an image, a button,
         /// an animator, a feedback player, a UI root) gets a blank child object holding one, as the
-        /// prefab or scene would hold it.
+        /// prefab or scene would hold it; a shop option's buy buttons get the two buttons.
         /// </summary>
-        private static void Blank(GameObject a_root) {
+        public static void Blank(GameObject a_root) {
             Queue<Component> queue = new Queue<Component>(a_root.GetComponentsInChildren<Component>(true));
             while (queue.Count > 0) {
                 Component c = queue.Dequeue();
@@ -572,15 +575,16 @@ namespace Elvinor.FrogeSurvivors.Host {
                         GameObject child = Node(f.Name, c.gameObject);
                         object value = child;
                         if (f.FieldType == typeof(Transform)) { value = child.transform; }
+                        else if (f.FieldType == typeof(ShopBuyButtonGroup)) { value = BuyButtons(child); }
+                        else if (f.FieldType == typeof(UIButtonJuice)) { value = Juice(child); }
                         else if (f.FieldType != typeof(GameObject)) {
                             Type add = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI)
                                 : f.FieldType == typeof(Graphic) ? typeof(Image)
                                 : f.FieldType == typeof(Selectable) ? typeof(Button)
                                 : f.FieldType == typeof(MMFeedbacks) ? typeof(MMF_Player) : f.FieldType;
-                            Component added = child.AddComponent(add);
-                            queue.Enqueue(added);
-                            value = added;
+                            value = child.AddComponent(add);
                         }
+                        foreach (Component added in child.GetComponentsInChildren<Component>(true)) { queue.Enqueue(added); }
                         f.SetValue(c, value);
                     }
                 }

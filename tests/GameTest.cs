@@ -65,6 +65,50 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return Engine.SceneObject(a_name ?? typeof(T).Name, a_parent).AddComponent<T>();
         }
 
+        /// <summary>A new launch on the same save folder: the scene unloads (each object's OnDisable saves) and the game's statics start over.</summary>
+        protected void Relaunch() {
+            Engine.Reset();
+            ResetStatics();
+            Engine.SetDataPath(SaveFolder);
+        }
+
+        protected static readonly Sprite s_icon = new Sprite(), s_blocked = new Sprite();
+
+        /// <summary>An achievement asset, with s_icon and s_blocked as its icons.</summary>
+        protected static AchievementInstance Cheevo(Achievement a_achievement, string a_condition = "", int a_gems = 0, string a_reward = "", bool a_hidden = false) {
+            AchievementInstance instance = ScriptableObject.CreateInstance<AchievementInstance>();
+            instance.achievement = a_achievement;
+            instance.condition = a_condition;
+            instance.unlockReward = a_reward;
+            instance.metaCurrencyReward = a_gems;
+            instance.isHiddenFromMenu = a_hidden;
+            instance.icon = s_icon;
+            instance.blockedIcon = s_blocked;
+            return instance;
+        }
+
+        /// <summary>The persistent tracker listing the given achievements, plus the hidden unlock-all one it completes by itself.</summary>
+        protected static AchievementTracker Tracker(params AchievementInstance[] a_cheevos) {
+            return Engine.Set(Scene<AchievementTracker>(), "achievementInstances", a_cheevos.Append(Cheevo(Achievement.UnlockAllAchievements, a_hidden: true)).ToList());
+        }
+
+        /// <summary>A pet prefab with its look and the idle and wander states; the caller adds its action state.</summary>
+        protected static PlayerPet PetPrefab(string a_name, PetType a_type) {
+            GameObject prefab = Engine.Prefab(a_name);
+            SpriteRenderer sprite = prefab.AddComponent<SpriteRenderer>();
+            sprite.sprite = new Sprite();
+            Animator animator = prefab.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController();
+            prefab.AddComponent<Rigidbody2D>();
+            Engine.Set(prefab.AddComponent<PetIdleState>(), "mainAnimation", new AnimationClip { name = a_name + "Idle" });
+            Engine.Set(prefab.AddComponent<PetWanderState>(), "mainAnimation", new AnimationClip { name = a_name + "Walk" });
+            PlayerPet pet = prefab.AddComponent<PlayerPet>();
+            Engine.Set(pet, "petName", a_name);
+            Engine.Set(pet, "petType", a_type);
+            Engine.Set(pet, "animator", animator);
+            return Engine.Set(pet, "spriteRenderer", sprite);
+        }
+
         protected static void NoErrors() {
             Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
         }

@@ -163,16 +163,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return point;
         }
 
-        /// <summary>A pet prefab with the idle, wander and given action states; named as the default selection for its type.</summary>
+        /// <summary>A pet prefab with the given action state, acting with no cooldown; named as the default selection for its type.</summary>
         protected static PlayerPet PetPrefab<TAction>(PetType a_type, string a_name) where TAction : PlayerPetActionState {
-            GameObject prefab = Engine.Prefab(a_name);
-            prefab.AddComponent<SpriteRenderer>().sprite = new Sprite();
-            prefab.AddComponent<Rigidbody2D>();
-            prefab.AddComponent<PetIdleState>();
-            prefab.AddComponent<PetWanderState>();
-            Add<TAction>(prefab, "minCooldownDuration", 0f, "maxCooldownDuration", 0f);
-            return Add<PlayerPet>(prefab, "petType", a_type, "petName", a_name, "description", a_name + " pet",
-                "animator", prefab.AddComponent<Animator>(), "spriteRenderer", prefab.GetComponent<SpriteRenderer>());
+            PlayerPet pet = PetPrefab(a_name, a_type);
+            Add<TAction>(pet.gameObject, "minCooldownDuration", 0f, "maxCooldownDuration", 0f);
+            return Set(pet, "description", a_name + " pet");
         }
 
         protected void PetsOwned(params PlayerPet[] a_pets) {

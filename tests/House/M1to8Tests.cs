@@ -48,13 +48,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return menu;
         }
 
-        /// <summary>A new launch on the same save folder: the scene is unloaded and the game's statics reset.</summary>
-        private void Relaunch() {
-            Engine.Reset();
-            ResetStatics();
-            Engine.SetDataPath(SaveFolder);
-        }
-
         private static PersistentUpgrades Gems(int a_gems, params PersistentStatUpgrade[] a_upgrades) {
             PersistentUpgrades upgrades = Scene<PersistentUpgrades>();
             Engine.Set(upgrades, "upgradeProps", a_upgrades);
@@ -65,19 +58,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         // ---- M1 ----
 
-        private static readonly Sprite s_icon = new Sprite(), s_blocked = new Sprite(), s_complete = new Sprite(), s_incomplete = new Sprite();
-
-        private static AchievementInstance Cheevo(Achievement a_achievement, string a_condition, string a_reward = "", int a_gems = 0, bool a_hidden = false) {
-            return Asset<AchievementInstance>(("achievement", a_achievement), ("condition", a_condition), ("unlockReward", a_reward),
-                ("metaCurrencyReward", a_gems), ("isHiddenFromMenu", a_hidden), ("icon", s_icon), ("blockedIcon", s_blocked));
-        }
-
-        /// <summary>The tracker listing the given achievements, plus the hidden unlock-all one it completes by itself.</summary>
-        private static AchievementTracker Tracker(params AchievementInstance[] a_cheevos) {
-            AchievementTracker tracker = Scene<AchievementTracker>();
-            Engine.Set(tracker, "achievementInstances", a_cheevos.Append(Cheevo(Achievement.UnlockAllAchievements, "", a_hidden: true)).ToList());
-            return tracker;
-        }
+        private static readonly Sprite s_complete = new Sprite(), s_incomplete = new Sprite();
 
         private static AchievementDisplayButton CheevoButtonPrefab() {
             AchievementDisplayButton button = Engine.Prefab("CheevoButton").AddComponent<AchievementDisplayButton>();
@@ -103,7 +84,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             // The run: an achievement is earned, pops up, pays gems and shows on the post-run panel.
             Pause();
             Gems(0);
-            AchievementTracker tracker = Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), Cheevo(Achievement.Catch50Fish, "Catch 50 fish", "Finn"));
+            AchievementTracker tracker = Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), Cheevo(Achievement.Catch50Fish, "Catch 50 fish", a_reward: "Finn"));
             RunAchievementHolder holder = Scene<RunAchievementHolder>();
             Engine.Set(holder, "achievementUnlockedFeedbacks", Scene<MMF_Player>("Popup", holder.transform));
             Engine.Set(holder, "achievementBodyDisplay", Text("PopupText", holder.transform));
@@ -136,7 +117,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
             // The house, on a new launch: the menu lists the visible achievements and trophies stand.
             Relaunch();
-            AchievementInstance hitless = Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), fish = Cheevo(Achievement.Catch50Fish, "Catch 50 fish", "Finn");
+            AchievementInstance hitless = Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), fish = Cheevo(Achievement.Catch50Fish, "Catch 50 fish", a_reward: "Finn");
             Pause();
             Gems(0);
             Tracker(hitless, fish);
@@ -342,17 +323,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         // ---- M6 ----
 
-        private static PlayerPet Pet(string a_name, PetType a_type, bool a_free) {
-            PlayerPet pet = Engine.Prefab(a_name).AddComponent<PlayerPet>();
-            Engine.Set(pet, "petName", a_name);
-            Engine.Set(pet, "petType", a_type);
-            Engine.Set(pet, "unlockedByDefault", a_free);
-            pet.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite();
-            pet.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
-            Engine.Set(pet.gameObject.AddComponent<PetIdleState>(), "mainAnimation", new AnimationClip { name = a_name + "Idle" });
-            Engine.Set(pet.gameObject.AddComponent<PetWanderState>(), "mainAnimation", new AnimationClip { name = a_name + "Walk" });
-            return pet;
-        }
+        private static PlayerPet Pet(string a_name, PetType a_type, bool a_free) { return Engine.Set(PetPrefab(a_name, a_type), "unlockedByDefault", a_free); }
 
         /// <summary>The pet looks menu with one option per pet, the holder and the pet walking in the house.</summary>
         private static PetCosmeticsMenu PetScene(PlayerPet[] a_pets, out HousePet a_housePet) {

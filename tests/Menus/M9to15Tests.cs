@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using MoreMountains.Tools;
 using Steamworks;
 using TMPro;
@@ -18,13 +19,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
         protected static readonly string[] s_toggles = { "fullscreenToggle", "vsyncToggle", "plantWeaponsFirstToggle", "manualAimToggle",
             "mouseMovementToggle", "arachnophobiaToggle", "damageNumbersToggle", "dataOptInToggle" };
 
-        /// <summary>A new launch: the scene unloads, the game's statics start over, the save folder stays.</summary>
-        protected void NewLaunch() {
-            Engine.Reset();
-            ResetStatics();
-            Engine.SetDataPath(SaveFolder);
-        }
-
         /// <summary>The settings screen with its controls; the speed dropdown lists 0.5x, 1x, 1.5x and 2x.</summary>
         protected static SettingsMenu Settings(Transform a_parent = null) {
             SettingsMenu menu = Scene<SettingsMenu>("Settings", a_parent);
@@ -40,17 +34,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         protected static bool Shows(SettingsMenu a_menu, string a_toggle) { return Engine.Get<Toggle>(a_menu, a_toggle).isOn; }
-
-        /// <summary>The achievement tracker of the persistent managers, knowing the given achievements and "unlock all".</summary>
-        protected static AchievementTracker Tracker(params Achievement[] a_achievements) {
-            var instances = new List<AchievementInstance>();
-            foreach (Achievement achievement in new List<Achievement>(a_achievements) { Achievement.UnlockAllAchievements }) {
-                AchievementInstance instance = ScriptableObject.CreateInstance<AchievementInstance>();
-                instance.achievement = achievement;
-                instances.Add(instance);
-            }
-            return Engine.Set(Scene<AchievementTracker>(), "achievementInstances", instances);
-        }
 
         /// <summary>The pause menu: canvas with main page, settings page (hidden) and quit confirmation.</summary>
         protected static PauseMenu Pause() {
@@ -89,7 +72,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         /// <summary>The main menu of one launch: persistent managers, its settings screen (an active object) and the consent popup.</summary>
         protected static AnalyticsConsentPopup AnalyticsLaunch(out SettingsMenu a_settings, bool a_settingsShown = true) {
             Engine.OpenScene(Constants.MAIN_MENU_SCENE_NAME);
-            Tracker(Achievement.AnalyticsConsent);
+            Tracker(Cheevo(Achievement.AnalyticsConsent));
             a_settings = Settings();
             a_settings.gameObject.SetActive(a_settingsShown);
             AnalyticsConsentPopup popup = Scene<AnalyticsConsentPopup>("Consent");
@@ -105,7 +88,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         protected static readonly Achievement[] s_demoAchievements = { Achievement.FirstFullReleaseOpen, Achievement.FirstRunTutorial, Achievement.AnalyticsConsent, Achievement.Mine50Ore };
 
         protected static void DemoLaunch(out DemoProgressCheckMenu a_menu, out GameObject a_display, out CanvasGroup a_mainMenu) {
-            Tracker(s_demoAchievements);
+            Tracker(s_demoAchievements.Select(a => Cheevo(a)).ToArray());
             Scene<PersistentUpgrades>();
             a_mainMenu = Scene<CanvasGroup>("MainMenu");
             a_menu = Scene<DemoProgressCheckMenu>("DemoCheck");
@@ -167,7 +150,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(AnalyticsService.Instance.DataCollectionStarted);
             menu.gameObject.SetActive(false);
 
-            NewLaunch();
+            Relaunch();
             menu = Settings();
             Engine.Load();
             Engine.Step();
@@ -236,7 +219,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         [Fact]
         public void M11_FirstRunTutorialPagesThroughOnceAndResumes() {
             Engine.OpenScene(Constants.FIRST_LEVEL_SCENE_NAME);
-            Tracker(Achievement.FirstRunTutorial);
+            Tracker(Cheevo(Achievement.FirstRunTutorial));
             TutorialMenu tutorial = BuildTutorial(out GameObject root, out GameObject[] steps, out Button next, out Button previous);
             Engine.Load();
             Engine.Step();
@@ -255,9 +238,9 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.False(root.activeSelf);
             Assert.Equal(1f, Time.timeScale);
 
-            NewLaunch();
+            Relaunch();
             Engine.OpenScene(Constants.FIRST_LEVEL_SCENE_NAME);
-            Tracker(Achievement.FirstRunTutorial);
+            Tracker(Cheevo(Achievement.FirstRunTutorial));
             BuildTutorial(out root, out _, out _, out _);
             Engine.Load();
             Engine.Step();
@@ -278,7 +261,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(1f, Time.timeScale);
             Assert.True(AnalyticsService.Instance.DataCollectionStarted);
 
-            NewLaunch();
+            Relaunch();
             popup = AnalyticsLaunch(out SettingsMenu settings);
             Assert.False(popup.gameObject.activeSelf);
             Assert.True(AnalyticsService.Instance.DataCollectionStarted);
@@ -288,11 +271,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void M13_OldSavesGateTheMainMenuUntilProgressIsResetAndTheChoiceStays() {
-            AchievementTracker demo = Tracker(s_demoAchievements);
+            AchievementTracker demo = Tracker(s_demoAchievements.Select(a => Cheevo(a)).ToArray());
             Engine.Load();
             foreach (Achievement achievement in s_demoAchievements[1..]) { demo.CompleteAchievement(achievement); }
             Singleton<PersistentUpgrades>.Instance.ChangeCurrency(50);
-            NewLaunch();
+            Relaunch();
             DemoLaunch(out DemoProgressCheckMenu menu, out GameObject display, out CanvasGroup mainMenu);
             Assert.True(display.activeSelf);
             Assert.False(mainMenu.interactable);
@@ -308,7 +291,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(0, Singleton<PersistentUpgrades>.Instance.Currency);
             Assert.Equal(1, Singleton<AchievementTracker>.Instance.TotalUnlocked);
 
-            NewLaunch();
+            Relaunch();
             DemoLaunch(out _, out display, out mainMenu);
             Assert.False(display.activeSelf);
             Assert.True(mainMenu.interactable);

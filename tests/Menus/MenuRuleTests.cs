@@ -15,7 +15,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             ESHelper.Save("musicVolume", 0.1f, SettingsMenu.SETTINGS_FILE_NAME);
             ESHelper.Save("gameSpeed", 3f, SettingsMenu.SETTINGS_FILE_NAME);
             ESHelper.StoreCachedFile(SettingsMenu.SETTINGS_FILE_NAME);
-            NewLaunch();
+            Relaunch();
             SettingsMenu menu = Engine.Set(Settings(), "defaultVolume", 0.7f);
             Engine.Load();
             Engine.Step();
@@ -115,7 +115,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         [Fact]
         public void TheTutorialWaitsForAGameplaySceneAndOpeningItAgainKeepsThePage() {
             Engine.OpenScene(Constants.HOUSE_MENU_SCENE_NAME);
-            Tracker(Achievement.FirstRunTutorial);
+            Tracker(Cheevo(Achievement.FirstRunTutorial));
             TutorialMenu tutorial = BuildTutorial(out GameObject root, out GameObject[] steps, out _, out _);
             Engine.Load();
             Engine.Step();
@@ -138,7 +138,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             popup.ClosePopup();
             Assert.False(AnalyticsService.Instance.DataCollectionStarted);
 
-            NewLaunch();
+            Relaunch();
             popup = AnalyticsLaunch(out SettingsMenu settings);
             Assert.False(popup.gameObject.activeSelf);
             Assert.False(AnalyticsService.Instance.DataCollectionStarted);
@@ -146,7 +146,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             settings.SetDataOptIn(true);
             Assert.True(AnalyticsService.Instance.DataCollectionStarted);
 
-            NewLaunch();
+            Relaunch();
             AnalyticsLaunch(out settings);
             Assert.True(AnalyticsService.Instance.DataCollectionStarted);
             settings.SetDataOptIn(false);
@@ -158,7 +158,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         [Fact]
         public void KeepingOldProgressKeepsItAndCancelReturnsToTheChoice() {
             Singleton<PersistentUpgrades>.Instance.ChangeCurrency(50);
-            NewLaunch();
+            Relaunch();
             DemoLaunch(out DemoProgressCheckMenu menu, out GameObject display, out CanvasGroup mainMenu);
             menu.ResetProgress();
             menu.CancelConfirmation();
@@ -179,7 +179,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(mainMenu.interactable);
             Singleton<PersistentUpgrades>.Instance.ChangeCurrency(10);
 
-            NewLaunch();
+            Relaunch();
             DemoLaunch(out _, out display, out mainMenu);
             Assert.False(display.activeSelf);
             Assert.True(mainMenu.interactable);

@@ -182,18 +182,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         private static void PetPrefabs(RunScene.Handles h) {
             foreach (PetType type in System.Enum.GetValues(typeof(PetType))) {
-                GameObject pet = Engine.Prefab(type + "Pet");
-                pet.AddComponent<SpriteRenderer>();
-                pet.AddComponent<Animator>();
-                pet.AddComponent<Rigidbody2D>();
-                pet.AddComponent<PetIdleState>();
-                pet.AddComponent<PetWanderState>();
-                pet.AddComponent<PetCollectLootState>();
-                PlayerPet prefab = pet.AddComponent<PlayerPet>();
-                Engine.Set(prefab, "petType", type);
-                Engine.Set(prefab, "petName", type.ToString());
-                Engine.Set(prefab, "animator", pet.GetComponent<Animator>());
-                Engine.Set(prefab, "spriteRenderer", pet.GetComponent<SpriteRenderer>());
+                PlayerPet prefab = PetPrefab(type.ToString(), type);
+                prefab.gameObject.AddComponent<PetCollectLootState>();
                 Singleton<SelectedPetCosmeticsHolder>.Instance.SetSelectedPet(prefab);
             }
         }

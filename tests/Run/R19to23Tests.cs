@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Elvinor.FrogeSurvivors.Host;
 using MoreMountains.Feedbacks;
 using Steamworks;
@@ -17,22 +16,6 @@ using Xunit;
 namespace Elvinor.FrogeSurvivors.Tests {
     public class R19to23Tests : GameTest {
         // ---- scene parts ----
-
-        private static AchievementInstance Cheevo(Achievement a_achievement, string a_condition = "", int a_gems = 0, bool a_hidden = false) {
-            AchievementInstance instance = ScriptableObject.CreateInstance<AchievementInstance>();
-            instance.achievement = a_achievement;
-            instance.condition = a_condition;
-            instance.metaCurrencyReward = a_gems;
-            instance.isHiddenFromMenu = a_hidden;
-            return instance;
-        }
-
-        /// <summary>The persistent tracker listing the given achievements and the hidden all-unlocked one.</summary>
-        private static AchievementTracker Tracker(params AchievementInstance[] a_instances) {
-            AchievementTracker tracker = Scene<AchievementTracker>();
-            Engine.Set(tracker, "achievementInstances", a_instances.Append(Cheevo(Achievement.UnlockAllAchievements, a_hidden: true)).ToList());
-            return tracker;
-        }
 
         /// <summary>The in-run popup that shows unlocked achievements.</summary>
         private static (MMF_Player popup, TMP_Text body) Popup() {
@@ -97,13 +80,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return achieved;
         }
 
-        /// <summary>Unloads everything, as quitting does, and starts again on the same save folder.</summary>
-        private void Reopen() {
-            Engine.Reset();
-            ResetStatics();
-            Engine.SetDataPath(SaveFolder);
-        }
-
         /// <summary>The run scene with the whole shop: the info panels, the pet, plot and reroll slots, a
         /// locked plot, two pets to offer and four exp seeds whose price rises by half a base a day.</summary>
         private class ShopScene {
@@ -142,6 +118,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
             s.Pet = Part<PetBuyOption>("PetOption", ui);
             PetRewardOption reward = Part<PetRewardOption>("PetReward", s.Pet.transform);
             PlayerPet retriever = PetPrefab("Golden Retriever", PetType.Collector), cat = PetPrefab("Cat", PetType.Combat);
+            retriever.gameObject.AddComponent<PetCollectLootState>();
+            cat.gameObject.AddComponent<PetCollectLootState>();
             Engine.Set(reward, "allPets", new[] { retriever, cat });
             Engine.Set(s.Pet, "petRewardOption", reward);
             Singleton<SelectedPetCosmeticsHolder>.Instance.SetSelectedPet(retriever);
@@ -179,58 +157,13 @@ namespace Elvinor.FrogeSurvivors.Tests {
             WalkInAfterTheNight(a_scene.Run);
         }
 
-        private static PlayerPet PetPrefab(string a_name, PetType a_type) {
-            GameObject root = Engine.Prefab(a_name);
-            root.AddComponent<SpriteRenderer>();
-            root.AddComponent<Rigidbody2D>();
-            PlayerPet pet = Fill(root.AddComponent<PlayerPet>());
-            Engine.Set(pet, "petName", a_name);
-            Engine.Set(pet, "petType", a_type);
-            root.AddComponent<PetIdleState>();
-            Engine.Set(root.AddComponent<PetWanderState>(), "homeTarget", PetWanderState.HomeTarget.Player);
-            root.AddComponent<PetCollectLootState>();
-            return pet;
-        }
-
         /// <summary>A shop part under a parent, its empty UI references filled with blank parts.</summary>
         private static T Part<T>(string a_name, Transform a_parent) where T : Component {
-            return Fill(Child(a_name, a_parent).AddComponent<T>());
-        }
-
-        private static GameObject Child(string a_name, Transform a_parent) {
             GameObject go = new GameObject(a_name);
             go.transform.SetParent(a_parent, false);
-            return go;
-        }
-
-        private static readonly Type[] s_uiTypes = { typeof(TMP_Text), typeof(Image), typeof(Button), typeof(GameObject),
-            typeof(MMF_Player), typeof(UIButtonJuice), typeof(ShopBuyButtonGroup), typeof(Animator), typeof(SpriteRenderer), typeof(Graphic) };
-
-        private static T Fill<T>(T a_component) where T : Component {
-            for (Type type = a_component.GetType(); type != typeof(Component); type = type.BaseType) {
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                    if (Array.IndexOf(s_uiTypes, f.FieldType) < 0 || f.GetValue(a_component) is UnityEngine.Object o && o != null) { continue; }
-                    if (f.FieldType == typeof(GameObject)) {
-                        f.SetValue(a_component, Child(f.Name, a_component.transform));
-                    } else if (f.FieldType == typeof(UIButtonJuice)) {
-                        f.SetValue(a_component, BuyButton(f.Name, a_component.transform));
-                    } else if (f.FieldType == typeof(ShopBuyButtonGroup)) {
-                        ShopBuyButtonGroup group = Part<ShopBuyButtonGroup>(f.Name, a_component.transform);
-                        Engine.Set(group, "buyButtons", new[] { BuyButton("Buy1", group.transform), BuyButton("BuyMax", group.transform) });
-                        f.SetValue(a_component, group);
-                    } else {
-                        Type add = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType == typeof(Graphic) ? typeof(Image) : f.FieldType;
-                        f.SetValue(a_component, Fill(Child(f.Name, a_component.transform).AddComponent(add)));
-                    }
-                }
-            }
-            return a_component;
-        }
-
-        private static UIButtonJuice BuyButton(string a_name, Transform a_parent) {
-            GameObject button = Child(a_name, a_parent);
-            Fill(button.AddComponent<Button>());
-            return button.AddComponent<UIButtonJuice>();
+            T part = go.AddComponent<T>();
+            RunScene.Blank(go);
+            return part;
         }
 
         // ---- R19 the run shop ----
@@ -394,7 +327,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             // The save is written once the debounce runs out, before any quit.
             Engine.StepSeconds(11.5f);
             Assert.True(File.Exists(Path.Combine(SaveFolder, AchievementTracker.SAVE_FILE_NAME)));
-            Reopen();
+            Relaunch();
             AchievementTracker loaded = Tracker(Cheevo(Achievement.PetRosco100), Cheevo(Achievement.Catch50Fish), Cheevo(Achievement.HitlessRun));
             Engine.Load();
             Assert.Equal(2, loaded.TotalUnlocked);
@@ -531,7 +464,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(Engine.StepUntil(() => keeper.IsPastLastDay, 600));
             Assert.False(tracker.IsComplete(Achievement.DontScareDucks));
 
-            Reopen();
+            Relaunch();
             Player();
             tracker = Tracker(Cheevo(Achievement.DontScareDucks));
             keeper = RunClock();
