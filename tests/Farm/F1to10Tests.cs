@@ -328,12 +328,13 @@ namespace Elvinor.FrogeSurvivors.Tests {
             int caught = 0;
             fishing.onFishCaught += () => caught++;
             Run();
+            PlayerStats.Instance.AddModifier(0.5f, StatType.FishingSpeed);
             Fish fish = Object.FindObjectOfType<Fish>();
             Assert.True(spot.IsOccupied);
             Assert.Equal(new Vector3(3f, 0f, 0f), fish.transform.position);
 
             MovePlayer(1.5f, 0f);
-            Engine.StepSeconds(2.9f);
+            Engine.StepSeconds(1.9f);
             Assert.Equal(0, fishing.NumFishCaught);
             Engine.StepSeconds(1f);
             Assert.Equal(1, fishing.NumFishCaught);
@@ -353,11 +354,14 @@ namespace Elvinor.FrogeSurvivors.Tests {
             int mined = 0;
             mining.onOreMined += () => mined++;
             Run();
+            PlayerStats.Instance.AddModifier(1f, StatType.MiningSpeed);
             MiningOre ore = Object.FindObjectOfType<MiningOre>();
             Assert.True(point.IsOccupied);
 
             MovePlayer(1.5f, 0f);
-            Engine.StepSeconds(3.1f);
+            Engine.StepSeconds(1.4f);
+            Assert.Equal(0, mining.NumOresMined);
+            Engine.StepSeconds(0.2f);
             Assert.Equal(1, mining.NumOresMined);
             Assert.Equal(1, mined);
             Assert.True(CompendiumTracker.Instance.IsComplete(CompendiumEntry.Stone));
@@ -373,56 +377,27 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void F8_ALevelUpCardOrTheShopGivesThePetItShows() {
-            PlayerPet dog = PetPrefab<PetCollectLootState>(PetType.Collector, "Golden Retriever"), toucan = PetPrefab<PetPlantingState>(PetType.Planter, "Toucan");
-            PetsOwned(dog, toucan);
+        public void F8_APetCardGivesThePetItShowsInItsSelectedLooks() {
+            PlayerPet dog = PetPrefab<PetCollectLootState>(PetType.Collector, "Golden Retriever");
+            PetsOwned(dog);
             GameObject cards = Engine.SceneObject("LevelUpCards");
             cards.SetActive(false);
-            PetRewardOption Card() {
-                GameObject card = Child(cards, "Card");
-                return Add<PetRewardOption>(card, "petName", Text(), "petImage", card.AddComponent<Image>(), "mainButton", card.AddComponent<Button>(), "allPets", new[] { dog, toucan });
-            }
-            PetRewardOption first = Card(), second = Card();
-            GameObject shop = Engine.SceneObject("Shop");
-            shop.SetActive(false);
-            GameObject button = Child(shop, "Buy");
-            Set(button.AddComponent<Button>(), "m_targetGraphic", button.AddComponent<Image>());
-            UIButtonJuice juice = button.AddComponent<UIButtonJuice>();
-            Image petImage = Child(shop, "Pet").AddComponent<Image>();
-            TMP_Text cost = Text();
-            MMF_Player bought = Feedbacks();
-            PetBuyOption crate = Add<PetBuyOption>(Child(shop, "PetOption"), "petRewardOption", Add<PetRewardOption>(Child(shop, "Crate"), "petImage", Scene<Image>(), "allPets", new[] { dog, toucan }),
-                "firstDayAvailable", 2, "petImage", petImage, "costRoot", Child(shop, "Cost"), "costDisplay", cost, "buttonJuice", juice,
-                "buyButtonGroup", Add<ShopBuyButtonGroup>(shop, "buyButtons", new[] { juice }), "buyConfirmedFeedbacks", bought, "buyFailedFeedbacks", Feedbacks());
-            Set(Clock, "dayLengthSeconds", 1f);
+            GameObject card = Child(cards, "Card");
+            PetRewardOption option = Add<PetRewardOption>(card, "petName", Text(), "petImage", card.AddComponent<Image>(),
+                "allPets", new[] { PetPrefab<PetCollectLootState>(PetType.Collector, "Labrador") });
             PlayerPet announced = null;
             Run();
             PlayerPetManager.Instance.onPetSpawn += a_pet => announced = a_pet;
             cards.SetActive(true);
-            Assert.NotEqual(first.LinkedPet.PetType, second.LinkedPet.PetType);
-            Assert.Equal(first.LinkedPet.PetName, Engine.Get<TMP_Text>(first, "petName").text);
+            Assert.Equal("Golden Retriever", Engine.Get<TMP_Text>(option, "petName").text);
 
-            first.OnChosen();
-            Assert.Null(announced);
             Engine.StepSeconds(0.3f);
-            first.OnChosen();
-            Assert.Same(first.LinkedPet, announced);
-            Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(first.LinkedPet.PetType));
+            option.OnChosen();
+            Assert.Same(dog, announced);
+            Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(PetType.Collector));
             PlayerPet pet = PlayerPetManager.Instance.GetComponentInChildren<PlayerPet>();
-            Assert.Equal(first.LinkedPet.PetName, pet.PetName);
+            Assert.Equal("Golden Retriever", pet.PetName);
             Assert.Equal(0.7f, pet.transform.position.magnitude, 3);
-
-            Engine.StepSeconds(1.1f);
-            Components.PlayerRunCurrency.AddCurrency(350);
-            shop.SetActive(true);
-            Assert.Equal("300", cost.text);
-            Engine.StepSeconds(0.3f);
-            Assert.True(crate.TryBuy());
-            Assert.Same(crate.PetReward, announced);
-            Assert.Equal(50, Components.PlayerRunCurrency.Amount);
-            Assert.Equal(2, PlayerPetManager.Instance.GetComponentsInChildren<PlayerPet>().Length);
-            Assert.Equal(1, bought.PlayCount);
-            Assert.False(petImage.gameObject.activeSelf);
             NoErrors();
         }
 

@@ -30,29 +30,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void CatchAndMiningTimesShortenWithTheirSpeedStats() {
-            SpawnPoint<FishingSpot>(FishSpots, 1.5f, 0f);
-            SpawnPoint<OreSpawnPoint>(OreSpots, -1.5f, 0f);
-            Fish perch = FishPrefab(PerchEntry);
-            MiningOre stone = OrePrefab(StoneEntry);
-            Set(Fishing, "commonFish", new List<Fish> { perch }, "baseFishRarities", new List<Fish> { perch });
-            Set(Mining, "commonOre", new List<MiningOre> { stone }, "baseOreRarities", new List<MiningOre> { stone });
-            Run();
-            PlayerStats.Instance.AddModifier(0.5f, StatType.FishingSpeed);
-            PlayerStats.Instance.AddModifier(1f, StatType.MiningSpeed);
-            Engine.Step();
-
-            Engine.StepSeconds(1.4f);
-            Assert.Equal(0, Mining.NumOresMined);
-            Engine.StepSeconds(0.2f);
-            Assert.Equal(1, Mining.NumOresMined);
-            Assert.Equal(0, Fishing.NumFishCaught);
-            Engine.StepSeconds(0.5f);
-            Assert.Equal(1, Fishing.NumFishCaught);
-            NoErrors();
-        }
-
-        [Fact]
         public void WalkingAwayCancelsFishingAndMiningButTheBufferKeepsThemGoing() {
             SpawnPoint<FishingSpot>(FishSpots, 3f, 0f);
             SpawnPoint<OreSpawnPoint>(OreSpots, 3f, 10f);
@@ -139,7 +116,27 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void F9_ACombatPetHuntsDownAndKillsANearbyEnemy() {
+        public void PetCardsOfferATypeNoOtherCardShowsAndIgnoreAClickAsTheyAppear() {
+            PlayerPet dog = PetPrefab<PetCollectLootState>(PetType.Collector, "Golden Retriever"), toucan = PetPrefab<PetPlantingState>(PetType.Planter, "Toucan");
+            PetsOwned(dog, Set(toucan, "dropWeight", 0));
+            GameObject cards = Engine.SceneObject("LevelUpCards");
+            cards.SetActive(false);
+            PetRewardOption Card() {
+                GameObject card = Child(cards, "Card");
+                return Add<PetRewardOption>(card, "petImage", card.AddComponent<Image>(), "allPets", new[] { dog, toucan });
+            }
+            PetRewardOption first = Card(), second = Card();
+            Run();
+            cards.SetActive(true);
+            Assert.Same(dog, first.LinkedPet);
+            Assert.Same(toucan, second.LinkedPet);
+            first.OnChosen();
+            Assert.Null(PlayerPetManager.Instance.GetComponentInChildren<PlayerPet>());
+            NoErrors();
+        }
+
+        [Fact]
+        public void ACombatPetWalksToTheNearestEnemyAndHitsItUntilItDies() {
             PlayerPet cat = PetPrefab<PetAttackState>(PetType.Combat, "Cat");
             GameObject hitbox = Child(cat.gameObject, "Hitbox");
             hitbox.transform.localPosition = new Vector3(0.3f, 0f, 0f);

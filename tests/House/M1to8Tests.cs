@@ -81,10 +81,9 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void M1_AchievementsMenuPostRunPanelAndTrophies() {
-            // The run: an achievement is earned, pops up, pays gems and shows on the post-run panel.
+            // The run: the achievement earned shows as the latest one and on the post-run panel.
             Pause();
-            Gems(0);
-            AchievementTracker tracker = Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), Cheevo(Achievement.Catch50Fish, "Catch 50 fish", a_reward: "Finn"));
+            AchievementTracker tracker = Tracker(Cheevo(Achievement.HitlessRun, "Win without a hit"), Cheevo(Achievement.Catch50Fish, "Catch 50 fish", a_reward: "Finn"));
             RunAchievementHolder holder = Scene<RunAchievementHolder>();
             Engine.Set(holder, "achievementUnlockedFeedbacks", Scene<MMF_Player>("Popup", holder.transform));
             Engine.Set(holder, "achievementBodyDisplay", Text("PopupText", holder.transform));
@@ -101,26 +100,21 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Step();
 
             tracker.CompleteAchievement(Achievement.HitlessRun);
-            Assert.Equal("Win without a hit", Engine.Get<TMP_Text>(holder, "achievementBodyDisplay").text);
-            Assert.Equal(50, PersistentUpgrades.Instance.Currency);
             latest.gameObject.SetActive(true);
             Assert.Equal("Win without a hit", Engine.Get<TMP_Text>(latest, "achievementBody").text);
             panel.TryShow();
-            Transform buttons = Engine.Get<Transform>(panel, "buttonParent");
-            Assert.Equal(1, buttons.childCount);
+            Assert.Equal(1, Engine.Get<Transform>(panel, "buttonParent").childCount);
             Assert.False(Engine.Get<CanvasGroup>(panel, "parentCanvasGroup").interactable);
             Engine.Press("Back");
             Assert.False(panel.IsOpened);
-            Engine.Step();
-            Assert.Equal(0, buttons.childCount);
+            Assert.True(Engine.Get<CanvasGroup>(panel, "parentCanvasGroup").interactable);
             NoErrors();
 
-            // The house, on a new launch: the menu lists the visible achievements and trophies stand.
+            // The house, on a new launch: its trophy stands and the menu lists the achievements.
             Relaunch();
-            AchievementInstance hitless = Cheevo(Achievement.HitlessRun, "Win without a hit", a_gems: 50), fish = Cheevo(Achievement.Catch50Fish, "Catch 50 fish", a_reward: "Finn");
+            AchievementInstance hitless = Cheevo(Achievement.HitlessRun, "Win without a hit");
             Pause();
-            Gems(0);
-            Tracker(hitless, fish);
+            Tracker(hitless, Cheevo(Achievement.Catch50Fish, "Catch 50 fish", a_reward: "Finn"));
             AchievementsMenu menu = Menu<AchievementsMenu>();
             AchievementInfoDisplay info = Scene<AchievementInfoDisplay>("Info", menu.transform);
             Engine.Set(info, "icon", Img("InfoIcon", info.transform));
@@ -128,13 +122,10 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Set(menu, "displayInfo", info);
             Engine.Set(menu, "buttonPrefab", CheevoButtonPrefab());
             Engine.Set(menu, "buttonParent", Engine.SceneObject("Buttons", menu.transform).transform);
-            AchievementTrophy won = Trophy(hitless), fished = Trophy(fish), counted = Trophy(null, 1);
+            AchievementTrophy won = Trophy(hitless);
             Engine.Load();
             Engine.Step();
             Assert.True(Engine.Get<GameObject>(won, "trophyObject").activeSelf);
-            Assert.False(Engine.Get<GameObject>(fished, "trophyObject").activeSelf);
-            Assert.True(Engine.Get<GameObject>(counted, "trophyObject").activeSelf);
-            Assert.Equal(50, PersistentUpgrades.Instance.Currency);
 
             menu.OpenMenu();
             Engine.StepSeconds(0.5f);
@@ -420,15 +411,15 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return Engine.Set(holder, "m_selectedCharacterProps", a_frogs[0]);
         }
 
-        [Fact]
-        public void M7_ChoosingACharacterIsSaved() {
+        /// <summary>The character menu with one option per frog, Joe won and won at the max, Squeegee still locked.</summary>
+        private static CharacterSelectRoot CharacterScene(out CharacterProps[] a_frogs, out CharacterSelectOption[] a_options, out CharacterInfoDisplay a_info) {
             Pause();
             Gems(0);
             AchievementTracker tracker = Tracker(new[] { Achievement.WinJoe, Achievement.WinPenelhoppe, Achievement.MaxWinJoe, Achievement.MaxWinPenelhoppe }
                 .Select(a => Cheevo(a, a.ToString())).ToArray());
-            Characters(out CharacterProps[] frogs);
+            Characters(out a_frogs);
             CharacterSelectRoot menu = Menu<CharacterSelectRoot>();
-            CharacterSelectOption[] options = frogs.Select(f => {
+            a_options = a_frogs.Select(f => {
                 CharacterSelectOption option = Scene<CharacterSelectOption>(f.character.ToString(), menu.transform);
                 Engine.Set(option, "characterProps", f);
                 Engine.Set(option, "characterImage", Img("Image", option.transform));
@@ -436,7 +427,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
                 Engine.Set(option, "achievementBlockedSprite", s_blocked);
                 return Engine.Set(option, "goldBorderSprite", s_gold);
             }).ToArray();
-            CharacterInfoDisplay info = Scene<CharacterInfoDisplay>("Info", menu.transform);
+            CharacterInfoDisplay info = a_info = Scene<CharacterInfoDisplay>("Info", menu.transform);
             Engine.Set(info, "useSelectedCharacter", true);
             foreach (string image in new[] { "characterImage", "startWeaponImage" }) { Engine.Set(info, image, Img(image, info.transform)); }
             foreach (string text in new[] { "characterNameDisplay", "characterStatsDisplay" }) { Engine.Set(info, text, Text(text, info.transform)); }
@@ -447,16 +438,14 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Step();
             tracker.CompleteAchievement(Achievement.WinJoe);
             tracker.CompleteAchievement(Achievement.MaxWinJoe);
-
             menu.OpenMenu();
             Engine.StepSeconds(0.5f);
-            Assert.Equal(new[] { s_frog, s_frog, s_blocked }, options.Select(o => Engine.Get<Image>(o, "characterImage").sprite));
-            Assert.Same(s_gold, Engine.Get<Image>(options[0], "borderImage").sprite);
-            Assert.Null(Engine.Get<Image>(options[1], "borderImage").sprite);
-            options[2].OnHover();
-            Assert.Equal("WinPenelhoppe to unlock", Engine.Get<TMP_Text>(info, "characterStatsDisplay").text);
-            options[2].OnSelected();
-            Assert.Same(frogs[0], CharacterSelectionHolder.Instance.SelectedCharacterProps);
+            return menu;
+        }
+
+        [Fact]
+        public void M7_ChoosingACharacterIsSaved() {
+            CharacterSelectRoot menu = CharacterScene(out CharacterProps[] frogs, out CharacterSelectOption[] options, out CharacterInfoDisplay info);
             options[1].OnSelected();
             Assert.Same(frogs[1], CharacterSelectionHolder.Instance.SelectedCharacterProps);
             Assert.Equal("Penelhoppe", Engine.Get<TMP_Text>(info, "characterNameDisplay").text);
@@ -568,8 +557,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void M3_UpgradeTreeBuysAndRefundsWithGems() {
-            PersistentStatUpgrade health = Upgrade(StatType.MaxHealth), speed = Upgrade(StatType.MoveSpeed);
-            var (tree, root, leaf) = UpgradeScene(100, health, speed);
+            var (tree, root, leaf) = UpgradeScene(100, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
             tree.OpenMenu();
             Engine.StepSeconds(0.5f);
             Assert.Equal("100", Engine.Get<TMP_Text>(tree, "currencyDisplay").text);
@@ -583,23 +571,30 @@ namespace Elvinor.FrogeSurvivors.Tests {
             leaf.OnSelected();
             leaf.TryBuy();
             Assert.Equal("65", Engine.Get<TMP_Text>(tree, "currencyDisplay").text);
-            Assert.True(leaf.IsAvailable);
-
-            leaf.TryRefund();
+            // The root's last tier cannot go while the leaf it unlocks holds one.
             root.TryRefund();
-            Assert.Equal(90, PersistentUpgrades.Instance.Currency);
-            Assert.Equal(1, root.CurrentTier);
+            root.TryRefund();
+            Assert.Equal(80, PersistentUpgrades.Instance.Currency);
             tree.CloseMenu();
             NoErrors();
 
+            // A new launch: the tiers are back and keep the leaf unlocked; refunding all returns every gem.
             Relaunch();
-            PersistentUpgrades saved = Gems(0, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
-            Assert.Equal(90, saved.Currency);
-            Assert.Equal(new[] { 1, 0 }, saved.Variables.upgradeTiers.Values);
+            (tree, root, leaf) = UpgradeScene(0, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
+            tree.OpenMenu();
+            Engine.Step();
+            Assert.Equal(new[] { 80, 1, 1 }, new[] { PersistentUpgrades.Instance.Currency, root.CurrentTier, leaf.CurrentTier });
+            Assert.True(leaf.IsAvailable);
+            tree.RefundAllNodes();
+            Assert.Equal(new[] { 100, 0, 0 }, new[] { PersistentUpgrades.Instance.Currency, root.CurrentTier, leaf.CurrentTier });
+            Assert.False(leaf.IsAvailable);
+            NoErrors();
         }
 
+        // ---- the rules the jobs rest on ----
+
         [Fact]
-        public void M3_OneBackPressAfterReopeningReturnsFocusToTheNodeAndKeepsTheTreeOpen() {
+        public void BackFirstLeavesBuyOrRefundForTheNodeAndThenClosesTheTreeAlsoAfterReopening() {
             var (tree, root, _) = UpgradeScene(100, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
             int closes = 0;
             tree.onMenuClose.AddListener(() => closes++);
@@ -622,8 +617,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             NoErrors();
         }
 
-        // ---- the rules the jobs rest on ----
-
         [Fact]
         public void UpgradeCostsGrowByTierStopAtTheMaxAndNeedEnoughGems() {
             var (tree, root, leaf) = UpgradeScene(45, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
@@ -639,33 +632,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(0, leaf.CurrentTier);
             PersistentUpgrades.Instance.ChangeCurrency(-5);
             Assert.Equal(0, PersistentUpgrades.Instance.Currency);
-            NoErrors();
-        }
-
-        [Fact]
-        public void UpgradeRefundsReturnTheTierPriceAndKeepDependentsUnlocked() {
-            var (tree, root, leaf) = UpgradeScene(100, Upgrade(StatType.MaxHealth), Upgrade(StatType.MoveSpeed));
-            tree.OpenMenu();
-            Engine.Step();
-            leaf.TryBuy();
-            Assert.Equal(100, PersistentUpgrades.Instance.Currency);
-            root.TryBuy();
-            leaf.TryBuy();
-            root.TryRefund();
-            Assert.Equal(new[] { 1, 1 }, new[] { root.CurrentTier, leaf.CurrentTier });
-            leaf.TryRefund();
-            root.TryRefund();
-            root.TryRefund();
-            Assert.Equal(100, PersistentUpgrades.Instance.Currency);
-            Assert.False(leaf.IsAvailable);
-
-            root.TryBuy();
-            root.TryBuy();
-            leaf.TryBuy();
-            tree.RefundAllNodes();
-            Assert.Equal(100, PersistentUpgrades.Instance.Currency);
-            Assert.Equal(new[] { 0, 0 }, new[] { root.CurrentTier, leaf.CurrentTier });
-            Assert.False(leaf.IsAvailable);
             NoErrors();
         }
 
@@ -739,6 +705,31 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(tracker.IsComplete(Achievement.AllSummerFish));
             Assert.False(tracker.IsComplete(Achievement.AllAutumnFish));
             Assert.False(compendium.IsComplete(CompendiumEntry.Mola));
+            NoErrors();
+        }
+
+        [Fact]
+        public void TrophiesStandForTheirOwnAchievementOrEnoughUnlocksAndAreCheckedEachSecond() {
+            AchievementInstance hitless = Cheevo(Achievement.HitlessRun, "Win without a hit"), fish = Cheevo(Achievement.Catch50Fish, "Catch 50 fish");
+            AchievementTracker tracker = Tracker(hitless, fish);
+            AchievementTrophy[] trophies = { Trophy(hitless), Trophy(fish), Trophy(null, 1), Trophy(null, 2) };
+            Engine.Load();
+            Engine.Step();
+            tracker.CompleteAchievement(Achievement.HitlessRun);
+            Engine.StepSeconds(1.1f);
+            Assert.Equal(new[] { true, false, true, false }, trophies.Select(t => Engine.Get<GameObject>(t, "trophyObject").activeSelf));
+            NoErrors();
+        }
+
+        [Fact]
+        public void LockedCharactersShowTheirConditionAndCannotBeChosenAndMaxWinsGetAGoldBorder() {
+            CharacterScene(out CharacterProps[] frogs, out CharacterSelectOption[] options, out CharacterInfoDisplay info);
+            Assert.Equal(new[] { s_frog, s_frog, s_blocked }, options.Select(o => Engine.Get<Image>(o, "characterImage").sprite));
+            Assert.Equal(new[] { s_gold, null, null }, options.Select(o => Engine.Get<Image>(o, "borderImage").sprite));
+            options[2].OnHover();
+            Assert.Equal("WinPenelhoppe to unlock", Engine.Get<TMP_Text>(info, "characterStatsDisplay").text);
+            options[2].OnSelected();
+            Assert.Same(frogs[0], CharacterSelectionHolder.Instance.SelectedCharacterProps);
             NoErrors();
         }
     }

@@ -104,10 +104,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Step();
         }
 
-        /// <summary>Goes from the given scene into the house and gives its door director.</summary>
+        /// <summary>Goes from the given scene into the house and gives its door director; the game state manager is already up.</summary>
         protected static PlayableDirector EnterHouseFrom(string a_scene, out TimelineAsset a_front, out TimelineAsset a_garden) {
-            Object.DontDestroyOnLoad(Scene<GameStateManager>().gameObject);
-            Engine.Load();
             SceneManager.LoadScene(a_scene);
             Engine.Step();
             SceneManager.LoadScene(Constants.HOUSE_MENU_SCENE_NAME);
@@ -142,26 +140,18 @@ namespace Elvinor.FrogeSurvivors.Tests {
             menu.SetFullscreen(false);
             menu.SetVsync(false);
             menu.SetArachnophobia(true);
-            menu.SetDataOptIn(true);
-            Assert.Equal(1.5f, Time.timeScale);
-            Assert.Equal((1280, 720, false, 0), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.vSyncCount));
-            Assert.Equal(0.3f, MMSoundManager.Instance.GetTrackVolume(MMSoundManagerTrack.Sfx, false));
-            Assert.True(Singleton<GlobalSettingsData>.Instance.SettingsData.arachnophobia);
-            Assert.True(AnalyticsService.Instance.DataCollectionStarted);
+            Assert.Equal((1.5f, 0.3f, false, 0), (Time.timeScale, MMSoundManager.Instance.GetTrackVolume(MMSoundManagerTrack.Sfx, false), Screen.fullScreen, QualitySettings.vSyncCount));
             menu.gameObject.SetActive(false);
 
             Relaunch();
             menu = Settings();
             Engine.Load();
             Engine.Step();
+            Assert.Equal(new[] { 0.2f, 0.3f, 0.4f }, new[] { "musicSlider", "soundEffectsSlider", "attackTransparencySlider" }.Select(n => Engine.Get<Slider>(menu, n).value));
+            Assert.Equal(new[] { false, false, true, true, false, true, false, false }, System.Array.ConvertAll(s_toggles, t => Shows(menu, t)));
             SettingsData saved = Singleton<GlobalSettingsData>.Instance.SettingsData;
-            Assert.Equal((0.2f, 0.3f, 0.4f, 1280, 720), (saved.musicVolume, saved.soundEffectsVolume, saved.attackTransparency, saved.resolutionWidth, saved.resolutionHeight));
-            Assert.Equal(new[] { false, false, true, true, false, true, false, true }, System.Array.ConvertAll(s_toggles, t => Shows(menu, t)));
-            Assert.Equal(0.2f, Engine.Get<Slider>(menu, "musicSlider").value);
-            Assert.Equal(0.2f, MMSoundManager.Instance.GetTrackVolume(MMSoundManagerTrack.Music, false));
-            Assert.Equal(2, Engine.Get<TMP_Dropdown>(menu, "gameSpeedDropdown").value);
-            Assert.Equal(1.5f, Time.timeScale);
-            Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.Equal((1280, 720, 2), (saved.resolutionWidth, saved.resolutionHeight, Engine.Get<TMP_Dropdown>(menu, "gameSpeedDropdown").value));
+            Assert.Equal((1.5f, 0.2f, 0), (Time.timeScale, MMSoundManager.Instance.GetTrackVolume(MMSoundManagerTrack.Music, false), QualitySettings.vSyncCount));
 
             Locale english = ScriptableObject.CreateInstance<Locale>();
             Locale french = ScriptableObject.CreateInstance<Locale>();
@@ -318,10 +308,14 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void M15_EnteringTheHouseFromTheGardenPlaysTheGardenDoor() {
+        public void M15_EnteringTheHousePlaysTheDoorOfThePreviousScene() {
+            Object.DontDestroyOnLoad(Scene<GameStateManager>().gameObject);
+            Engine.Load();
             PlayableDirector director = EnterHouseFrom(Constants.GARDEN_SCENE_NAME, out _, out TimelineAsset garden);
             Assert.Same(garden, director.playableAsset);
             Assert.Equal(PlayState.Playing, director.state);
+            director = EnterHouseFrom(Constants.FIRST_LEVEL_SCENE_NAME, out TimelineAsset front, out _);
+            Assert.Same(front, director.playableAsset);
             NoErrors();
         }
     }

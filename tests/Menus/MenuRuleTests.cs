@@ -3,8 +3,6 @@ using MoreMountains.Tools;
 using TMPro;
 using Unity.Services.Analytics;
 using UnityEngine;
-using UnityEngine.Playables;
-using UnityEngine.Timeline;
 using UnityEngine.UI;
 using Xunit;
 
@@ -183,13 +181,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             DemoLaunch(out _, out display, out mainMenu);
             Assert.False(display.activeSelf);
             Assert.True(mainMenu.interactable);
-        }
-
-        [Fact]
-        public void EnteringTheHouseFromARunPlaysTheFrontDoor() {
-            PlayableDirector director = EnterHouseFrom(Constants.FIRST_LEVEL_SCENE_NAME, out TimelineAsset front, out _);
-            Assert.Same(front, director.playableAsset);
-            Assert.Equal(PlayState.Playing, director.state);
         }
     }
 }

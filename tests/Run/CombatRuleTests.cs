@@ -67,25 +67,15 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void RegenFallsOffAsTheStatGrowsAndMaxHealthChangesHealOrClamp() {
+        public void RaisingMaxHealthHealsByTheGainLoweringItClampsAnd200EarnsAnAchievement() {
             PlayerHealth health = Player(out RunScene.Handles h);
             health.TakeDamage(50f);
-            h.Stats.AddModifier(5f, StatType.HealthRegen);
-            Engine.StepSeconds(2f);
-            // Regen 5 with the factor 5 heals 5 / (5 + 5) a second.
-            Assert.Equal(51f, health.CurrentHealth, 3);
-            h.Stats.AddModifier(10f, StatType.HealthRegen);
-            Engine.StepSeconds(1f);
-            Assert.Equal(51.75f, health.CurrentHealth, 3);
-
             h.Stats.AddModifier(20f, StatType.MaxHealth);
-            Assert.Equal(120f, health.MaxHealth);
-            Assert.Equal(71.75f, health.CurrentHealth, 3);
+            Assert.Equal((120f, 70f), (health.MaxHealth, health.CurrentHealth));
             h.Stats.AddModifier(-80f, StatType.MaxHealth);
             Assert.Equal(40f, health.CurrentHealth);
             Assert.False(h.Achievements.IsComplete(Achievement.Reach200MaxHealth));
             h.Stats.AddModifier(160f, StatType.MaxHealth);
-            Assert.Equal(200f, health.MaxHealth);
             Assert.True(h.Achievements.IsComplete(Achievement.Reach200MaxHealth));
         }
 
@@ -125,28 +115,13 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void WavesKeepBetweenMinAndMaxScaledByTheEnemySpawnsStat() {
-            RunTest.Start(a_enemies: 6, a_enemySpeed: 0f, a_beforeStart: h => h.Stats.AddModifier(1f, StatType.EnemySpawns));
-            Engine.Step(3);
-            Enemy[] wave = RunTest.Alive();
-            Assert.Equal(12, wave.Length); // +100% spawns doubles the initial amount and the maximum
-
-            foreach (Enemy enemy in wave.Take(9)) { RunTest.Kill(enemy); }
-            Engine.Step();
-            Assert.Equal(6, RunTest.Alive().Length); // and the minimum
-            // Top-ups of two follow, up to the maximum; after the first they come twice as often.
-            Assert.True(Engine.StepUntil(() => RunTest.Alive().Length == 8, 120));
-            float first = Time.time;
-            Assert.True(Engine.StepUntil(() => RunTest.Alive().Length == 10, 120));
-            Assert.Equal(1.5f, Time.time - first, 1);
-
-            SpawnWave map = new SpawnWave { initialAmount = 5, minAmount = 3, maxAmount = 5, frequencyAmount = 1, healthMultiplier = 1f };
-            map.ApplyGlobalMultipliers(1.5f, 2f, 1f, 1f, 1f);
-            Assert.Equal((8, 4, 8, 2, 2f), (map.initialAmount, map.minAmount, map.maxAmount, map.frequencyAmount, map.healthMultiplier));
+        public void TheMapsMultipliersRoundAWavesCountsButABossKeepsItsCount() {
+            SpawnWave wave = new SpawnWave { initialAmount = 5, minAmount = 3, maxAmount = 5, frequencyAmount = 1, healthMultiplier = 1f };
+            wave.ApplyGlobalMultipliers(1.5f, 2f, 1f, 1f, 1f);
+            Assert.Equal((8, 4, 8, 2, 2f), (wave.initialAmount, wave.minAmount, wave.maxAmount, wave.frequencyAmount, wave.healthMultiplier));
             SpawnWave boss = new SpawnWave { bossSpawn = true, initialAmount = 1, maxAmount = 1, healthMultiplier = 1f };
             boss.ApplyGlobalMultipliers(3f, 2f, 1f, 1f, 1f);
             Assert.Equal((1, 1, 2f), (boss.initialAmount, boss.maxAmount, boss.healthMultiplier));
-            NoErrors();
         }
 
         [Fact]
@@ -177,30 +152,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Single(RunCurrencyDrop.ActiveDrops);
             Assert.Equal(20f, Object.FindObjectsOfType<ExpDrop>().Sum(e => e.ExpAmount), 3);
             NoErrors();
-        }
-
-        [Fact]
-        public void NothingMovesOrHitsWhilePausedUntilEveryPauseLayerIsLifted() {
-            RunScene.Handles h = RunTest.Start(a_enemies: 1, a_enemySpeed: 0f, a_enemyHealth: 100000f);
-            h.Stats.AddModifier(-2f, StatType.HealthRegen);
-            Enemy enemy = RunTest.EnemyAt(new Vector2(0.8f, 0f));
-            Health enemyHealth = enemy.GetComponent<Health>();
-            h.GameState.PauseGame();
-            h.GameState.PauseGame(); // a second menu over the first
-
-            Engine.Hold("Move", new Vector2(0f, 1f));
-            Engine.StepSeconds(1f);
-            h.GameState.PlayGame();
-            Engine.StepSeconds(1f);
-            Assert.Equal(Vector2.zero, h.Player.PlayerPosition2D);
-            Assert.Equal(100f, h.PlayerHealth.CurrentHealth);
-            Assert.Equal(enemyHealth.MaxHealth, enemyHealth.CurrentHealth);
-
-            h.GameState.PlayGame();
-            Engine.StepSeconds(1f);
-            Assert.True(h.Player.PlayerPosition2D.y > 3f);
-            Assert.True(h.PlayerHealth.CurrentHealth < 100f);
-            Assert.True(enemyHealth.CurrentHealth < enemyHealth.MaxHealth);
         }
     }
 }

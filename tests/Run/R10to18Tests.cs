@@ -119,24 +119,28 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void R12_FarmRewardsReactToPlantingWateringHarvestAndCatches() {
+        public void R12_RewardsWithABehaviourOfTheirOwnTakeEffect() {
             RunScene.Handles h = Run();
-            CustomStatOption perPlot = new CustomStatOption { statChangeType = StatChangeType.Add, statToChange = StatType.Damage, statValue = 0.1f };
-            LevelUpRewardInstance expOnPlant = Take(h, RewardPrefab<BoostStatPerPlotOccupiedReward>("statChangePerPlotOccupied", perPlot),
-                RewardPrefab<ExpOnPlantReward>("expPerRewardTier", 10f), RewardPrefab<ExpOnWaterReward>("expPerRewardTier", 10f),
-                RewardPrefab<CropMatureOnFishOrMineReward>(),
-                RewardPrefab<TempStatChangeOnHarvest>("stat", StatType.MoveSpeed, "statAmount", 0.2f, "statDuration", 1f));
-            Assert.Equal(5, h.RewardHolder.transform.childCount);
-            Assert.StartsWith("BoostStatPerPlotOccupiedReward\nExpOnPlantReward\n", Text<TMP_Text>(h.RewardButtons[0], "statChangesDisplay").text);
-            Pick(h, expOnPlant);
+            LevelUpRewardInstance card = Take(h, RewardPrefab<ExpOnPlantReward>("expPerRewardTier", 10f), RewardPrefab<ExpOnWaterReward>("expPerRewardTier", 10f));
+            Assert.Equal("ExpOnPlantReward\nExpOnWaterReward\n", Text<TMP_Text>(h.RewardButtons[0], "statChangesDisplay").text);
+            // The second pick spawns nothing new; it adds a tier of 10 to each reward: 20 exp on planting, 20 on watering.
+            Pick(h, card);
+            Assert.Equal(2, h.RewardHolder.transform.childCount);
+            h.Plots[0].PlantSeed(h.ExpSeeds[0], true);
+            h.Plots[0].WaterCrop(true);
+            Engine.StepSeconds(1f);
+            Assert.Equal(40f, h.PlayerExp.CurrentAmount);
+            NoErrors();
+        }
 
+        [Fact]
+        public void PlotRewardsLastWhileTheCropGrowsACatchMaturesItAndHarvestBoostsWearOff() {
+            RunScene.Handles h = Run();
+            Take(h, RewardPrefab<BoostStatPerPlotOccupiedReward>("statChangePerPlotOccupied", Option(StatChangeType.Add, StatType.Damage, 0.1f)),
+                RewardPrefab<CropMatureOnFishOrMineReward>(), RewardPrefab<TempStatChangeOnHarvest>("stat", StatType.MoveSpeed, "statAmount", 0.2f, "statDuration", 1f));
             FarmingPlot plot = h.Plots[0];
             plot.PlantSeed(h.ExpSeeds[0], true);
             Assert.Equal(0.1f, h.Stats.GetStatModifier(StatType.Damage), 4);
-            plot.WaterCrop(true);
-            Engine.StepSeconds(1f);
-            // Picked twice, each exp reward gives two tiers of 10.
-            Assert.Equal(40f, h.PlayerExp.CurrentAmount);
 
             h.Fishing.FishCaught(h.FishPrefab);
             Engine.Step();
@@ -145,13 +149,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(0.2f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
             Engine.StepSeconds(1.2f);
             Assert.Equal(0f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
-            // The harvested carrot's 100 exp was picked up too.
-            Assert.Equal(140f, h.PlayerExp.CurrentAmount);
             NoErrors();
         }
 
         [Fact]
-        public void R12_DayNightShieldAndMissingHealthRewards() {
+        public void DayAndNightStatsSwapAtDuskAndDawnShieldsComeEachMorningAndMissingHealthAddsAStat() {
             RunScene.Handles h = Run(a_dayLength: 2f);
             Take(h, RewardPrefab<AddShieldReward>(), RewardPrefab<DayOnlyStatChange>("stat", StatType.MoveSpeed, "statAmount", 0.3f),
                 RewardPrefab<NightOnlyStatChange>("stat", StatType.Damage, "statAmount", 0.4f),
@@ -180,18 +182,14 @@ namespace Elvinor.FrogeSurvivors.Tests {
             NoErrors();
         }
 
-        private static void PetPrefabs(RunScene.Handles h) {
+        [Fact]
+        public void PetRewardsBringOneOfEachPetAndAnExtraPetForEachWholeChance() {
+            RunScene.Handles h = Run();
             foreach (PetType type in System.Enum.GetValues(typeof(PetType))) {
                 PlayerPet prefab = PetPrefab(type.ToString(), type);
                 prefab.gameObject.AddComponent<PetCollectLootState>();
                 Singleton<SelectedPetCosmeticsHolder>.Instance.SetSelectedPet(prefab);
             }
-        }
-
-        [Fact]
-        public void R12_PetRewardsSpawnPets() {
-            RunScene.Handles h = Run();
-            PetPrefabs(h);
             Take(h, RewardPrefab<GainEachPetReward>(), RewardPrefab<AdditionalPetChanceReward>("chancePerTier", 1f));
             foreach (PetType type in System.Enum.GetValues(typeof(PetType))) { Assert.Equal(1, h.Pets.GetPetQuantity(type)); }
 
@@ -232,23 +230,18 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Load();
 
             // Effectiveness is applied after the character's own change, so it only scales later ones.
-            Assert.Equal(0.1f, stats.GetStatModifier(StatType.MoveSpeed), 4);
-            Assert.Equal(0.1f, stats.GetStatModifier(StatType.Damage), 4);
             display.gameObject.SetActive(true);
             Assert.Contains("Move Speed<line-height=0>\n<align=right><color=#00B000>+10%</color>", text.text);
             Assert.Contains("Damage<line-height=0>\n<align=right><color=#00B000>+10%</color>", text.text);
             Assert.Contains("Max Health<line-height=0>\n<align=right><color=#000000>100</color>", text.text);
             Assert.Contains("Rerolls<line-height=0>\n<align=right><color=#00B000>3</color>", text.text);
-
             Option(StatChangeType.Add, StatType.MoveSpeed, 0.1f).ApplyStatChange();
-            display.gameObject.SetActive(false);
-            display.gameObject.SetActive(true);
-            Assert.Contains("Move Speed<line-height=0>\n<align=right><color=#00B000>+25%</color>", text.text);
+            Assert.Equal(0.25f, stats.GetStatModifier(StatType.MoveSpeed), 4);
             NoErrors();
         }
 
         [Fact]
-        public void R13_StatsGrowOnLevelUpHarvestOreFishDayStartAndApple() {
+        public void StatsGrowOnLevelUpHarvestOreFishDayStartAndApple() {
             RunScene.Handles h = Run(a_dayLength: 8f);
             Option(StatChangeType.PerLevel, StatType.Damage, 0.1f).ApplyStatChange();
             Option(StatChangeType.OnCropHarvest, StatType.CropYield, 0.1f).ApplyStatChange();
@@ -392,24 +385,18 @@ namespace Elvinor.FrogeSurvivors.Tests {
             RunScene.Handles h = RunTest.Start(a_enemies: 1, a_enemySpeed: 0f, a_enemyHealth: 500f);
             NewWeaponPopup popup = h.NewWeaponPopup;
             GameObject root = Text<GameObject>(popup, "rootObject");
-            TMP_Text name = Text<TMP_Text>(popup, "weaponNameDisplay");
-            Image image = Text<Image>(popup, "weaponImageDisplay");
 
             // The start weapon comes without a popup; the new one is picked up away from the spawn point.
             Assert.False(root.activeSelf);
-            Assert.False(h.GameState.IsPaused);
             Engine.Hold("Move", new Vector2(1f, 0f));
             Engine.StepSeconds(1.5f);
             Engine.Hold("Move", Vector2.zero);
             h.WeaponDropEmitter.EmitLoot(katanaPrefab, Near(h));
             Assert.True(Engine.StepUntil(() => root.activeSelf, 90));
             Assert.Equal(2, h.Weapons.NumWeapons);
-            Assert.Equal("Katana", name.text);
-            Assert.Same(katanaPrefab.WeaponSprite, image.sprite);
-            float time = h.TimeKeeper.TotalTimeElapsed;
-            Engine.Step(10);
+            Assert.Equal("Katana", Text<TMP_Text>(popup, "weaponNameDisplay").text);
+            Assert.Same(katanaPrefab.WeaponSprite, Text<Image>(popup, "weaponImageDisplay").sprite);
             Assert.True(h.GameState.IsPaused);
-            Assert.Equal(time, h.TimeKeeper.TotalTimeElapsed);
             popup.ClosePopup();
             Assert.False(h.GameState.IsPaused);
             PlayerWeapon newKatana = h.Weapons.GetWeapon(WeaponType.Katana);

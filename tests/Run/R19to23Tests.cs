@@ -50,7 +50,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             GameObject asleep = Engine.SceneObject("Asleep");
             asleep.SetActive(false);
             Engine.SceneObject("Movement", asleep.transform).AddComponent<PlayerMovement>();
-            Engine.Set(Engine.SceneObject("Health", asleep.transform).AddComponent<PlayerHealth>(), "m_currentHealth", 100f);
+            Engine.SceneObject("Health", asleep.transform).AddComponent<PlayerHealth>().SetHealthToFull();
             return keeper;
         }
 
@@ -175,41 +175,32 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(GameStateManager.Instance.IsPaused);
             Assert.Equal(1, Engine.Get<MMF_Player>(s.Shop, "shopOpenedFeedbacks").PlayCount);
 
-            // Day 2: exp seeds at their base price and stock; buy three.
+            // Three exp seeds at their price go from the stock into the seed bag.
             Assert.Equal("10", Engine.Get<TMP_Text>(s.Exp, "costDisplay").text);
             Assert.Equal(10, s.Exp.AvailableQuantity);
             Seed bought = s.Exp.BoundSeed;
             s.Exp.OnSelect();
             s.ExpInfo.TryBuy(3);
             Assert.Equal(1970, s.Coins);
-            Assert.Equal(7, s.Exp.AvailableQuantity);
             Assert.Equal("x 7", Engine.Get<TMP_Text>(s.ExpInfo, "quantityDisplay").text);
-            Assert.Equal(3, Engine.Get<List<InventoryEntry>>(s.Run.Seeds, "m_inventory").Single(e => e.seed == bought).amount);
+            InventoryEntry bag = s.Run.Seeds.GetComponent<SeedInventoryUI>().SelectedEntry;
+            Assert.Same(bought, bag.seed);
+            Assert.Equal(3, bag.amount);
 
-            // A plot, no pet on day 2, then a reroll that offers other seeds and costs more next time.
-            Assert.Equal(400, s.Plot.Cost);
+            // A plot, then a reroll that offers other seeds.
             s.Plot.OnSelect();
             s.PlotInfo.TryBuy();
             Assert.Equal(1570, s.Coins);
             Assert.Equal(2, PlotUnlocker.Instance.NumPlotsUnlocked);
             Assert.True(s.Segment.gameObject.activeSelf);
-            Assert.False(Engine.Get<UIButtonJuice>(s.Pet, "buttonJuice").gameObject.activeSelf);
             Seed[] shown = s.Run.ExpSeedOptions.Select(o => o.BoundSeed).ToArray();
-            Assert.Equal(50, s.Reroll.Cost);
             s.Reroll.TryBuy();
             Assert.Equal(1520, s.Coins);
-            Assert.Equal(75, s.Reroll.Cost);
             Assert.DoesNotContain(s.Exp.BoundSeed, shown);
 
-            // Day 3: prices and stock of the day, the unbought weapon seeds carried over, and a pet.
+            // The shop after the next night offers a pet.
             NextShop(s);
             Assert.Equal(2, s.Shop.TimesOpened);
-            Assert.Equal("15", Engine.Get<TMP_Text>(s.Exp, "costDisplay").text);
-            Assert.Equal(12, s.Exp.AvailableQuantity);
-            Assert.Equal(450, s.Plot.Cost);
-            Assert.Equal(125, s.Reroll.Cost);
-            Assert.Equal(4, s.Weapon.AvailableQuantity);
-            Assert.Equal(350, s.Pet.Cost);
             PetType type = s.Pet.PetReward.PetType;
             s.Pet.OnSelect();
             s.PetInfo.TryBuy();
@@ -221,7 +212,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Step();
             NoErrors();
         }
-
 
         [Fact]
         public void SeedsAskedBeyondTheStockOrTheBudgetBuyAsManyAsPossible() {
@@ -248,7 +238,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void PlotsPetsAndRerollsSellOnlyWhatIsAffordableAndLeft() {
+        public void PricesAndStockRiseEachDayAndPlotsPetsAndRerollsSellOnlyWhatIsAffordableAndLeft() {
             ShopScene s = OpenShop(60);
             s.Plot.OnSelect();
             s.PlotInfo.TryBuy();
@@ -258,18 +248,25 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(10, s.Coins);
             Assert.Equal(75, s.Reroll.Cost);
             Assert.Equal(1, Engine.Get<MMF_Player>(s.Reroll, "buyFailedFeedbacks").PlayCount);
+            Assert.False(Engine.Get<UIButtonJuice>(s.Pet, "buttonJuice").gameObject.activeSelf);
 
-            // The last plot sells once and its price goes; a pet sells once on its day.
+            // Day 3: the day's prices and stock, the unbought weapon seeds kept; the last plot and
+            // the pet of the day sell once.
             s.Run.PlayerCurrency.AddCurrency(2000);
-            s.PlotInfo.TryBuy();
-            s.PlotInfo.TryBuy();
-            Assert.Equal(1610, s.Coins);
-            Assert.False(Engine.Get<GameObject>(s.Plot, "costRoot").activeSelf);
             NextShop(s);
+            Assert.Equal("15", Engine.Get<TMP_Text>(s.Exp, "costDisplay").text);
+            Assert.Equal(12, s.Exp.AvailableQuantity);
+            Assert.Equal(4, s.Weapon.AvailableQuantity);
+            Assert.Equal(125, s.Reroll.Cost);
+            Assert.Equal(450, s.Plot.Cost);
+            s.Plot.OnSelect();
+            s.PlotInfo.TryBuy();
+            s.PlotInfo.TryBuy();
+            Assert.False(Engine.Get<GameObject>(s.Plot, "costRoot").activeSelf);
             s.Pet.OnSelect();
             s.PetInfo.TryBuy();
             s.PetInfo.TryBuy();
-            Assert.Equal(1260, s.Coins);
+            Assert.Equal(1210, s.Coins);
             Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(s.Pet.PetReward.PetType));
             NoErrors();
         }
@@ -486,7 +483,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void R23_TheHundredthWoofInTheShopEarnsAnAchievement() {
-            WoofSpawner rosco = Rosco(true);
+            WoofSpawner rosco = Rosco(true), houseRosco = Rosco(false);
             AchievementTracker tracker = Tracker(Cheevo(Achievement.PetRosco100, "Pet Rosco 100 times"));
             Engine.Load();
             Engine.Step();
@@ -494,6 +491,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
             rosco.SpawnWoof();
             Transform woof = rosco.transform.GetChild(0);
             Assert.Equal(1, woof.GetComponentInChildren<MMF_Player>().PlayCount);
+            // Woofs outside the run shop count for nothing.
+            for (int i = 0; i < 100; i++) { houseRosco.SpawnWoof(); }
             for (int i = 1; i < 99; i++) { rosco.SpawnWoof(); }
             Assert.False(tracker.IsComplete(Achievement.PetRosco100));
             rosco.SpawnWoof();
@@ -501,15 +500,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.StepSeconds(1.1f);
             Assert.Equal(0, rosco.transform.childCount);
             NoErrors();
-        }
-
-        [Fact]
-        public void WoofsOutsideTheRunShopEarnNothing() {
-            WoofSpawner rosco = Rosco(false);
-            AchievementTracker tracker = Tracker(Cheevo(Achievement.PetRosco100));
-            Engine.Load();
-            for (int i = 0; i < 120; i++) { rosco.SpawnWoof(); }
-            Assert.False(tracker.IsComplete(Achievement.PetRosco100));
         }
     }
 }

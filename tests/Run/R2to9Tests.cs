@@ -159,30 +159,31 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void R5_EnemyWavesSpawnOverTheDayAndAreClearedAtNightEnd() {
-            RunScene.Handles h = RunTest.Start(a_dayLength: 8f, a_enemies: 6, a_enemySpeed: 0f);
+            // +200% enemy spawns triples the wave's initial amount (6), minimum (3) and maximum (6).
+            RunScene.Handles h = RunTest.Start(a_dayLength: 8f, a_enemies: 6, a_enemySpeed: 0f, a_beforeStart: s => s.Stats.AddModifier(2f, StatType.EnemySpawns));
             // The first frame queues the day's wave; at most three spawn a frame.
             Assert.Equal(3, RunTest.Alive().Length);
-            Engine.Step();
+            Engine.Step(5);
             Enemy[] wave = RunTest.Alive();
-            Assert.Equal(6, wave.Length);
+            Assert.Equal(18, wave.Length);
             // Out of sight: on or beyond the edge of the spawn rectangle (8 by 5) around the player.
             Assert.All(wave, e => Assert.True(Mathf.Abs(e.transform.position.x) >= 7.99f || Mathf.Abs(e.transform.position.y) >= 4.99f));
 
-            foreach (Enemy enemy in wave.Take(4)) { RunTest.Kill(enemy); }
+            foreach (Enemy enemy in wave.Take(12)) { RunTest.Kill(enemy); }
             Engine.Step(2);
-            Assert.Equal(3, RunTest.Alive().Length); // topped up to the minimum at once
+            Assert.Equal(9, RunTest.Alive().Length); // topped up to the minimum at once
             Engine.StepSeconds(3.1f);
-            Assert.Equal(5, RunTest.Alive().Length); // then two more every three seconds, up to the maximum
-            Engine.StepSeconds(3f);
-            Assert.Equal(6, RunTest.Alive().Length);
+            Assert.Equal(11, RunTest.Alive().Length); // two more three seconds after the wave began
+            Engine.StepSeconds(4f);
+            Assert.Equal(18, RunTest.Alive().Length); // then two a second (a third of the wait), never past the maximum
 
             Assert.True(Engine.StepUntil(() => h.Shop.IsOpen, 100));
             Assert.Empty(RunTest.Alive());
-            Assert.Equal(4, h.Kills.NumKills);
+            Assert.Equal(12, h.Kills.NumKills);
             h.Shop.CloseShop();
-            Engine.StepSeconds(2.1f);
+            Engine.StepSeconds(2.3f);
             Assert.Equal(2, h.TimeKeeper.CurrentDay);
-            Assert.Equal(6, RunTest.Alive().Length);
+            Assert.Equal(18, RunTest.Alive().Length);
             NoErrors();
         }
 
