@@ -206,6 +206,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             s.PetInfo.TryBuy();
             Assert.Equal(1170, s.Coins);
             Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(type));
+            Assert.False(Engine.Get<Image>(s.Pet, "petImage").gameObject.activeSelf);
 
             s.Shop.CloseShop();
             Assert.False(GameStateManager.Instance.IsPaused);
