@@ -25,6 +25,8 @@ namespace Elvinor.FrogeSurvivors.Host {
             public float LastDayEndedDuration = 2f;
             /// <summary>Enemies of each day's wave: the initial amount and the maximum alive.</summary>
             public int Enemies = 6;
+            /// <summary>Seconds into the first day before its wave starts; past the day's end it never starts.</summary>
+            public float FirstWaveStartSeconds = 0f;
             /// <summary>Exp seeds and weapon seeds in the bag at the start.</summary>
             public int StartExpSeeds = 6;
             public int StartWeaponSeeds = 2;
@@ -138,6 +140,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             for (int day = 1; day <= o.Days; day++) {
                 h.Waves.SpawnWaves.Add(new SpawnWave {
                     enemyPrefab = h.EnemyPrefab.GetComponent<PoolableObject>(), spawnDay = day, initialAmount = o.Enemies,
+                    spawnTimeAfterDayStart = day == 1 ? o.FirstWaveStartSeconds : 0f,
                     minAmount = o.Enemies / 2, maxAmount = o.Enemies, frequencySeconds = 3f, frequencyAmount = 2,
                     stopAtNightEnd = true, healthMultiplier = 1f, damageMultiplier = 1f, moveSpeedMultiplier = 1f,
                     currencyMultiplier = 1f,

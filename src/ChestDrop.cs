@@ -77,9 +77,9 @@ namespace Elvinor.FrogeSurvivors
 
             Singleton<MetaCurrencyEmitter>.Instance.EmitLoot(transform.position, metaCurrencyAmount);
             int numDrops = 12;
-            // Integer division happens before rounding, so the remainder is lost: 700 / 12 gives
-            // 58 per drop, 696 in total.
-            int dropValue = Mathf.RoundToInt(runCurrencyAmount / numDrops);
+            // Each drop takes the share rounded to the nearest whole: 500 / 12 gives 42 per drop,
+            // 504 in total.
+            int dropValue = Mathf.RoundToInt(runCurrencyAmount / (float)numDrops);
             for (int i = 0; i < numDrops; ++i)
             {
                 Vector2 randDrop = (Vector2)transform.position + (Random.insideUnitCircle * 0.8f);

@@ -284,8 +284,8 @@ namespace Elvinor.FrogeSurvivors
 
         private void OnNewDayStarted ()
         {
-            // Relies on m_spawnWaves being sorted by spawnDay and on started waves being removed
-            // from it, so today's waves are always at the front; the loop stops at the first wave
+            // Relies on m_spawnWaves being sorted by spawnDay and on started or past waves being
+            // removed from it, so today's waves are always at the front; the loop stops at the first wave
             // of a later day.
             for (int _i = 0; _i < m_spawnWaves.Count; _i++)
             {
@@ -338,8 +338,12 @@ namespace Elvinor.FrogeSurvivors
         private void OnNightEnded ()
         {
             // Enemies are removed without reward, and queued spawns are dropped so none appear
-            // after night ends.
+            // after night ends. Today's waves that never started leave m_spawnWaves as well.
             DestroyAllEnemiesNoLootDrops();
+            foreach (SpawnWave _wave in m_todaysInactiveWaves)
+            {
+                m_spawnWaves.Remove(_wave);
+            }
             m_todaysInactiveWaves.Clear();
             m_activeWaves.Clear();
             m_randomSpawnsQueue.Clear();

@@ -56,6 +56,7 @@ namespace Elvinor.FrogeSurvivors
 
         public void OnSelect(SeedBuyOption a_seedOption)
         {
+            Awake();
             LastSelectionTime = Time.unscaledTime;
             m_infoBoxManager.OnSelection(gameObject);
 

@@ -52,10 +52,12 @@ namespace Elvinor.FrogeSurvivors {
                 return;
             }
 
+            float previousHealth = m_currentHealth;
             m_currentHealth += a_regenAmount;
             m_currentHealth = Mathf.Min(m_currentHealth, maxHealth);
 
-            onHealthAdded?.Invoke(a_regenAmount);
+            // Listeners hear what the cap let through.
+            onHealthAdded?.Invoke(m_currentHealth - previousHealth);
         }
 
         public virtual void TakeDamage(float a_damageAmount) {

@@ -21,8 +21,8 @@ namespace Elvinor.FrogeSurvivors {
             m_numKills++;
             onKillCounted?.Invoke();
 
-            // Fires on every kill past ten thousand, so completion must tolerate repeats.
-            if (m_numKills > 10000) {
+            // Fires on every kill from the ten thousandth on, so completion must tolerate repeats.
+            if (m_numKills >= 10000) {
                 Singleton<AchievementTracker>.Instance.CompleteAchievement(Achievement.Reach10kKills);
             }
         }

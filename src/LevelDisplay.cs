@@ -31,15 +31,16 @@ namespace Elvinor.FrogeSurvivors
 
         private void OnLevelUp(int a_newLevel)
         {
+            // Reads CurrentLevel, which is already raised when onPreLevelUp fires.
+            m_display.text = "LV " + expReference.CurrentLevel;
+
             // StartCoroutine cannot run on an inactive object, so level-ups that happen while this
-            // is hidden do not update the text.
+            // is hidden update the text only.
             if (!gameObject.activeInHierarchy)
             {
                 return;
             }
 
-            // Reads CurrentLevel, which is already raised when onPreLevelUp fires.
-            m_display.text = "LV " + expReference.CurrentLevel;
             if (m_levelUpRoutine != null)
             {
                 // A new level-up restarts the pop from full size instead of layering two

@@ -10,6 +10,12 @@ namespace Elvinor.FrogeSurvivors
         
         private void OnEnable()
         {
+            // Entries from an earlier opening go first, so each reward is listed once.
+            foreach (var oldReward in GetComponentsInChildren<LevelRewardTooltipInfo>(true))
+            {
+                Destroy(oldReward.gameObject);
+            }
+
             // Copied before reversing so the shared inventory keeps its order; newest entries show
             // first.
             var rewards = new List<LevelUpRewardInstance>(LevelUpRewardInstance.RewardInventory);

@@ -156,14 +156,15 @@ namespace Elvinor.FrogeSurvivors
         /// </summary>
         public void Reroll()
         {
+            // With no options left to draw, nothing is spent.
             if (m_unusedOptions.Count > 0)
             {
                 rerollFeedbacks.PlayFeedbacks();
+                m_rerolls--;
+                // Also spends one from the Rerolls stat, so the per-level total drops.
+                Singleton<PlayerStats>.Instance.AddModifier(-1, StatType.Rerolls, false, true);
+                UpdateRerollDisplay();
             }
-            m_rerolls--;
-            // Also spends one from the Rerolls stat, so the per-level total drops.
-            Singleton<PlayerStats>.Instance.AddModifier(-1, StatType.Rerolls, false, true);
-            UpdateRerollDisplay();
         }
 
         public void Repopulate()

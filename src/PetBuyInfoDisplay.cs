@@ -50,6 +50,7 @@ namespace Elvinor.FrogeSurvivors
 
         public void OnSelect(PetBuyOption a_petOption)
         {
+            Awake();
             LastSelectionTime = Time.unscaledTime;
             m_infoBoxManager.OnSelection(gameObject);
 

@@ -178,9 +178,7 @@ namespace Elvinor.FrogeSurvivors
                 else
                 {
                     m_timeStationary += Time.deltaTime;
-                    // The threshold here is 100 seconds of standing still, even though the
-                    // achievement is named for 60.
-                    if (m_timeStationary >= 100)
+                    if (m_timeStationary >= 60)
                     {
                         Singleton<AchievementTracker>.Instance.CompleteAchievement(Achievement.StandStill60s);
                     }

@@ -94,9 +94,8 @@ namespace Elvinor.FrogeSurvivors
 
         private void OnConfirmedTrigger(SwimTriggerData a_triggerData)
         {            
-            // Assigning .material makes a per-renderer copy, while the comparisons above read
-            // sharedMaterial.
-            m_playerSprite.material = a_triggerData.newMat;
+            // Assigned as the shared material, which the comparisons above read, so no copy is made.
+            m_playerSprite.sharedMaterial = a_triggerData.newMat;
             m_playerShadowSprite.enabled = a_triggerData.enableShadow;
         }
 

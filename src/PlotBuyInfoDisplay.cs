@@ -42,6 +42,7 @@ namespace Elvinor.FrogeSurvivors
 
         public void OnSelect(PlotBuyOption a_plotOption)
         {
+            Awake();
             LastSelectionTime = Time.unscaledTime;
             m_infoBoxManager.OnSelection(gameObject);
 

@@ -46,6 +46,7 @@ namespace Elvinor.FrogeSurvivors
 
         public void OnSelect(RerollShopOption a_rerollOption)
         {
+            Awake();
             LastSelectionTime = Time.unscaledTime;
             m_infoBoxManager.OnSelection(gameObject);
 

@@ -30,6 +30,13 @@ namespace Elvinor.FrogeSurvivors
 		#endregion // Accessors
 
 		#region Unity Functions
+
+		private void OnDisable()
+		{
+			// Disabling stops the display coroutine, so the next unlock starts a new one.
+			m_displayQueue = null;
+		}
+
 		#endregion // Unity Functions
 
 		#region M Functions

@@ -49,7 +49,8 @@ namespace Elvinor.FrogeSurvivors
             s_activeDrops.Remove(this);
         }
 
-        public void OnSpawn(int a_currencyValue)
+        /// <returns>The live drop that carries the value: this one, or the one it merged into.</returns>
+        public RunCurrencyDrop OnSpawn(int a_currencyValue)
         {
             m_currencyValue = a_currencyValue;
             // At 500 live drops the new value is merged into a random existing drop, keeping the
@@ -58,13 +59,14 @@ namespace Elvinor.FrogeSurvivors
             {
                 SetTier();
                 s_activeDrops.Add(this);
-                return;
+                return this;
             }
 
             //Grab random drop and increase its value, get rid of this one.
             int randomIndex = UnityEngine.Random.Range(0, s_activeDrops.Count);
             s_activeDrops[randomIndex].IncreaseValue(m_currencyValue);
             m_poolable.ReturnToPool();
+            return s_activeDrops[randomIndex];
         }
         protected override void ProvidePlayerReward()
         {

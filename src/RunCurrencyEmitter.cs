@@ -12,7 +12,8 @@ namespace Elvinor.FrogeSurvivors
             // 2.
             RunCurrencyDrop drop = Singleton<ObjectPool>.Instance.GetObject(currencyPrefab.GetComponent<PoolableObject>(),
                     a_emitPosition, Quaternion.identity, true).GetComponent<RunCurrencyDrop>();
-            drop.OnSpawn(Mathf.RoundToInt(a_amount));
+            // At the drop cap the value is merged into a live drop, which is then the one collected.
+            drop = drop.OnSpawn(Mathf.RoundToInt(a_amount));
 
             if (a_collectImmediately)
             {

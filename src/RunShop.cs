@@ -257,10 +257,10 @@ namespace Elvinor.FrogeSurvivors
                 }
 
 
-                // Carry-over is added only on a normal open, so leftover stock is not counted
-                // twice.
+                // Carry-over is the first slot's leftover and goes back to the first slot, only on
+                // a normal open, so leftover stock is not counted twice.
                 weaponSeedBuyOptions[i].BindSeed(weaponSeedList[randomIndex], a_refreshWeaponQuantity);
-                if (a_refreshWeaponQuantity) { weaponSeedBuyOptions[i].AvailableQuantity += m_carryOverWeaponSeeds; }
+                if (a_refreshWeaponQuantity && i == 0) { weaponSeedBuyOptions[i].AvailableQuantity += m_carryOverWeaponSeeds; }
                 weaponSeedList.RemoveAt(randomIndex);
             }
         }

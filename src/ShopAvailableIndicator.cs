@@ -103,15 +103,15 @@ namespace Elvinor.FrogeSurvivors
             }
 
             // Clamp the selected position to ensure it's not off-screen
-            if (a_targetScreenPosition.y > a_screenCenter.y)
+            if (a_targetScreenPosition.y > extentsThatTargetFits.y)
             {
                 // The point would leave through the top, so it is moved along the same slope onto
                 // the top edge instead.
-                a_targetScreenPosition = new Vector2(a_screenCenter.y / xOverYProportion, extentsThatTargetFits.y);
+                a_targetScreenPosition = new Vector2(extentsThatTargetFits.y / xOverYProportion, extentsThatTargetFits.y);
             }
-            else if (a_targetScreenPosition.y < -a_screenCenter.y)
+            else if (a_targetScreenPosition.y < minExtents.y)
             {
-                a_targetScreenPosition = new Vector2(-a_screenCenter.y / xOverYProportion, minExtents.y);
+                a_targetScreenPosition = new Vector2(minExtents.y / xOverYProportion, minExtents.y);
             }
 
             // Clamp the location even more for any rounding errors

@@ -101,14 +101,14 @@ namespace Elvinor.FrogeSurvivors
                 hoveredReroll    = true;
             }
 
-            // Each flag set by a later comparison wins, but pet is checked before plot, so the
-            // branch order decides when several flags are set.
-            if (hoveredPet)
+            // Each flag set by a later comparison wins, so the flags are checked from the last
+            // comparison back.
+            if (hoveredReroll)
+                m_rerollDisplay.    TrySelectPrevious();
+            else if (hoveredPet)
                 m_petDisplay.       TrySelectPrevious();
             else if (hoveredPlot)
                 m_plotDisplay.      TrySelectPrevious();
-            else if (hoveredReroll)
-                m_rerollDisplay.    TrySelectPrevious();
             else if (hoveredWeaponSeed)
                 m_weaponSeedDisplay.TrySelectPrevious();
             else

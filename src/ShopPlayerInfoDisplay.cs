@@ -18,7 +18,7 @@ namespace Elvinor.FrogeSurvivors
 
         [SerializeField] bool usePauseMenu = false;
 
-        public bool IsOpen => canvasRoot.activeSelf;
+        public bool IsOpen => usePauseMenu ? m_pauseMenu.IsPaused : canvasRoot.activeSelf;
 
         PlayerControls m_controls;
         InputAction    m_displayInfoInput = null;
@@ -36,7 +36,7 @@ namespace Elvinor.FrogeSurvivors
 
             m_pauseMenu = FindObjectOfType< PauseMenu >( true );
 
-            // Starts hidden, so IsOpen begins false.
+            // Starts hidden, so IsOpen begins false outside pause-menu mode.
             canvasRoot.SetActive( false );
         }
 
@@ -73,7 +73,7 @@ namespace Elvinor.FrogeSurvivors
             onOpen?.Invoke();
 
             // In pause-menu mode the pause menu toggles itself on escape handling, so canvasRoot
-            // is never changed and IsOpen keeps its value.
+            // is never changed and IsOpen follows the pause menu.
             if (usePauseMenu)
             {
                 m_pauseMenu.HandleEscapeInput();

@@ -72,6 +72,8 @@ namespace Elvinor.FrogeSurvivors
         private void ClosePopup()
         {
             rootObject.SetActive(false);
+            // The fade is undone once hidden, so the next level-up shows the popup again.
+            m_canvasGroup.alpha = 1f;
             GameStateManager.Instance.PlayGame();
         }
 

@@ -49,6 +49,7 @@ namespace Elvinor.FrogeSurvivors
 
         public void OnSelect(SeedBuyOption a_seedOption)
         {
+            Awake();
             // Unscaled time, so selections still order correctly while the game is paused or
             // time-scaled.
             LastSelectionTime = Time.unscaledTime;

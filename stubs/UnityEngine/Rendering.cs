@@ -30,7 +30,7 @@ namespace UnityEngine {
         private Material m_sharedMaterial = new Material(Shader.Find("Sprites/Default"));
         private Material m_material;
         public bool enabled = true;
-        public Material sharedMaterial => m_sharedMaterial;
+        public Material sharedMaterial { get => m_sharedMaterial; set { m_sharedMaterial = value; m_material = null; } }
         /// <summary>Like Unity, the first read makes an instance of the shared material for this renderer.</summary>
         public Material material {
             get {

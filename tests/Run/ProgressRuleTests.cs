@@ -121,6 +121,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             h.CurrencyEmitter.EmitLoot(far, 7f);
             Assert.Equal(500, RunCurrencyDrop.ActiveDrops.Count);
             Assert.Equal(507, RunCurrencyDrop.ActiveDrops.Sum(d => d.CurrencyValue));
+            // Coins collected at once at the cap fly in on the drop that took their value.
+            h.CurrencyEmitter.EmitLoot(far, 3f, true);
+            Engine.StepSeconds(1f);
+            Assert.Equal(499, RunCurrencyDrop.ActiveDrops.Count);
+            Assert.Equal(510, RunCurrencyDrop.ActiveDrops.Sum(d => d.CurrencyValue) + h.PlayerCurrency.Amount);
             NoErrors();
         }
     }

@@ -115,6 +115,23 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(before + change.statValue, h.Stats.GetStatModifier(change.statToChange), 4);
             Assert.False(h.LevelUpMenu.IsOpened);
             Assert.False(h.GameState.IsPaused);
+
+            // The list of taken rewards, opened a second time, shows the reward once.
+            GameObject entry = Engine.Prefab("TakenReward");
+            GameObject Part(string a_name) { GameObject part = new GameObject(a_name); part.transform.SetParent(entry.transform); return part; }
+            GameObject count = Part("Count");
+            count.AddComponent<TextMeshProUGUI>();
+            LevelRewardTooltipInfo info = Engine.Set(entry.AddComponent<LevelRewardTooltipInfo>(), "quantityDisplayRoot", count);
+            Engine.Set(info, "rewardButton", Part("Card").AddComponent<LevelUpRewardButton>());
+            RunScene.Blank(entry);
+            GameObject list = new GameObject("TakenRewards");
+            list.SetActive(false);
+            Engine.Set(list.AddComponent<LevelRewardTooltipPopulator>(), "rewardTooltipPrefab", info);
+            list.SetActive(true);
+            list.SetActive(false);
+            list.SetActive(true);
+            Engine.Step();
+            Assert.Single(list.GetComponentsInChildren<LevelRewardTooltipInfo>());
             NoErrors();
         }
 
@@ -333,9 +350,9 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.False(chest.gameObject.activeSelf);
             Assert.False(h.GameState.IsPaused);
 
-            // Twelve coins of 500 / 12 = 41 each are picked up.
+            // Twelve coins of 500 / 12 = 41.67, rounded to 42 each, are picked up.
             Assert.True(Engine.StepUntil(() => RunCurrencyDrop.ActiveDrops.Count == 0, 60));
-            Assert.Equal(492, h.PlayerCurrency.Amount);
+            Assert.Equal(504, h.PlayerCurrency.Amount);
 
             // At dawn the daily gems come: 20 on the first.
             Assert.True(Engine.StepUntil(() => h.TimeKeeper.CurrentDay == 2, 150));
@@ -422,6 +439,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.False(h.GameState.IsPaused);
             Assert.Equal(0.2f, lash.CurrentFrequencyMod, 4);
             Assert.Equal(0f, lash.CurrentDamageMod, 4);
+
+            // The next level-up, three drops later, shows the popup again, not faded out.
+            for (int i = 0; i < 3; i++) { h.WeaponDropEmitter.EmitLoot(h.StartWeaponPrefab, Near(h)); }
+            Assert.True(Engine.StepUntil(() => levelRoot.activeSelf, 60));
+            Assert.Equal(1f, levelUp.GetComponent<CanvasGroup>().alpha);
             NoErrors();
         }
 

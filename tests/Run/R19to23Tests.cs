@@ -88,6 +88,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             public ExpSeedInfoDisplay ExpInfo;
             public PetBuyInfoDisplay PetInfo;
             public PlotBuyInfoDisplay PlotInfo;
+            public RerollBuyInfoDisplay RerollInfo;
             public PetBuyOption Pet;
             public PlotBuyOption Plot;
             public RerollShopOption Reroll;
@@ -111,10 +112,12 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Transform ui = Engine.Get<GameObject>(s.Shop, "rootShopUI").transform;
             ShopInfoBoxManager infoBox = Part<ShopInfoBoxManager>("InfoBox", ui);
             s.ExpInfo = Part<ExpSeedInfoDisplay>("ExpInfo", infoBox.transform);
-            Part<WeaponSeedInfoDisplay>("WeaponInfo", infoBox.transform);
+            // The info box shows one panel; the others wait hidden, never woken, until first shown.
+            Part<WeaponSeedInfoDisplay>("WeaponInfo", infoBox.transform).gameObject.SetActive(false);
             s.PlotInfo = Part<PlotBuyInfoDisplay>("PlotInfo", infoBox.transform);
             s.PetInfo = Part<PetBuyInfoDisplay>("PetInfo", infoBox.transform);
-            Part<RerollBuyInfoDisplay>("RerollInfo", infoBox.transform);
+            s.RerollInfo = Part<RerollBuyInfoDisplay>("RerollInfo", infoBox.transform);
+            foreach (Component panel in new Component[] { s.PlotInfo, s.PetInfo, s.RerollInfo }) { panel.gameObject.SetActive(false); }
             s.Pet = Part<PetBuyOption>("PetOption", ui);
             PetRewardOption reward = Part<PetRewardOption>("PetReward", s.Pet.transform);
             PlayerPet retriever = PetPrefab("Golden Retriever", PetType.Collector), cat = PetPrefab("Cat", PetType.Combat);
@@ -187,26 +190,26 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Same(bought, bag.seed);
             Assert.Equal(3, bag.amount);
 
-            // A plot, then a reroll that offers other seeds.
+            // A plot.
             s.Plot.OnSelect();
             s.PlotInfo.TryBuy();
             Assert.Equal(1570, s.Coins);
             Assert.Equal(2, PlotUnlocker.Instance.NumPlotsUnlocked);
             Assert.True(s.Segment.gameObject.activeSelf);
-            Seed[] shown = s.Run.ExpSeedOptions.Select(o => o.BoundSeed).ToArray();
-            s.Reroll.TryBuy();
-            Assert.Equal(1520, s.Coins);
-            Assert.DoesNotContain(s.Exp.BoundSeed, shown);
 
-            // The shop after the next night offers a pet.
+            // The shop after the next night offers a pet, then a reroll offers other seeds.
             NextShop(s);
             Assert.Equal(2, s.Shop.TimesOpened);
             PetType type = s.Pet.PetReward.PetType;
             s.Pet.OnSelect();
             s.PetInfo.TryBuy();
-            Assert.Equal(1170, s.Coins);
+            Assert.Equal(1220, s.Coins);
             Assert.Equal(1, PlayerPetManager.Instance.GetPetQuantity(type));
             Assert.False(Engine.Get<Image>(s.Pet, "petImage").gameObject.activeSelf);
+            Seed[] shown = s.Run.ExpSeedOptions.Select(o => o.BoundSeed).ToArray();
+            s.Reroll.TryBuy();
+            Assert.Equal(1120, s.Coins);
+            Assert.DoesNotContain(s.Exp.BoundSeed, shown);
 
             s.Shop.CloseShop();
             Assert.False(GameStateManager.Instance.IsPaused);
@@ -251,13 +254,20 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(1, Engine.Get<MMF_Player>(s.Reroll, "buyFailedFeedbacks").PlayCount);
             Assert.False(Engine.Get<UIButtonJuice>(s.Pet, "buttonJuice").gameObject.activeSelf);
 
-            // Day 3: the day's prices and stock, the unbought weapon seeds kept; the last plot and
-            // the pet of the day sell once.
+            // Day 3: the day's prices and stock, the unbought weapon seeds kept in the first slot
+            // only (a second slot with a seed of its own is added); the last plot and the pet of
+            // the day sell once.
             s.Run.PlayerCurrency.AddCurrency(2000);
-            NextShop(s);
+            s.Shop.CloseShop();
+            SeedBuyOption second = Part<SeedBuyOption>("WeaponSeed1", s.Weapon.transform.parent);
+            Engine.Set(second, "seedType", SeedType.Weapon);
+            Engine.Set(s.Shop, "weaponSeedBuyOptions", new[] { s.Weapon, second });
+            Engine.Get<BuyableSeedsProps>(s.Shop, "buyableSeedsSO").weaponSeeds.Add(UnityEngine.Object.Instantiate(s.Run.WeaponSeed));
+            WalkInAfterTheNight(s.Run);
             Assert.Equal("15", Engine.Get<TMP_Text>(s.Exp, "costDisplay").text);
             Assert.Equal(12, s.Exp.AvailableQuantity);
             Assert.Equal(4, s.Weapon.AvailableQuantity);
+            Assert.Equal(2, second.AvailableQuantity);
             Assert.Equal(125, s.Reroll.Cost);
             Assert.Equal(450, s.Plot.Cost);
             s.Plot.OnSelect();
@@ -273,7 +283,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         }
 
         [Fact]
-        public void BackLeavesTheBuyButtonsToTheRerollPanelAndClosesThemForASeed() {
+        public void BackLeavesTheRerollPanelClosesASeedsBuyButtonsAndAHoverEndShowsTheLastSelectedPanel() {
             ShopScene s = OpenShop();
             EventSystem events = EventSystem.current;
             GameObject seedButton = s.Exp.GetComponent<UIButtonJuice>().gameObject;
@@ -293,6 +303,16 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Null(ShopBuyButtonGroup.ActiveGroup);
             Assert.False(group.transform.GetChild(0).gameObject.activeSelf);
             Assert.True(s.Shop.IsOpen);
+
+            // A hover that ends brings back the panel selected last.
+            Engine.Step();
+            s.Plot.OnSelect();
+            Engine.Step();
+            s.Reroll.OnSelect();
+            s.Exp.OnHover();
+            s.Exp.OnHoverEnd();
+            Assert.True(s.RerollInfo.gameObject.activeSelf);
+            Assert.False(s.PlotInfo.gameObject.activeSelf);
             NoErrors();
         }
 

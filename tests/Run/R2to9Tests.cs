@@ -15,10 +15,10 @@ namespace Elvinor.FrogeSurvivors.Tests {
         /// away from the player, lets a test set the enemy prefab, and runs the first frame.
         /// </summary>
         public static RunScene.Handles Start(int a_days = 2, float a_dayLength = 20f, int a_enemies = 6,
-                float a_enemySpeed = 2f, float a_enemyHealth = 10f, float a_enemyDamage = 3f, Action<RunScene.Handles> a_beforeStart = null) {
+                float a_enemySpeed = 2f, float a_enemyHealth = 10f, float a_enemyDamage = 3f, Action<RunScene.Handles> a_beforeStart = null, float a_firstWaveStart = 0f) {
             Engine.FrameTime = 1f / 30f;
             RunScene.Handles h = RunScene.Build(new RunScene.Options {
-                Days = a_days, DayLengthSeconds = a_dayLength, Enemies = a_enemies, LastDayEndedDuration = 1f,
+                Days = a_days, DayLengthSeconds = a_dayLength, Enemies = a_enemies, LastDayEndedDuration = 1f, FirstWaveStartSeconds = a_firstWaveStart,
                 StartExpSeeds = 0, StartWeaponSeeds = 0,
             });
             h.FishingSpot.transform.position = new Vector3(-40f, -40f, 0f);
@@ -184,6 +184,16 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.StepSeconds(2.3f);
             Assert.Equal(2, h.TimeKeeper.CurrentDay);
             Assert.Equal(18, RunTest.Alive().Length);
+
+            // A first-day wave due after the day has ended never starts, and the next day's wave still comes.
+            Relaunch();
+            h = RunTest.Start(a_dayLength: 8f, a_enemies: 6, a_enemySpeed: 0f, a_firstWaveStart: 100f);
+            Assert.True(Engine.StepUntil(() => h.Shop.IsOpen, 300));
+            Assert.Empty(RunTest.Alive());
+            h.Shop.CloseShop();
+            Engine.StepSeconds(2.3f);
+            Assert.Equal(2, h.TimeKeeper.CurrentDay);
+            Assert.Equal(6, RunTest.Alive().Length);
             NoErrors();
         }
 
