@@ -10,9 +10,9 @@ namespace Elvinor.FrogeSurvivors {
 
         /// <summary>
         /// A pooled fish is deactivated rather than destroyed, so an inactive fish counts as a free
-        /// spot.
+        /// spot, and so does one the pool has handed out again at another spot.
         /// </summary>
-        public bool IsOccupied => m_fishInPlace && m_fishInPlace.gameObject.activeSelf;
+        public bool IsOccupied => m_fishInPlace && m_fishInPlace.gameObject.activeSelf && m_fishInPlace.transform.position == transform.position;
 
 
         private void Awake() {

@@ -118,8 +118,7 @@ namespace Elvinor.FrogeSurvivors
 
         public override bool ShouldSwitchTo()
         {
-            // On off-slot frames this reuses m_cachedPlot, which only a reset assigns (to null),
-            // so it is true only on this pet's slot frame.
+            // On off-slot frames this reuses m_cachedPlot from this pet's last slot-frame search.
             return !m_isActiveState && Time.time > m_lastTimeFinished + m_cooldownDuration && GetNearestFarmingPlot();
         }
 
@@ -133,8 +132,7 @@ namespace Elvinor.FrogeSurvivors
         {
             if (m_resetCache)
             {
-                // A reset clears the cache before searching; the fresh result is returned but not
-                // stored back.
+                // A reset clears the cache before searching; the fresh result is stored back.
                 m_cachedPlot = null;
             }
 
@@ -146,7 +144,7 @@ namespace Elvinor.FrogeSurvivors
             // Only occupied plots qualify, since boosting growth needs a crop in the plot.
             FarmingPlotManager.PlotConditionDelegate condition = (plot) => !plot.HasPetFastGrow && plot.IsOccupied;
 
-            return m_plotManager.GetClosestPlot(transform.position, condition);
+            return m_cachedPlot = m_plotManager.GetClosestPlot(transform.position, condition);
         }
 
         private void StartApplyingFastGrow()

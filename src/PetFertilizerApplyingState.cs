@@ -145,7 +145,7 @@ namespace Elvinor.FrogeSurvivors
             // on ordinary crops.
             FarmingPlotManager.PlotConditionDelegate condition = (plot) => !plot.HasPetFertilizer && plot.IsOccupied && !plot.IsWeapon;
 
-            return m_plotManager.GetClosestPlot(transform.position, condition);
+            return m_cachedPlot = m_plotManager.GetClosestPlot(transform.position, condition);
         }
 
         private void StartFertilizing()

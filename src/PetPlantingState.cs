@@ -141,7 +141,7 @@ namespace Elvinor.FrogeSurvivors
 
             FarmingPlotManager.PlotConditionDelegate condition = (plot) => !plot.IsOccupied;
 
-            return m_plotManager.GetClosestPlot(transform.position, condition);
+            return m_cachedPlot = m_plotManager.GetClosestPlot(transform.position, condition);
         }
 
         private void StartPlanting()

@@ -137,7 +137,7 @@ namespace Elvinor.FrogeSurvivors
             // Any plot reporting NeedsWater qualifies, with no occupancy or weapon filter.
             FarmingPlotManager.PlotConditionDelegate condition = (plot) => plot.NeedsWater;
 
-            return m_plotManager.GetClosestPlot(transform.position, condition);
+            return m_cachedPlot = m_plotManager.GetClosestPlot(transform.position, condition);
         }
 
         private void StartWatering()

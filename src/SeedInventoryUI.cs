@@ -91,7 +91,7 @@ namespace Elvinor.FrogeSurvivors
             {
                 // New entries go forward until it is one longer than backward, so the lists stay
                 // balanced: sizes 1/0, then 1/1, then 2/1.
-                if (m_forwardEntries.Count <= m_backwardEntries.Count + 1)
+                if (m_forwardEntries.Count < m_backwardEntries.Count + 1)
                     PopulateSlot(ref a_entry, ref m_forwardEntries, ref forwardSeedSlots, ref m_forwardQuantities);
                 else
                     PopulateSlot(ref a_entry, ref m_backwardEntries, ref backwardSeedSlots, ref m_backwardQuantities);
@@ -250,7 +250,7 @@ namespace Elvinor.FrogeSurvivors
         private void PerformScrollForward()
         {
             // With one entry or none there is nothing to scroll to.
-            if (m_forwardEntries.Count <= 1) return;
+            if (m_forwardEntries.Count + m_backwardEntries.Count <= 1) return;
 
             if (m_backwardEntries.Count <= 0)
             {
@@ -270,7 +270,7 @@ namespace Elvinor.FrogeSurvivors
 
         private void PerformScrollBackward()
         {
-            if (m_forwardEntries.Count <= 1) return;
+            if (m_forwardEntries.Count + m_backwardEntries.Count <= 1) return;
 
             if (m_backwardEntries.Count <= 0)
             {

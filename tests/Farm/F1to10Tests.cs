@@ -202,15 +202,16 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Image[] backward = Engine.Get<Image[]>(SeedUI, "backwardSeedSlots");
             Assert.Same(carrot.seedBagSprite, ForwardSlots[0].sprite);
             Assert.Equal("5", SlotText(ForwardSlots[0]));
-            Assert.Same(beet.seedBagSprite, backward[0].sprite);
+            Assert.Same(potato.seedBagSprite, backward[0].sprite);
+            Assert.Same(beet.seedBagSprite, ForwardSlots[1].sprite);
 
             Engine.Press("ScrollSeedForwardDigital");
-            Assert.Same(potato, SeedUI.SelectedEntry.seed);
+            Assert.Same(beet, SeedUI.SelectedEntry.seed);
             Assert.Equal("1", SlotText(ForwardSlots[0]));
             Assert.Same(carrot.seedBagSprite, backward[0].sprite);
             Engine.Press("ScrollSeedAnalog", new Vector2(0f, -1f));
             Assert.Same(carrot, SeedUI.SelectedEntry.seed);
-            Assert.Same(beet.seedBagSprite, backward[0].sprite);
+            Assert.Same(potato.seedBagSprite, backward[0].sprite);
             NoErrors();
         }
 
@@ -322,7 +323,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void F6_FishingCatchesTheFishAtASpotAndDropsItsReward() {
-            FishingSpot spot = SpawnPoint<FishingSpot>(FishSpots, 3f, 0f);
+            FishingSpot spot = SpawnPoint<FishingSpot>(FishSpots, 3f, 0f), other = SpawnPoint<FishingSpot>(Engine.SceneObject("Pond2"), -3f, 0f);
             Fish perch = FishPrefab(PerchEntry);
             FishingManager fishing = Set(Fishing, "commonFish", new List<Fish> { perch }, "baseFishRarities", new List<Fish> { perch });
             int caught = 0;
@@ -342,6 +343,9 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(CompendiumTracker.Instance.IsComplete(CompendiumEntry.Perch));
             Assert.Equal(20f, Components.PlayerExp.CurrentAmount);
             fish.OnFeedbacksEnd();
+            Assert.False(spot.IsOccupied);
+            other.SpawnFish(perch);
+            Assert.True(fish.gameObject.activeSelf);
             Assert.False(spot.IsOccupied);
             NoErrors();
         }
