@@ -89,9 +89,9 @@ namespace Elvinor.FrogeSurvivors
         /// <summary>Closes the menu if it's open.</summary>
         public void ExecuteBackInput()
         {
-            // Ignores back while paused and for 0.1 seconds after the last pause, so the press
-            // that closed the pause menu does not also close this panel.
-            if (!m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
+            // Ignores back while closed, while paused and for 0.1 seconds after the last pause, so
+            // the press that closed the pause menu does not also close this panel.
+            if (IsOpened && !m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
             {
                 CloseMenu();
             }

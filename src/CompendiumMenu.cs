@@ -81,9 +81,9 @@ namespace Elvinor.FrogeSurvivors
         /// <summary>Closes the menu if it's open.</summary>
         public void ExecuteBackInput()
         {
-            // Back is ignored while paused and for 0.1 seconds after a pause, so one press does
-            // not close two menus.
-            if (!m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
+            // Back is ignored while closed, while paused and for 0.1 seconds after a pause, so one
+            // press does not close two menus.
+            if (IsOpened && !m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
             {
                 CloseMenu();
             }

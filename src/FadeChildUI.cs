@@ -74,6 +74,13 @@ namespace Elvinor.FrogeSurvivors
             m_didInit = true;
         }
 
+        /// <summary>Deactivation stops a running fade, so its handle is cleared for the next one.</summary>
+        private void OnDisable()
+        {
+            m_fadeInRoutine = null;
+            m_fadeOutRoutine = null;
+        }
+
         /// <summary>Fades the object and its children in.</summary>
         public void FadeIn()
         {

@@ -138,7 +138,10 @@ namespace Elvinor.FrogeSurvivors
 
             // Reached when no sub-menu claimed the input, including when one in the house menu was
             // missing or closed.
-            m_pauseMenu.HandleEscapeInput();
+            if (m_pauseMenu)
+            {
+                m_pauseMenu.HandleEscapeInput();
+            }
         }
 
         /// <summary>Calls the correct back function.</summary>
@@ -158,7 +161,10 @@ namespace Elvinor.FrogeSurvivors
                 return;
             }
 
-            m_pauseMenu.HandleBackInput();
+            if (m_pauseMenu)
+            {
+                m_pauseMenu.HandleBackInput();
+            }
         }
         
         #endregion

@@ -40,14 +40,14 @@ namespace Elvinor.FrogeSurvivors
 
 
         /// <summary>
-        /// The cost check comes first, so an owned item can only be toggled while the player still
-        /// holds at least its cost.
+        /// Only an item not yet owned needs the player to hold at least its cost; an owned one is
+        /// toggled.
         /// </summary>
         public void TryBuyOption()
         {
             var persistentUpgrades = PersistentUpgrades.Instance;
             
-            if (persistentUpgrades.Currency < m_cosmeticProps.cost)
+            if (!m_cosmeticProps.saveData.unlocked && persistentUpgrades.Currency < m_cosmeticProps.cost)
             {
                 return;
             }

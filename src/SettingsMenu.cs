@@ -1,5 +1,6 @@
 using MoreMountains.Tools;
 using System.Collections.Generic;
+using System.Globalization;
 using TMPro;
 using Unity;
 using Unity.Services.Analytics;
@@ -57,7 +58,7 @@ namespace Elvinor.FrogeSurvivors
                 // Dropdown entries are matched as the saved speed followed by "x", e.g. 1.5
                 // becomes "1.5x"; if no entry matches, the dropdown and time scale are left
                 // unchanged.
-                if (gameSpeedDropdown.options[i].text.Equals(m_settingsData.gameSpeed.ToString() + "x"))
+                if (gameSpeedDropdown.options[i].text.Equals(m_settingsData.gameSpeed.ToString(CultureInfo.InvariantCulture) + "x"))
                 {
                     gameSpeedDropdown.value = i;
                     SetGameSpeed(i);
@@ -180,9 +181,9 @@ namespace Elvinor.FrogeSurvivors
         public void SetGameSpeed(int a_entryIndex)
         {
             var speedText = gameSpeedDropdown.options[a_entryIndex].text;
-            // float.Parse uses the current culture, so an entry like "1.5x" depends on "." being
-            // the decimal separator.
-            m_settingsData.gameSpeed = float.Parse(speedText.Substring(0, speedText.Length - 1));
+            // Parsed with the invariant culture, so an entry like "1.5x" reads the same whatever
+            // the system's decimal separator.
+            m_settingsData.gameSpeed = float.Parse(speedText.Substring(0, speedText.Length - 1), CultureInfo.InvariantCulture);
             Singleton<GameStateManager>.Instance.GameplayTimeScale = m_settingsData.gameSpeed;
 
             SaveField(m_settingsData.gameSpeed, "gameSpeed");

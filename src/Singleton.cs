@@ -17,7 +17,7 @@ namespace Elvinor.FrogeSurvivors {
 					if (s_instance == null) {
 						// Adding the component runs Awake right away, which stores s_instance, so
 						// the getter returns the new object.
-						new GameObject($"{nameof(TBehaviour)} Singleton", typeof(TBehaviour));
+						new GameObject($"{typeof(TBehaviour).Name} Singleton", typeof(TBehaviour));
 					}
 				}
 				return s_instance;
@@ -28,7 +28,7 @@ namespace Elvinor.FrogeSurvivors {
 			// A second instance logs, pauses the editor and removes only its own component. The
 			// first instance stays registered.
 			if (s_instance != null && FindObjectsOfType<TBehaviour>().Length > 1) {
-				Debug.LogError($"There should only be one instance of \"{nameof(TBehaviour)}\"!", this);
+				Debug.LogError($"There should only be one instance of \"{typeof(TBehaviour).Name}\"!", this);
 				Debug.Break();
 				Destroy(this);
 				return;

@@ -42,6 +42,7 @@ namespace Elvinor.FrogeSurvivors
             // Assumes at least one step; an empty array throws here.
             tutorialSteps[m_activeStepIndex].SetActive(true);
             rootUI.SetActive(true);
+            nextButton.GetComponentInChildren<TMP_Text>().text = "Next";
 
             Singleton<GameStateManager>.Instance.PauseGame();
         }
@@ -68,7 +69,8 @@ namespace Elvinor.FrogeSurvivors
             tutorialSteps[m_activeStepIndex].SetActive(false);
             ++m_activeStepIndex;
             tutorialSteps[m_activeStepIndex].SetActive(true);
-            // The last page relabels Next as Finish; ShowPreviousStep restores "Next".
+            // The last page relabels Next as Finish; ShowPreviousStep and StartTutorial restore
+            // "Next".
             if (m_activeStepIndex >= tutorialSteps.Length - 1)
                 nextButton.GetComponentInChildren<TMP_Text>().text = "Finish";
         }

@@ -68,9 +68,9 @@ namespace Elvinor.FrogeSurvivors
         public GameObject ButtonObject => nodeButton.gameObject;
         public bool IsAvailable => m_isAvailable;
         /// <summary>
-        /// Returns itself, so reading this property recurses without end.
+        /// The stat each tier changes and by how much.
         /// </summary>
-        public CustomStatOption StatOption => StatOption;
+        public CustomStatOption StatOption => upgradeData.statData;
         public int BaseCost => upgradeData.baseCost;
         public int CostIncreasePerTier => upgradeData.costIncreasePerTier;
         public int CurrentTier => PersistentUpgrades.Instance.GetStatTier(upgradeData);

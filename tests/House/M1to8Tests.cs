@@ -174,6 +174,10 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Load();
 
             tracker.FillEntry(CompendiumEntry.Can);
+            // Hidden while fading in, the panel still opens on the next try.
+            menu.OpenMenu();
+            Engine.Step();
+            menu.gameObject.SetActive(false);
             menu.OpenMenu();
             Engine.StepSeconds(0.5f);
             Assert.Equal(new[] { Color.white, Color.black }, options.Select(o => o.GetComponent<Image>().color));
@@ -310,6 +314,12 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(new[] { false, true, false }, Visible(rugs));
             Assert.True(saved[2].saveData.unlocked);
             Assert.Equal(50, PersistentUpgrades.Instance.Currency);
+            // An owned rug is chosen with fewer gems than its price.
+            PersistentUpgrades.Instance.ChangeCurrency(-40);
+            shop.OpenMenu();
+            Engine.Step();
+            shop.GetComponentsInChildren<HouseShopButton>()[1].TryBuyOption();
+            Assert.Equal(new[] { false, false, true }, Visible(rugs));
         }
 
         // ---- M6 ----
@@ -374,6 +384,14 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.StepSeconds(0.2f);
             Engine.Press("Back");
             Assert.False(menu.IsOpened);
+            // Reopened, one back press closes it once.
+            Engine.StepSeconds(0.5f);
+            int closes = 0;
+            menu.onMenuClose.AddListener(() => closes++);
+            menu.OpenMenu();
+            Engine.StepSeconds(0.5f);
+            Engine.Press("Back");
+            Assert.Equal(1, closes);
             NoErrors();
 
             Relaunch();
@@ -452,8 +470,13 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal("<color=#00B000>+10</color> Max Health\n", Engine.Get<TMP_Text>(info, "characterStatsDisplay").text);
             Assert.Same(s_sword, Engine.Get<Image>(info, "startWeaponImage").sprite);
             Engine.StepSeconds(0.2f);
+            int closes = 0;
+            menu.onMenuClose.AddListener(() => closes++);
             Engine.Press("Back");
             Assert.False(menu.IsOpened);
+            // A second press while it fades out closes nothing.
+            Engine.Press("Back");
+            Assert.Equal(1, closes);
             NoErrors();
 
             Relaunch();

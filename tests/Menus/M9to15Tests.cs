@@ -126,6 +126,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
     public class M9to15Tests : MenuTest {
         [Fact]
         public void M9_SettingsAreAppliedSavedAndTheLanguageChosen() {
+            // A system locale with a decimal comma.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             SettingsMenu menu = Settings();
             Engine.Load();
             Engine.Step();
@@ -180,13 +182,15 @@ namespace Elvinor.FrogeSurvivors.Tests {
         public void M10_PauseMenuPausesResumesAndQuitsToTheMainMenu() {
             Engine.OpenScene(Constants.HOUSE_MENU_SCENE_NAME);
             PauseMenu pause = Pause();
-            Scene<GameMenuInputHandler>();
+            GameObject input = Scene<GameMenuInputHandler>().gameObject;
             CanvasGroup hud = Scene<CanvasGroup>("Hud");
             hud.gameObject.AddComponent<RemoveNavOnPause>();
             Animator transition = Scene<Animator>("Transition");
             Engine.Set(transition.gameObject.AddComponent<SceneTransitionPlayer>(), "transitionAnimator", transition);
             Engine.Load();
             Engine.Step();
+            input.SetActive(false);
+            input.SetActive(true);
 
             Engine.Press("Escape");
             Assert.True(pause.IsPaused);
@@ -203,6 +207,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(1, Engine.TriggerCount(transition, "Start"));
             Engine.StepSeconds(1.1f);
             Assert.Equal(Constants.MAIN_MENU_SCENE_NAME, SceneManager.GetActiveScene().name);
+            // A scene without a pause menu: escape and back do nothing.
+            Scene<GameMenuInputHandler>();
+            Engine.Load();
+            Engine.Press("Escape");
+            Engine.Press("Back");
             NoErrors();
         }
 
