@@ -77,9 +77,9 @@ namespace Elvinor.FrogeSurvivors
 
         public void ExecuteBackInput()
         {
-            // Ignores back input while the pause menu is open or within 0.1 seconds of it closing,
-            // so a single press does not close both menus.
-            if (!m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
+            // Ignores back input while closed, while the pause menu is open or within 0.1 seconds
+            // of it closing, so a single press does not close both menus.
+            if (IsOpened && !m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
             {
                 CloseMenu();
             }

@@ -107,9 +107,9 @@ namespace Elvinor.FrogeSurvivors
 
         public void ExecuteBackInput()
         {
-            // Ignores back input while paused and for 0.1 s after the pause menu closes, so one
-            // press does not also close this menu.
-            if (!m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
+            // Ignores back input while closed, while paused and for 0.1 s after the pause menu
+            // closes, so one press does not also close this menu.
+            if (IsOpened && !m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
             {
                 CloseMenu();
             }

@@ -81,7 +81,7 @@ namespace Elvinor.FrogeSurvivors
 
         public void ExecuteBackInput()
         {
-            if (!m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
+            if (IsOpened && !m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
             {
                 CloseMenu();
             }

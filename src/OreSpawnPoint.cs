@@ -15,8 +15,8 @@ namespace Elvinor.FrogeSurvivors
             get
             {
                 // A pooled ore that was mined is deactivated, so the point frees itself without
-                // being told.
-                return m_oreInPlace && m_oreInPlace.gameObject.activeSelf;
+                // being told, as it does when the pool hands that ore out again at another point.
+                return m_oreInPlace && m_oreInPlace.gameObject.activeSelf && m_oreInPlace.transform.position == transform.position;
             }
         }
 

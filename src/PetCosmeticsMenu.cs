@@ -114,9 +114,9 @@ namespace Elvinor.FrogeSurvivors
 
         public void ExecuteBackInput()
         {
-            // Back is ignored while paused and for 0.1 seconds after pausing, so the same press
-            // does not also close this menu.
-            if (m_pauseMenu.IsPaused || m_pauseMenu.LastTimeSincePause <= 0.1f)
+            // Back is ignored while closed, while paused and for 0.1 seconds after pausing, so the
+            // same press does not also close this menu.
+            if (!IsOpened || m_pauseMenu.IsPaused || m_pauseMenu.LastTimeSincePause <= 0.1f)
                 return;
 
             CloseMenu();

@@ -102,8 +102,8 @@ namespace Elvinor.FrogeSurvivors
         public void ExecuteEscapeInput()
         {
             // The 0.1 second guard stops the same back press that just unpaused the game from also
-            // closing this menu.
-            if (!m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
+            // closing this menu; a menu already closed (still fading out) is left alone.
+            if (IsOpened && !m_pauseMenu.IsPaused && m_pauseMenu.LastTimeSincePause > 0.1f)
             {
                 CloseMenu();
             }

@@ -352,7 +352,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
         [Fact]
         public void F7_MiningBreaksTheOreAndDropsCoins() {
-            OreSpawnPoint point = SpawnPoint<OreSpawnPoint>(OreSpots, 3f, 0f);
+            OreSpawnPoint point = SpawnPoint<OreSpawnPoint>(OreSpots, 3f, 0f), other = SpawnPoint<OreSpawnPoint>(Engine.SceneObject("Cave2"), -3f, 0f);
             MiningOre stone = OrePrefab(StoneEntry);
             MiningOreManager mining = Set(Mining, "commonOre", new List<MiningOre> { stone }, "baseOreRarities", new List<MiningOre> { stone });
             int mined = 0;
@@ -372,6 +372,9 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.False(ore.gameObject.activeSelf);
             Assert.False(point.IsOccupied);
             Assert.Equal(5, RunCurrencyDrop.ActiveDrops.Count);
+            other.SpawnOre(stone);
+            Assert.True(ore.gameObject.activeSelf);
+            Assert.False(point.IsOccupied);
 
             MovePlayer(3f, 0f);
             Engine.StepSeconds(1f);

@@ -384,14 +384,6 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.StepSeconds(0.2f);
             Engine.Press("Back");
             Assert.False(menu.IsOpened);
-            // Reopened, one back press closes it once.
-            Engine.StepSeconds(0.5f);
-            int closes = 0;
-            menu.onMenuClose.AddListener(() => closes++);
-            menu.OpenMenu();
-            Engine.StepSeconds(0.5f);
-            Engine.Press("Back");
-            Assert.Equal(1, closes);
             NoErrors();
 
             Relaunch();

@@ -187,6 +187,12 @@ namespace Elvinor.FrogeSurvivors.Tests {
             hud.gameObject.AddComponent<RemoveNavOnPause>();
             Animator transition = Scene<Animator>("Transition");
             Engine.Set(transition.gameObject.AddComponent<SceneTransitionPlayer>(), "transitionAnimator", transition);
+            Scene<UnityEngine.EventSystems.EventSystem>();
+            ShopPlayerInfoDisplay info = Scene<ShopPlayerInfoDisplay>("PlayerInfo");
+            Engine.Set(info, "canvasRoot", Engine.SceneObject("InfoCanvas", info.transform));
+            Engine.Set(info, "usePauseMenu", true);
+            int infoCloses = 0;
+            info.onClose.AddListener(() => infoCloses++);
             Engine.Load();
             Engine.Step();
             input.SetActive(false);
@@ -200,6 +206,12 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.False(pause.IsPaused);
             Assert.Equal(1f, Time.timeScale);
             Assert.True(hud.interactable);
+            // The info input, in pause-menu mode, opens the pause menu and closes it again.
+            Engine.Press("OpenInfoDisplay");
+            Assert.True(info.IsOpen);
+            Engine.Press("OpenInfoDisplay");
+            Assert.False(pause.IsPaused);
+            Assert.Equal(1, infoCloses);
 
             Engine.Press("Escape");
             pause.ShowQuitConfirmation();
