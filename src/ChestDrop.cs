@@ -99,6 +99,8 @@ namespace Elvinor.FrogeSurvivors
         private void CloseChest()
         {
             canvasRoot.SetActive(false);
+            // The fade is undone once hidden, so the pool's next use of this chest shows its panel.
+            canvasGroup.alpha = 1;
             // Disabling returns control to the pool flow; m_dropLoot is set again by the next
             // OnEnable.
             gameObject.SetActive(false);

@@ -360,6 +360,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Equal(140, Singleton<RunMetaCurrencyTracker>.Instance.RunTotal);
             PersistentUpgrades.StoreCachedFile();
             Assert.Equal(140, ESHelper.Load("currency", PersistentUpgrades.SAVE_FILE_NAME, 0));
+
+            // The next boss's chest is the same one from the pool, its panel shown again.
+            Assert.Same(chest, h.Pool.GetObject(chestPrefab.GetComponent<PoolableObject>(), Near(h), true).GetComponent<ChestDrop>());
+            Engine.Step();
+            Assert.Equal(1f, Text<CanvasGroup>(chest, "canvasGroup").alpha);
             NoErrors();
         }
 
