@@ -1,43 +1,34 @@
-using NaughtyAttributes;
-using System;
-using System.Text.RegularExpressions;
-using UnityEngine;
-
 namespace Elvinor.FrogeSurvivors
 {
-    public class BaseCharacterProps : ScriptableObject
+    /// <summary>
+    /// Implicit ordinals from 0, so inserting a name in the middle shifts every later value; the
+    /// last two names have no unlock achievement in the 100 and 200 bands.
+    /// </summary>
+    public enum Character
     {
-        public StatValuePair[] baseStats = new StatValuePair[0];
-    }
-
-    [CreateAssetMenu(fileName = "New CharacterProps", menuName = "Custom Props/CharacterProps", order = 0)]
-    public class CharacterProps : ScriptableObject
-    {
-        /// <summary>
-        /// Looks up the tracker entry for unlockCondition each time it is read.
-        /// </summary>
-        public AchievementInstance AchievementData => Singleton<AchievementTracker>.Instance.GetAchievementData(unlockCondition);
-
-        public GameObject characterPrefab;
-        public Character character;
-        public Achievement unlockCondition = Achievement.None;
-
-        public CustomLevelReward[] customFunctionalityPrefabs = new CustomLevelReward[0];
-
-        public CustomStatOption[] characterStats = new CustomStatOption[0];
-
-        public bool IsAchievementLocked()
-        {
-            // A character whose unlockCondition is None is never locked, and no achievement
-            // lookup is made for it.
-            return unlockCondition != Achievement.None && !AchievementData.isComplete;
-        }
-
-        public string GetCharacterName()
-        {
-            // Splits the enum name before each capital that follows a lowercase letter, so
-            // "BigFrog" becomes "Big Frog".
-            return Regex.Replace(character.ToString(), "([a-z])([A-Z])", "$1 $2");
-        }
+        Joe,
+        Penelhoppe,
+        Squeegee,
+        Collier,
+        Finn,
+        Swifty,
+        Stripe,
+        Hunter,
+        DrHopps,
+        JamesPond,
+        HueMann,
+        Pumpkin,
+        Billybob,
+        Bubba,
+        GregFromAccounting,
+        Furog,
+        Mignon,
+        Plotty,
+        Bean,
+        Sprout,
+        Truffle,
+        SirHopselot,
+        Cupcake,
+        Serena,
     }
 }
