@@ -81,10 +81,10 @@ namespace Elvinor.FrogeSurvivors
 
             // Maps growth time onto 0 to 140, so 70 gives a half-full bar; values past 140 give
             // more than 1, which the fill amount clamps.
-            growthTimeFillBar.fillAmount = RemapRange01(seed.growthTime, 0f, 140f);
+            growthTimeFillBar.fillAmount = RemapRange01(seed.growthTime, Seed.MIN_GROWTH_TIME, Seed.MAX_GROWTH_TIME);
             // Reversed range: frequency 60 gives 0 and 0 gives 1, so 15 fills 0.75 of the bar.
-            waterFillBar.fillAmount = RemapRange01(seed.waterFrequency, 60f, 0f);
-            yieldFillBar.fillAmount = RemapRange01(seed.cropYield, 0f, 1000f);
+            waterFillBar.fillAmount = RemapRange01(seed.waterFrequency, Seed.MAX_WATER_FREQ, Seed.MIN_WATER_FREQ);
+            yieldFillBar.fillAmount = RemapRange01(seed.cropYield, Seed.MIN_YIELD, Seed.MAX_YIELD);
         }
 
 
