@@ -417,12 +417,12 @@ namespace Elvinor.FrogeSurvivors
 				// Regular enemies need a Wave here, so they must have come through OnSpawn.
 				amount *= Wave.currencyMultiplier;
 				// This is true when the enemy is outside the loot boundary.
-				bool isInBound = IsOutsideLootBoundary();
+				bool isOutsideBoundary = IsOutsideLootBoundary();
 
 				if(rewardType == DropType.RunCurrency) {
-					RunCurrencyEmitter.Instance.EmitLoot(transform.position, amount, isInBound);
+					RunCurrencyEmitter.Instance.EmitLoot(transform.position, amount, isOutsideBoundary);
 				} else if(rewardType == DropType.Exp) {
-					ExpEmitter.Instance.EmitLoot(transform.position, amount, isInBound);
+					ExpEmitter.Instance.EmitLoot(transform.position, amount, isOutsideBoundary);
 				}
 			}
 
