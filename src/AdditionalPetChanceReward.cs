@@ -6,26 +6,26 @@ namespace Elvinor.FrogeSurvivors
     {
         [SerializeField] private float chancePerTier = .25f;
 
-        private float m_totalChange;
+        private float m_totalChance;
 
         /// <summary>
         /// The first pick gives one tier; later picks add more tiers through OnAdditionalSelection.
         /// </summary>
         private void Start()
         {
-            m_totalChange = chancePerTier;
+            m_totalChance = chancePerTier;
             PlayerPetManager ppm = Singleton<PlayerPetManager>.Instance;
             ppm.onPetSpawn += OnPetRecruited;
         }
 
         public override void OnAdditionalSelection()
         {
-            m_totalChange += chancePerTier;
+            m_totalChance += chancePerTier;
         }
 
         private void OnPetRecruited(PlayerPet a_petPrefab)
         {
-            float chanceRemaining = m_totalChange; //if we're over the 0.9999f threshold, get rid of those first.
+            float chanceRemaining = m_totalChance; //if we're over the 0.9999f threshold, get rid of those first.
             // Each whole unit of chance means one certain extra pet: a total of 1.25 spawns one
             // pet, then rolls a 25% chance for a second.
             while (chanceRemaining > 0.9999f)

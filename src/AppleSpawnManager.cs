@@ -53,15 +53,15 @@ namespace Elvinor.FrogeSurvivors
             spawners.RemoveAll(spawner => !spawner.CanSpawn);
 
             // With 4 evaluated and only 2 free trees, the pick is limited to indices 0 and 1.
-            int iterationsToRightBorder = Mathf.Min(numClosestSpawnsToEvaluate, spawners.Count);
+            int numSpawnsToChooseFrom = Mathf.Min(numClosestSpawnsToEvaluate, spawners.Count);
             // No free trees, or a non-positive setting, skips this spawn; the cooldown is still
             // reset by the caller.
-            if(iterationsToRightBorder <= 0)
+            if(numSpawnsToChooseFrom <= 0)
             {
                 return;
             }
 
-            int spawnerIndex = Random.Range(0, iterationsToRightBorder);
+            int spawnerIndex = Random.Range(0, numSpawnsToChooseFrom);
             spawners[spawnerIndex].SpawnApple();
         }
     }

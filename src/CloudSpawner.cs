@@ -92,10 +92,10 @@ namespace Elvinor.FrogeSurvivors
 			PoolableObject nextCloudPrefab = cloudPrefabs[next];
 			Vector3 spawnPos = new Vector3(spawnPositionX + playerPosX, a_height, 0f);
 			GameObject cloudObject = Singleton<ObjectPool>.Instance.GetObject(nextCloudPrefab, spawnPos);
-		    Vector2 fallVelocity = new Vector2(Random.Range(minVelocity.x, maxVelocity.x), Random.Range(minVelocity.y, maxVelocity.y));
+		    Vector2 velocity = new Vector2(Random.Range(minVelocity.x, maxVelocity.x), Random.Range(minVelocity.y, maxVelocity.y));
 			float scale = Random.Range(minScale, maxScale);
 			
-			cloudObject.GetComponent<CloudMovement>().OnSpawn(fallVelocity, despawnPositionX);
+			cloudObject.GetComponent<CloudMovement>().OnSpawn(velocity, despawnPositionX);
 			cloudObject.transform.localScale = new Vector3(scale, scale, 1f);
 
 			// Picks a new cooldown on every spawn, so the gaps vary between the min and max.
