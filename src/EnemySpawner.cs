@@ -161,9 +161,7 @@ namespace Elvinor.FrogeSurvivors
             {
                 // The inverse stat result shortens or lengthens the interval as the spawn stat
                 // changes, so a higher spawn stat is meant to bring top-ups sooner.
-                float _frequencySeconds = m_stats.GetPercentageStatInverseResult(a_wave.frequencySeconds, StatType.EnemySpawns);
-
-                a_wave.frequencyCountdown = _frequencySeconds;
+                a_wave.frequencyCountdown = m_stats.GetPercentageStatInverseResult(a_wave.frequencySeconds, StatType.EnemySpawns);
 
                 int numberLimitBasedOnMax = _maxCheckAmount - _spawnedAmount;
                 // The burst is capped so the alive count never goes past the max, e.g. max 20,
@@ -237,7 +235,7 @@ namespace Elvinor.FrogeSurvivors
             PoolableObject wantedPrefab = GlobalSettingsData.Instance.SettingsData.arachnophobia && a_wave.arachnidReplacementPrefab ? a_wave.arachnidReplacementPrefab : a_wave.enemyPrefab;
             Enemy _enemy = ObjectPool.Instance.GetObject(wantedPrefab, a_position, true).GetComponent<Enemy>();
 
-            _enemy.GetComponent<Enemy>().OnSpawn(a_wave);
+            _enemy.OnSpawn(a_wave);
         }
 
         /// <summary>
