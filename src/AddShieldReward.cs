@@ -1,5 +1,3 @@
-using UnityEngine.Events;
-
 namespace Elvinor.FrogeSurvivors
 {
     public class AddShieldReward : CustomLevelReward
@@ -8,7 +6,7 @@ namespace Elvinor.FrogeSurvivors
         {
             // Gives one shield at once, then one more each time a night ends.
             AddShield();
-            Singleton<TimeKeeper>.Instance.onNightEnded.AddListener(new UnityAction(AddShield));
+            Singleton<TimeKeeper>.Instance.onNightEnded.AddListener(AddShield);
         }
 
         private void AddShield()

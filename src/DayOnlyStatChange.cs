@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Elvinor.FrogeSurvivors
 {
@@ -11,8 +10,8 @@ namespace Elvinor.FrogeSurvivors
         private void Start()
         {
             TimeKeeper tk = Singleton<TimeKeeper>.Instance;
-            tk.onNightStarted.AddListener(new UnityAction(OnNightStart));
-            tk.onNightEnded.AddListener(new UnityAction(OnNightEnd));
+            tk.onNightStarted.AddListener(OnNightStart);
+            tk.onNightEnded.AddListener(OnNightEnd);
             // If it is already day when this starts, the bonus is granted now, so the next night's
             // removal matches it.
             if (tk.IsDayTime)
