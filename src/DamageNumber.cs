@@ -29,7 +29,7 @@ namespace Elvinor.FrogeSurvivors
 
         [SerializeField] private float peakPauseDuration = 0.2f;
 
-        [Tooltip(("Adds a small offset to where the damage number will be positioned to provide a bit of variance"))]
+        [Tooltip("Adds a small offset to where the damage number will be positioned to provide a bit of variance")]
         [SerializeField] private float posOffsetRange = 0.2f;
 
         private PoolableObject m_poolable;
