@@ -56,9 +56,8 @@ namespace Elvinor.FrogeSurvivors
 
 		private void Start()
 		{
-			GameStateManager gsm = Singleton<GameStateManager>.Instance;
 			// The holder reference is refreshed at the start of each run.
-			gsm.onRunBegin += TryFindRunAchievementHolder;
+			Singleton<GameStateManager>.Instance.onRunBegin += TryFindRunAchievementHolder;
 
 			// Check for completed achievements vs Steamworks' Achievements
 			StartCoroutine(nameof(CheckAllAchievementsSteam));

@@ -15,8 +15,7 @@ namespace Elvinor.FrogeSurvivors
 
         public override void AddModifier(float a_modifier, StatType a_statToChange, StatType a_otherStat = StatType.None)
         {
-            PlayerStats playerStats = Singleton<PlayerStats>.Instance;
-            playerStats.AddModifier(a_modifier, a_statToChange, false, true);
+            Singleton<PlayerStats>.Instance.AddModifier(a_modifier, a_statToChange, false, true);
         }
 
         public override string GetStatChangeId(StatType a_statToChange, StatType a_otherStat = StatType.None)

@@ -14,8 +14,7 @@ namespace Elvinor.FrogeSurvivors
         private void Start()
         {
             m_totalChance = chancePerTier;
-            PlayerPetManager ppm = Singleton<PlayerPetManager>.Instance;
-            ppm.onPetSpawn += OnPetRecruited;
+            Singleton<PlayerPetManager>.Instance.onPetSpawn += OnPetRecruited;
         }
 
         public override void OnAdditionalSelection()

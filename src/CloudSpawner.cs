@@ -88,8 +88,7 @@ namespace Elvinor.FrogeSurvivors
 		{
 			float playerPosX = m_playerTransform.position.x;
 			// Throws if cloudPrefabs is empty.
-			int next = Random.Range(0, cloudPrefabs.Length);
-			PoolableObject nextCloudPrefab = cloudPrefabs[next];
+			PoolableObject nextCloudPrefab = cloudPrefabs[Random.Range(0, cloudPrefabs.Length)];
 			Vector3 spawnPos = new Vector3(spawnPositionX + playerPosX, a_height, 0f);
 			GameObject cloudObject = Singleton<ObjectPool>.Instance.GetObject(nextCloudPrefab, spawnPos);
 		    Vector2 velocity = new Vector2(Random.Range(minVelocity.x, maxVelocity.x), Random.Range(minVelocity.y, maxVelocity.y));

@@ -4,11 +4,9 @@ namespace Elvinor.FrogeSurvivors
     {
         private void Start()
         {
-            MiningOreManager mom = Singleton<MiningOreManager>.Instance;
-            mom.onOreMined += OnFishOrMineComplete;
+            Singleton<MiningOreManager>.Instance.onOreMined += OnFishOrMineComplete;
 
-            FishingManager fm = Singleton<FishingManager>.Instance;
-            fm.onFishCaught += OnFishOrMineComplete;
+            Singleton<FishingManager>.Instance.onFishCaught += OnFishOrMineComplete;
         }
 
         /// <summary>

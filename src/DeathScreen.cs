@@ -32,8 +32,7 @@ namespace Elvinor.FrogeSurvivors
 			// subscribe to.
 			rootUI.SetActive(false);
 
-			var playerHealth = PlayerComponents.Instance.PlayerHealth;
-			playerHealth.onDie += PlayerDie;
+			PlayerComponents.Instance.PlayerHealth.onDie += PlayerDie;
 		}
 
 		/// <summary>Starts the achievement display timer when opened.</summary>

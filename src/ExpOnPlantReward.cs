@@ -11,8 +11,7 @@ namespace Elvinor.FrogeSurvivors
         private void Start()
         {
             m_expToDrop = expPerRewardTier;
-            FarmingPlotManager fpm = Singleton<FarmingPlotManager>.Instance;
-            fpm.onCropPlanted += OnCropPlanted;
+            Singleton<FarmingPlotManager>.Instance.onCropPlanted += OnCropPlanted;
         }
 
         public override void OnAdditionalSelection()

@@ -11,8 +11,7 @@ namespace Elvinor.FrogeSurvivors
         private void Start()
         {
             m_expToDrop = expPerRewardTier;
-            FarmingPlotManager fpm = Singleton<FarmingPlotManager>.Instance;
-            fpm.onCropWatered += OnCropWatered;
+            Singleton<FarmingPlotManager>.Instance.onCropWatered += OnCropWatered;
         }
 
         public override void OnAdditionalSelection()
