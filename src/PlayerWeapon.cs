@@ -477,8 +477,7 @@ namespace Elvinor.FrogeSurvivors
 
         MinMaxValue GetStatLimit(StatType a_type)
         {
-            var statLimit = PlayerStat.GetStatInfo(a_type).Limits;
-            return statLimit;
+            return PlayerStat.GetStatInfo(a_type).Limits;
         }
 
         /// <summary>
@@ -487,9 +486,8 @@ namespace Elvinor.FrogeSurvivors
         /// </summary>
         float GetTotalCappedStat(StatType a_type)
         {
-            var weaponModifiers = GetTotalStatModifier(a_type);
-            var cappedValue = GetStatLimit(a_type).GetClampedValue(weaponModifiers);
-            return cappedValue;
+            var totalModifier = GetTotalStatModifier(a_type);
+            return GetStatLimit(a_type).GetClampedValue(totalModifier);
         }
 
         float GetTotalStatModifier(StatType a_type)
