@@ -86,8 +86,8 @@ namespace Elvinor.FrogeSurvivors
             m_playerPosition = new Vector2(m_playerTransform.position.x, m_playerTransform.position.y);
             // The collider radius is scaled by the larger of the x and y scales; a radius of 0.5
             // at scale (2, 1) gives 1.
-            float fi = Mathf.Max(m_playerTransform.localScale.x, m_playerTransform.localScale.y);
-            m_playerRadius = m_playerCollider.radius * fi;
+            float maxScale = Mathf.Max(m_playerTransform.localScale.x, m_playerTransform.localScale.y);
+            m_playerRadius = m_playerCollider.radius * maxScale;
             // MoveDelta is the distance moved since the previous frame, in world units, not a
             // speed.
             m_moveDelta = m_playerPosition - m_lastPosition;
