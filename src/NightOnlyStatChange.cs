@@ -11,8 +11,8 @@ namespace Elvinor.FrogeSurvivors
         private void Start()
         {
             TimeKeeper tk = Singleton<TimeKeeper>.Instance;
-            tk.onNightStarted.AddListener(new UnityAction(OnNightStart));
-            tk.onNightEnded.AddListener(new UnityAction(OnNightEnd));
+            tk.onNightStarted.AddListener(OnNightStart);
+            tk.onNightEnded.AddListener(OnNightEnd);
             // If it is already night when this starts, the bonus is granted now, so the morning's
             // removal matches it.
             if (tk.IsNightTime)
