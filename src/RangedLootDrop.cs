@@ -5,12 +5,12 @@ using UnityEngine.Events;
 
 namespace Elvinor.FrogeSurvivors
 {
-    public abstract partial class RangedLootDrop : MonoBehaviour
+    /// <summary>
+    /// Abstract pickup that flies to the player once the player or a pet comes within pickup
+    /// range.
+    /// </summary>
+    public abstract class RangedLootDrop : MonoBehaviour
     {
-        /// <summary>
-        /// Abstract pickup that flies to the player once the player or a pet comes within pickup
-        /// range.
-        /// </summary>
         public UnityAction onCollectionStart;
 
         [Header("Movement")]
