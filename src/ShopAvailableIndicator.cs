@@ -88,18 +88,18 @@ namespace Elvinor.FrogeSurvivors
 
             // Tan of Atan2 is y/x, the slope of the line from centre to target; it is infinite or
             // undefined when x is zero.
-            float xOverYProportion = Mathf.Tan(Mathf.Atan2(a_targetScreenPosition.y, a_targetScreenPosition.x)); // From https://math.stackexchange.com/a/1316487
+            float yOverXProportion = Mathf.Tan(Mathf.Atan2(a_targetScreenPosition.y, a_targetScreenPosition.x)); // From https://math.stackexchange.com/a/1316487
 
             // Project the position either on the left, right, top, or bottom of the screen
             if (a_targetScreenPosition.x > 0)
             {
                 // Projects onto the right edge along the slope; the y uses the unpadded half
                 // width, and the clamps below pull it back in.
-                a_targetScreenPosition = new Vector2(extentsThatTargetFits.x, a_screenCenter.x * xOverYProportion);
+                a_targetScreenPosition = new Vector2(extentsThatTargetFits.x, a_screenCenter.x * yOverXProportion);
             }
             else
             {
-                a_targetScreenPosition = new Vector2(minExtents.x, -a_screenCenter.x * xOverYProportion);
+                a_targetScreenPosition = new Vector2(minExtents.x, -a_screenCenter.x * yOverXProportion);
             }
 
             // Clamp the selected position to ensure it's not off-screen
@@ -107,11 +107,11 @@ namespace Elvinor.FrogeSurvivors
             {
                 // The point would leave through the top, so it is moved along the same slope onto
                 // the top edge instead.
-                a_targetScreenPosition = new Vector2(extentsThatTargetFits.y / xOverYProportion, extentsThatTargetFits.y);
+                a_targetScreenPosition = new Vector2(extentsThatTargetFits.y / yOverXProportion, extentsThatTargetFits.y);
             }
             else if (a_targetScreenPosition.y < minExtents.y)
             {
-                a_targetScreenPosition = new Vector2(minExtents.y / xOverYProportion, minExtents.y);
+                a_targetScreenPosition = new Vector2(minExtents.y / yOverXProportion, minExtents.y);
             }
 
             // Clamp the location even more for any rounding errors
