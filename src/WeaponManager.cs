@@ -66,11 +66,11 @@ namespace Elvinor.FrogeSurvivors
         {
             // Only the first weapon of the given type is returned; null means none of that type is
             // equipped.
-            foreach (PlayerWeapon weapons in m_activeWeapons)
+            foreach (PlayerWeapon weapon in m_activeWeapons)
             {
-                if (weapons.WeaponType == a_type)
+                if (weapon.WeaponType == a_type)
                 {
-                    return weapons;
+                    return weapon;
                 }
             }
             return null;
