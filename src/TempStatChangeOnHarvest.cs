@@ -19,8 +19,7 @@ namespace Elvinor.FrogeSurvivors
         private void Start()
         {
             m_currentStacks = 0;
-            FarmingPlotManager fpm = Singleton<FarmingPlotManager>.Instance;
-            fpm.onCropHarvest += OnCropHarvest;
+            Singleton<FarmingPlotManager>.Instance.onCropHarvest += OnCropHarvest;
         }
 
         private void Update()

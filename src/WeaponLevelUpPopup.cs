@@ -80,8 +80,7 @@ namespace Elvinor.FrogeSurvivors
         private void PopulateOption(WeaponLevelReward a_option, TMP_Text a_statsDisplay)
         {
             // All rewards are shown as additive changes, whatever they apply.
-            var changeType = StatChangeType.Add;
-            var changer = CustomStatChangeManager.Instance.GetStatChanger(changeType);
+            var changer = CustomStatChangeManager.Instance.GetStatChanger(StatChangeType.Add);
             string statsDisplay = string.Empty;
 
             foreach (var statChange in a_option.statChanges)
