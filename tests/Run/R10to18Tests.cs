@@ -80,7 +80,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
 
             TakeFirstCard(h);
             Engine.Step(2);
-            // Issue 12: the reserve is scaled by ExpGain once, 50 -> 75.
+            // The reserve is scaled by ExpGain once, 50 -> 75.
             Assert.Equal(75f, h.PlayerExp.CurrentAmount);
             Assert.False(h.GameState.IsPaused);
             NoErrors();
@@ -302,7 +302,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             TMP_Text coins = Text<TMP_Text>(h.PlayerCurrency, "currencyDisplay");
             Assert.Equal("0", coins.text);
 
-            // Issue 5: a coin in pickup range flies in, pays once and goes back to the pool.
+            // A coin in pickup range flies in, pays once and goes back to the pool.
             h.CurrencyEmitter.EmitLoot(Near(h), 10f);
             RunCurrencyDrop drop = Object.FindObjectOfType<RunCurrencyDrop>();
             Assert.True(Engine.StepUntil(() => drop.IsBeingCollected, 12));
