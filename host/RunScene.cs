@@ -155,7 +155,7 @@ namespace Elvinor.FrogeSurvivors.Host {
             h.WeaponSeed.baseCost = 30;
             h.WeaponSeed.baseShopQuantity = 2;
             h.FishPrefab = FishPrefab(entries.Find(e => e.EntryID == CompendiumEntry.Perch));
-            h.OrePrefab = OrePrefab(entries.Find(e => e.EntryID == (CompendiumEntry)1100));
+            h.OrePrefab = OrePrefab(entries.Find(e => e.EntryID == CompendiumEntry.Stone));
 
             // ---- managers, in the order the scene holds them ----
             h.GameState = Scene<GameStateManager>("GameStateManager");
