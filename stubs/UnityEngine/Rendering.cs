@@ -7,7 +7,7 @@ namespace UnityEngine {
     public class Texture : Object { }
     public class Texture2D : Texture { }
 
-    /// <summary>Blank art: only a name and a size.</summary>
+    /// <summary>Blank art: only a name.</summary>
     public class Sprite : Object {
     }
 
