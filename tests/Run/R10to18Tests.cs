@@ -32,7 +32,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             return Engine.Get<TMP_Text>(card, "rewardTitle").text;
         }
 
-        internal static T Text<T>(Component a_owner, string a_field) where T : Object { return Engine.Get<T>(a_owner, a_field); }
+        internal static T Field<T>(Component a_owner, string a_field) where T : Object { return Engine.Get<T>(a_owner, a_field); }
 
         /// <summary>A reward prefab with its fields set, as the reward asset references it.</summary>
         private static T RewardPrefab<T>(params object[] a_fields) where T : CustomLevelReward {
@@ -91,8 +91,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
             RunScene.Handles h = Run();
             h.PlayerExp.AddExp(150f);
             Assert.True(Engine.StepUntil(() => h.LevelUpMenu.IsOpened, 60));
-            TMP_Text reroll = Text<Button>(h.LevelUpMenu, "rerollButton").GetComponentInChildren<TMP_Text>();
-            string[] Titles() => h.RewardButtons.Where(b => b.gameObject.activeSelf).Select(b => Text<TMP_Text>(b, "rewardTitle").text).ToArray();
+            TMP_Text reroll = Field<Button>(h.LevelUpMenu, "rerollButton").GetComponentInChildren<TMP_Text>();
+            string[] Titles() => h.RewardButtons.Where(b => b.gameObject.activeSelf).Select(b => Field<TMP_Text>(b, "rewardTitle").text).ToArray();
             string[] first = Titles();
             Assert.Equal(3, first.Distinct().Count());
             Assert.Equal("Reroll (2)", reroll.text);
@@ -105,11 +105,11 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.Single(second);
             Assert.DoesNotContain(second[0], first);
             LevelUpRewardButton card = h.RewardButtons[0];
-            Assert.Equal("0 / 3", Text<TMP_Text>(card, "quantityDisplay").text);
+            Assert.Equal("0 / 3", Field<TMP_Text>(card, "quantityDisplay").text);
 
             LevelUpRewardProps taken = h.Rewards.Single(r => r.displayTitle == second[0]);
             CustomStatOption change = taken.reward.statChanges[0];
-            Assert.Equal(change.GetStatChangeLine() + "\n", Text<TMP_Text>(card, "statChangesDisplay").text);
+            Assert.Equal(change.GetStatChangeLine() + "\n", Field<TMP_Text>(card, "statChangesDisplay").text);
             float before = h.Stats.GetStatModifier(change.statToChange);
             TakeFirstCard(h);
             Assert.Equal(before + change.statValue, h.Stats.GetStatModifier(change.statToChange), 4);
@@ -139,7 +139,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
         public void R12_RewardsWithABehaviourOfTheirOwnTakeEffect() {
             RunScene.Handles h = Run();
             LevelUpRewardInstance card = Take(h, RewardPrefab<ExpOnPlantReward>("expPerRewardTier", 10f), RewardPrefab<ExpOnWaterReward>("expPerRewardTier", 10f));
-            Assert.Equal("ExpOnPlantReward\nExpOnWaterReward\n", Text<TMP_Text>(h.RewardButtons[0], "statChangesDisplay").text);
+            Assert.Equal("ExpOnPlantReward\nExpOnWaterReward\n", Field<TMP_Text>(h.RewardButtons[0], "statChangesDisplay").text);
             // The second pick spawns nothing new; it adds a tier of 10 to each reward: 20 exp on planting, 20 on watering.
             Pick(h, card);
             Assert.Equal(2, h.RewardHolder.transform.childCount);
@@ -175,7 +175,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Take(h, RewardPrefab<AddShieldReward>(), RewardPrefab<DayOnlyStatChange>("stat", StatType.MoveSpeed, "statAmount", 0.3f),
                 RewardPrefab<NightOnlyStatChange>("stat", StatType.Damage, "statAmount", 0.4f),
                 RewardPrefab<StatChangePerMissingHealth>("stat", StatType.CropYield, "amountPerMissingPercent", 0.01f));
-            SpriteRenderer shield = Text<SpriteRenderer>(h.PlayerHealth, "shieldSprite");
+            SpriteRenderer shield = Field<SpriteRenderer>(h.PlayerHealth, "shieldSprite");
             Assert.True(shield.enabled);
             Assert.Equal(0.3f, h.Stats.GetStatModifier(StatType.MoveSpeed), 4);
             Assert.Equal(0f, h.Stats.GetStatModifier(StatType.Damage), 4);
@@ -299,7 +299,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             RunScene.Handles h = Run(a_enemies: 2);
             h.Stats.AddModifier(0.5f, StatType.CoinGain);
             h.Stats.AddModifier(1f, StatType.PickupRange);
-            TMP_Text coins = Text<TMP_Text>(h.PlayerCurrency, "currencyDisplay");
+            TMP_Text coins = Field<TMP_Text>(h.PlayerCurrency, "currencyDisplay");
             Assert.Equal("0", coins.text);
 
             // A coin in pickup range flies in, pays once and goes back to the pool.
@@ -332,14 +332,14 @@ namespace Elvinor.FrogeSurvivors.Tests {
             // The boss dies next to the player and leaves its chest.
             chest = h.Pool.GetObject(chestPrefab.GetComponent<PoolableObject>(), Near(h), true).GetComponent<ChestDrop>();
             Engine.Step();
-            canvas = Text<GameObject>(chest, "canvasRoot");
+            canvas = Field<GameObject>(chest, "canvasRoot");
             Assert.True(canvas.activeSelf);
             Assert.True(h.GameState.IsPaused);
             Assert.Equal(120, h.PersistentUpgrades.Currency);
             Assert.Equal(120, Singleton<RunMetaCurrencyTracker>.Instance.RunTotal);
             Assert.Equal(3, MetaCurrencyDrop.ActiveDrops.Count);
             Assert.Equal(12, RunCurrencyDrop.ActiveDrops.Count);
-            MMF_Player open = Text<MMF_Player>(chest, "chestOpenFeedbacks");
+            MMF_Player open = Field<MMF_Player>(chest, "chestOpenFeedbacks");
             chest.ShakeLock();
             chest.ShakeLock();
             Assert.Equal(0, open.PlayCount);
@@ -364,7 +364,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             // The next boss's chest is the same one from the pool, its panel shown again.
             Assert.Same(chest, h.Pool.GetObject(chestPrefab.GetComponent<PoolableObject>(), Near(h), true).GetComponent<ChestDrop>());
             Engine.Step();
-            Assert.Equal(1f, Text<CanvasGroup>(chest, "canvasGroup").alpha);
+            Assert.Equal(1f, Field<CanvasGroup>(chest, "canvasGroup").alpha);
             NoErrors();
         }
 
@@ -373,7 +373,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             RunScene.Handles h = Run();
             h.Apples.enabled = true;
             h.Stats.AddModifier(0.5f, StatType.AppleHealing);
-            AppleDrop apple = Text<AppleDrop>(h.AppleTree, "apple");
+            AppleDrop apple = Field<AppleDrop>(h.AppleTree, "apple");
             int eaten = 0;
             float healed = 0f;
             h.PlayerHealth.onAppleCollected += () => eaten++;
@@ -406,7 +406,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Engine.Set(katanaPrefab, "weaponSprite", new Sprite());
             RunScene.Handles h = RunTest.Start(a_enemies: 1, a_enemySpeed: 0f, a_enemyHealth: 500f);
             NewWeaponPopup popup = h.NewWeaponPopup;
-            GameObject root = Text<GameObject>(popup, "rootObject");
+            GameObject root = Field<GameObject>(popup, "rootObject");
 
             // The start weapon comes without a popup; the new one is picked up away from the spawn point.
             Assert.False(root.activeSelf);
@@ -416,8 +416,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
             h.WeaponDropEmitter.EmitLoot(katanaPrefab, Near(h));
             Assert.True(Engine.StepUntil(() => root.activeSelf, 90));
             Assert.Equal(2, h.Weapons.NumWeapons);
-            Assert.Equal("Katana", Text<TMP_Text>(popup, "weaponNameDisplay").text);
-            Assert.Same(katanaPrefab.WeaponSprite, Text<Image>(popup, "weaponImageDisplay").sprite);
+            Assert.Equal("Katana", Field<TMP_Text>(popup, "weaponNameDisplay").text);
+            Assert.Same(katanaPrefab.WeaponSprite, Field<Image>(popup, "weaponImageDisplay").sprite);
             Assert.True(h.GameState.IsPaused);
             popup.ClosePopup();
             Assert.False(h.GameState.IsPaused);
@@ -428,14 +428,14 @@ namespace Elvinor.FrogeSurvivors.Tests {
             // Two drops of the owned start weapon raise it to level 1 and offer two options.
             PlayerWeapon lash = h.Weapons.GetWeapon(WeaponType.TongueLash);
             WeaponLevelUpPopup levelUp = h.WeaponLevelUpPopup;
-            GameObject levelRoot = Text<GameObject>(levelUp, "rootObject");
+            GameObject levelRoot = Field<GameObject>(levelUp, "rootObject");
             h.WeaponDropEmitter.EmitLoot(h.StartWeaponPrefab, Near(h));
             h.WeaponDropEmitter.EmitLoot(h.StartWeaponPrefab, Near(h));
             Assert.True(Engine.StepUntil(() => levelRoot.activeSelf, 60));
             Assert.Equal(2, h.Weapons.NumWeapons);
-            Assert.Equal("LV 1", Text<TMP_Text>(levelUp, "weaponLevelDisplay").text);
-            Assert.Equal("Tongue Lash", Text<TMP_Text>(levelUp, "weaponNameDisplay").text);
-            Assert.Equal("<color=#00B000>+20%</color> Attack Frequency\n", Text<TMP_Text>(levelUp, "option2Display").text);
+            Assert.Equal("LV 1", Field<TMP_Text>(levelUp, "weaponLevelDisplay").text);
+            Assert.Equal("Tongue Lash", Field<TMP_Text>(levelUp, "weaponNameDisplay").text);
+            Assert.Equal("<color=#00B000>+20%</color> Attack Frequency\n", Field<TMP_Text>(levelUp, "option2Display").text);
             Assert.True(h.GameState.IsPaused);
             levelUp.SelectOptionTwo();
             levelUp.FadeCanvasGroupAndClose();
@@ -459,7 +459,7 @@ namespace Elvinor.FrogeSurvivors.Tests {
             Assert.True(Engine.StepUntil(() => h.TimeKeeper.IsPastLastDay, 90));
             Engine.Step();
             Assert.True(wumbo.IsWumbo);
-            Assert.Equal(1, Text<MMF_Player>(wumbo, "wumboStartFeedbacks").PlayCount);
+            Assert.Equal(1, Field<MMF_Player>(wumbo, "wumboStartFeedbacks").PlayCount);
             Assert.Equal(4f, h.Player.FlatPickupRadiusIncrease);
             Assert.True(h.Player.IsWithinPickupRange(h.Player.PlayerPosition2D + new Vector2(5.5f, 0f)));
             h.Weapons.AddWeapon(h.StartWeaponPrefab.gameObject);
