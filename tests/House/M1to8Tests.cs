@@ -713,8 +713,8 @@ namespace Elvinor.FrogeSurvivors.Tests {
         public void FillingEverySeasonFishCompletesItsAchievementButMolaIsNotNeeded() {
             CompendiumTracker compendium = Compendium(out _);
             Engine.Load();
-            for (int i = 1000; i <= 1010; i++) { compendium.FillEntry((CompendiumEntry)i); }
-            for (int i = 1025; i <= 1036; i++) { if (i != 1031) { compendium.FillEntry((CompendiumEntry)i); } }
+            for (int i = (int)CompendiumEntry.Can; i <= (int)CompendiumEntry.Catfish; i++) { compendium.FillEntry((CompendiumEntry)i); }
+            for (int i = (int)CompendiumEntry.Clownfish; i <= (int)CompendiumEntry.RedPorgy; i++) { if (i != (int)CompendiumEntry.Mola) { compendium.FillEntry((CompendiumEntry)i); } }
             AchievementTracker tracker = AchievementTracker.Instance;
             Assert.True(tracker.IsComplete(Achievement.AllSpringFish));
             Assert.True(tracker.IsComplete(Achievement.AllSummerFish));
