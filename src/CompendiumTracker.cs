@@ -151,7 +151,7 @@ namespace Elvinor.FrogeSurvivors
             for (int i = summerFishStart; i <= summerFishEnd; i++)
             {
                 // Entry 1031 is excluded from the summer fish set.
-                if (i == 1031)
+                if (i == (int)CompendiumEntry.Mola)
                 {
                     continue;
                 }
