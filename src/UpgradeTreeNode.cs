@@ -113,7 +113,7 @@ namespace Elvinor.FrogeSurvivors
             // node.
             foreach (var node in sourceNodes)
             {
-                if (node.CurrentTier > 0)
+                if (node.CurrentTier > MIN_TIER)
                 {
                     MakeAvailable();
                     UpdateQuantityDisplay();
@@ -195,7 +195,7 @@ namespace Elvinor.FrogeSurvivors
             foreach (var node in sourceNodes)
             {
                 // Stays available while any source still has a tier.
-                if (node.CurrentTier > 0) { return; }
+                if (node.CurrentTier > MIN_TIER) { return; }
             }
 
             MakeUnavailable();
@@ -238,7 +238,7 @@ namespace Elvinor.FrogeSurvivors
                 }
             }
 
-            if (CurrentTier <= 0) { return false; }
+            if (CurrentTier <= MIN_TIER) { return false; }
             return true;
         }
 
@@ -350,12 +350,12 @@ namespace Elvinor.FrogeSurvivors
         /// </summary>
         public bool CanRefundSourceNode(UpgradeTreeNode a_sourceNode)
         {
-            if (CurrentTier <= 0) { return true; }
+            if (CurrentTier <= MIN_TIER) { return true; }
             
             foreach (var node in sourceNodes)
             {
                 if (node == a_sourceNode) { continue; }
-                if (node.CurrentTier > 0) { return true; }
+                if (node.CurrentTier > MIN_TIER) { return true; }
             }
 
             return false;
