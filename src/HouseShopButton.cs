@@ -112,13 +112,13 @@ namespace Elvinor.FrogeSurvivors
         public void BindCosmetic(HouseCosmeticProps a_newCosmeticProps)
         {
             m_cosmeticProps = a_newCosmeticProps;
-            var a_unlocked = m_cosmeticProps.saveData.unlocked;
-            var a_selected = m_cosmeticProps.saveData.selected;
+            var unlocked = m_cosmeticProps.saveData.unlocked;
+            var selected = m_cosmeticProps.saveData.selected;
             
-            selectedToggleButton.gameObject.SetActive(a_unlocked);
-            buyButton.gameObject.SetActive(!a_unlocked);
+            selectedToggleButton.gameObject.SetActive(unlocked);
+            buyButton.gameObject.SetActive(!unlocked);
             
-            selectedToggle.isOn = a_selected;
+            selectedToggle.isOn = selected;
 
             costDisplay.text = m_cosmeticProps.cost.ToString();
             nameDisplay.text = m_cosmeticProps.displayName;
