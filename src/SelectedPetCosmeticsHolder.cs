@@ -198,13 +198,12 @@ namespace Elvinor.FrogeSurvivors
 
         public bool IsPetSelected(PlayerPet a_petPrefab)
         {
-            PlayerPet currentPrefab = a_petPrefab;
-            return currentPrefab == SelectedCombat ||
-                currentPrefab == SelectedCollector ||
-                currentPrefab == SelectedPlanter   ||
-                currentPrefab == SelectedWaterer  ||
-                currentPrefab == SelectedFastGrower   ||
-                currentPrefab == SelectedFertilizer;
+            return a_petPrefab == SelectedCombat ||
+                a_petPrefab == SelectedCollector ||
+                a_petPrefab == SelectedPlanter   ||
+                a_petPrefab == SelectedWaterer  ||
+                a_petPrefab == SelectedFastGrower   ||
+                a_petPrefab == SelectedFertilizer;
         }
     }
 }
