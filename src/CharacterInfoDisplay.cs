@@ -101,9 +101,7 @@ namespace Elvinor.FrogeSurvivors
                 {
                     // Every tagged renderer is assigned in turn, so with several tagged sprites
                     // the last one found wins.
-                    SpriteRenderer[] srs = a_newProps.characterPrefab.GetComponentsInChildren<SpriteRenderer>();
-
-                    foreach (SpriteRenderer sr in srs)
+                    foreach (SpriteRenderer sr in a_newProps.characterPrefab.GetComponentsInChildren<SpriteRenderer>())
                     {
                         if (sr.CompareTag(Constants.playerSpriteTag))
                         {
@@ -116,9 +114,8 @@ namespace Elvinor.FrogeSurvivors
                 {
                     // Includes inactive children; the prefab must hold a WeaponManager with a
                     // start weapon, or this throws.
-                    Sprite weaponSprite = a_newProps.characterPrefab.GetComponentInChildren<WeaponManager>(true)
-                                                    .StartWeaponPrefab.WeaponSprite;
-                    startWeaponImage.sprite = weaponSprite;
+                    startWeaponImage.sprite = a_newProps.characterPrefab.GetComponentInChildren<WeaponManager>(true)
+                                                        .StartWeaponPrefab.WeaponSprite;
                 }
 
                 characterNameDisplay.text = a_newProps.GetCharacterName();

@@ -46,9 +46,7 @@ namespace Elvinor.FrogeSurvivors
             }
             else
             {
-                SpriteRenderer[] srs = characterProps.characterPrefab.GetComponentsInChildren<SpriteRenderer>();
-
-                foreach (SpriteRenderer sr in srs)
+                foreach (SpriteRenderer sr in characterProps.characterPrefab.GetComponentsInChildren<SpriteRenderer>())
                 {
                     if (sr.CompareTag(Constants.playerSpriteTag))
                     {

@@ -113,9 +113,7 @@ namespace Elvinor.FrogeSurvivors
 
             // insideUnitCircle can return a zero vector, and normalizing it leaves the velocity at
             // zero for this wander.
-            Vector2 stateWanderDir = Random.insideUnitCircle;
-
-            m_rigidbody.velocity = stateWanderDir.normalized * wanderSpeed;
+            m_rigidbody.velocity = Random.insideUnitCircle.normalized * wanderSpeed;
 
             // Near-zero horizontal speed keeps the current facing, so mostly vertical moves do not
             // flicker the sprite.

@@ -50,8 +50,7 @@ namespace Elvinor.FrogeSurvivors
             m_fadeUI = GetComponent<FadeChildUI>();
             m_controls = new PlayerControls();
             
-            var cosmetics = FindObjectsOfType<DecorCosmeticObject>(true);
-            foreach (var obj in cosmetics)
+            foreach (var obj in FindObjectsOfType<DecorCosmeticObject>(true))
             {
                 if (obj.CosmeticProps)
                 {

@@ -42,8 +42,7 @@ namespace Elvinor.FrogeSurvivors
 
         private void Start()
         {
-            GameStateManager stateManager = Singleton<GameStateManager>.Instance;
-            stateManager.onRunBegin += AddRoundPlayed;
+            Singleton<GameStateManager>.Instance.onRunBegin += AddRoundPlayed;
         }
 
         /// <summary>
