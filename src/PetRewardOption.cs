@@ -168,25 +168,25 @@ namespace Elvinor.FrogeSurvivors
                 totalWeight += a_petOptions[i].DropWeight;
             }
 
-            int i1 = 0;
+            int index = 0;
 
             // The last entry is returned without a draw, since it is all the weight left.
-            while (i1 < a_petOptions.Count - 1)
+            while (index < a_petOptions.Count - 1)
             {
                 // If every weight is zero, Random.Range(0, 0) returns 0, which is never below 0,
                 // so the last entry is returned.
                 int value = UnityEngine.Random.Range(0, totalWeight);
 
-                if (value < a_petOptions[i1].DropWeight)
+                if (value < a_petOptions[index].DropWeight)
                 {
-                    return i1;
+                    return index;
                 }
 
-                totalWeight -= a_petOptions[i1].DropWeight;
-                ++i1;
+                totalWeight -= a_petOptions[index].DropWeight;
+                ++index;
             }
 
-            return i1;
+            return index;
         }
     }
 }
