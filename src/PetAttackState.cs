@@ -137,11 +137,11 @@ namespace Elvinor.FrogeSurvivors
         }
 
 
-        private Enemy GetNearestEnemy(bool m_resetCache = false)
+        private Enemy GetNearestEnemy(bool a_resetCache = false)
         {
             // Unlike the plot states there is no cached result, so off-slot calls always report no
             // enemy.
-            if (!m_resetCache && !FrameFrequencyCheck.ShouldRun(MAX_FRAME_CHECK_FREQUENCY, m_frameCheckFreqency))
+            if (!a_resetCache && !FrameFrequencyCheck.ShouldRun(MAX_FRAME_CHECK_FREQUENCY, m_frameCheckFreqency))
             {
                 return null;
             }

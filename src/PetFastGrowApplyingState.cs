@@ -128,15 +128,15 @@ namespace Elvinor.FrogeSurvivors
         }
 
 
-        private FarmingPlot GetNearestFarmingPlot(bool m_resetCache = false)
+        private FarmingPlot GetNearestFarmingPlot(bool a_resetCache = false)
         {
-            if (m_resetCache)
+            if (a_resetCache)
             {
                 // A reset clears the cache before searching; the fresh result is stored back.
                 m_cachedPlot = null;
             }
 
-            if (!m_resetCache && !FrameFrequencyCheck.ShouldRun(MAX_FRAME_CHECK_FREQUENCY, m_frameCheckFreqency))
+            if (!a_resetCache && !FrameFrequencyCheck.ShouldRun(MAX_FRAME_CHECK_FREQUENCY, m_frameCheckFreqency))
             {
                 return m_cachedPlot;
             }

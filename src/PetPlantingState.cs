@@ -127,14 +127,14 @@ namespace Elvinor.FrogeSurvivors
         }
 
 
-        private FarmingPlot GetNearestFarmingPlot(bool m_resetCache = false)
+        private FarmingPlot GetNearestFarmingPlot(bool a_resetCache = false)
         {
-            if (m_resetCache)
+            if (a_resetCache)
             {
                 m_cachedPlot = null;
             }
 
-            if (!m_resetCache && !FrameFrequencyCheck.ShouldRun(MAX_FRAME_CHECK_FREQUENCY, m_frameCheckFreqency))
+            if (!a_resetCache && !FrameFrequencyCheck.ShouldRun(MAX_FRAME_CHECK_FREQUENCY, m_frameCheckFreqency))
             {
                 return m_cachedPlot;
             }
