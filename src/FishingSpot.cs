@@ -25,8 +25,7 @@ namespace Elvinor.FrogeSurvivors {
                 a_fishPrefab.GetComponent<PoolableObject>(),
                 transform.position, Quaternion.identity, true);
 
-            var fish = fishObj.GetComponent<Fish>();
-            m_fishInPlace = fish;
+            m_fishInPlace = fishObj.GetComponent<Fish>();
         }
     }
 }

@@ -37,8 +37,7 @@ namespace Elvinor.FrogeSurvivors
 
             // Steers toward the position captured at selection, so a drop that moves afterwards is
             // not followed.
-            Vector2 currentPos = m_targetFixedPosition;
-            Vector2 pathToTarget = currentPos - (Vector2)transform.position;
+            Vector2 pathToTarget = m_targetFixedPosition - (Vector2)transform.position;
 
             if (pathToTarget.sqrMagnitude <= (stoppingDistance * stoppingDistance))
             {

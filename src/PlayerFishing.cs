@@ -67,8 +67,7 @@ namespace Elvinor.FrogeSurvivors {
             Fish closestFish = m_fishingManager.GetClosestFish(position);
             // GetClosestFish already excludes unavailable fish, so null means nothing can be
             // fished at all.
-            bool noneInReach = !closestFish;
-            if (noneInReach) {
+            if (!closestFish) {
                 return;
             }
 
