@@ -68,14 +68,14 @@ namespace Elvinor.FrogeSurvivors
             float wateringRange = Singleton<PlayerStats>.Instance.GetBasePercentageStatResult(StatType.WateringRange);
 
             //square the total distance since we'll be using sqr mag
-            float playerPickupRadius = m_playerComponents.PlayerRadius + wateringRange + 1f;
+            float wateringReach = m_playerComponents.PlayerRadius + wateringRange + 1f;
             // Reach is the player radius plus watering range plus one, e.g. 0.5 + 2 + 1 = 3.5,
             // compared squared as 12.25.
-            playerPickupRadius *= playerPickupRadius;
+            wateringReach *= wateringReach;
 
             FarmingPlotManager.PlotConditionDelegate conditionDelegate = (plot) =>
             {
-                return (playerPosition - (Vector2)plot.transform.position).sqrMagnitude <= playerPickupRadius && plot.NeedsWater;
+                return (playerPosition - (Vector2)plot.transform.position).sqrMagnitude <= wateringReach && plot.NeedsWater;
             };
 
             FarmingPlot nearestPlot = m_plotManager.GetClosestPlot(playerPosition, conditionDelegate);

@@ -31,7 +31,7 @@ namespace Elvinor.FrogeSurvivors
 
         private PlayerControls m_controls;
         private InputAction m_scrollForwardDigital;
-        private InputAction m_scrollBackwardDitital;
+        private InputAction m_scrollBackwardDigital;
         private InputAction m_scrollAnalog;
 
 
@@ -65,9 +65,9 @@ namespace Elvinor.FrogeSurvivors
             m_scrollForwardDigital.Enable();
             m_scrollForwardDigital.performed += OnScrollForwardDigitalInput;
 
-            m_scrollBackwardDitital = m_controls.Player.ScrollSeedBackwardDigital;
-            m_scrollBackwardDitital.Enable();
-            m_scrollBackwardDitital.performed += OnScrollBackwardDigitalInput;
+            m_scrollBackwardDigital = m_controls.Player.ScrollSeedBackwardDigital;
+            m_scrollBackwardDigital.Enable();
+            m_scrollBackwardDigital.performed += OnScrollBackwardDigitalInput;
 
             m_scrollAnalog = m_controls.Player.ScrollSeedAnalog;
             m_scrollAnalog.Enable();
@@ -78,8 +78,8 @@ namespace Elvinor.FrogeSurvivors
         {
             m_scrollForwardDigital.performed -= OnScrollForwardDigitalInput;
             m_scrollForwardDigital.Disable();
-            m_scrollBackwardDitital.performed -= OnScrollBackwardDigitalInput;
-            m_scrollBackwardDitital.Disable();
+            m_scrollBackwardDigital.performed -= OnScrollBackwardDigitalInput;
+            m_scrollBackwardDigital.Disable();
             m_scrollAnalog.performed -= OnScrollAnalogInput;
             m_scrollAnalog.Disable();
         }
