@@ -304,10 +304,10 @@ namespace Elvinor.FrogeSurvivors
         /// </summary>
         void UpdateBackgroundBags()
         {
-            int numActiveBags = bgBagsRoot.transform.childCount;
+            int numBags = bgBagsRoot.transform.childCount;
 
             int numActiveBagsFound = 0;
-            for (int i = numActiveBags - 1; i >= 0; i--)
+            for (int i = numBags - 1; i >= 0; i--)
             {
                 bool setActive = true;
                 numActiveBagsFound++;
