@@ -401,7 +401,7 @@ namespace Elvinor.FrogeSurvivors.Host {
         }
 
         private static MiningOre OrePrefab(CompendiumEntryProps a_entry) {
-            GameObject root = Prefab("Copper");
+            GameObject root = Prefab("Stone");
             root.AddComponent<PoolableObject>();
             GameObject animation = Node("MiningAnimation", root);
             animation.AddComponent<SpriteRenderer>();
